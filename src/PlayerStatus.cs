@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class PlayerStatus : MonoBehaviour
+{
+	void Start ()
+ 	{
+
+	}
+
+	void Update ()
+	{
+
+	}
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TextEffectController : MonoBehaviour {
+	
+	void OnFinish()
+	{
+		EffectManager.Instance.Destroy(gameObject);
+	}
+}

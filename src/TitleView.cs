@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class TitleView : MonoBehaviour
+{
+	
+	void Start ()
+	{
+	
+	}
+	
+	void Update ()
+	{
+	
+	}
+}
