@@ -303,6 +303,24 @@ public class ByteStream {
 		Buffer.BlockCopy(_buffer, _lastPos, o, 0, byteToRead);
 		_lastPos += byteToRead;
 	}
+
+	// For the types written above that a caller names as a type argument.
+	public void Write<T>(ref T o) {
+		object v = o;
+		if(v is bool) { bool b = (bool)v; Write(ref b); }
+		else if(v is float) { float f = (float)v; Write(ref f); }
+		else if(v is Vector3) { Vector3 p = (Vector3)v; Write(ref p); }
+		else throw new Exception(GENERIC_EXCEPTION_MESSAGE);
+	}
+
+	public void Read<T>(ref T o) {
+		object v = o;
+		if(v is bool) { bool b = false; Read(ref b); v = b; }
+		else if(v is float) { float f = 0; Read(ref f); v = f; }
+		else if(v is Vector3) { Vector3 p = Vector3.zero; Read(ref p); v = p; }
+		else throw new Exception(GENERIC_EXCEPTION_MESSAGE);
+		o = (T)v;
+	}
 	#endregion
 
 	public byte[] Flush() {
@@ -313,6 +331,10 @@ public class ByteStream {
 		}
 		Array.Resize(ref _buffer, _lastPos+1);
 		return _buffer;
+	}
+
+	public byte[] GetRawByte() {
+		return GetRawByte(false);
 	}
 
 	public byte[] GetRawByte(bool clone) {

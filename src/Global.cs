@@ -10,6 +10,10 @@ public class Global : MonoBehaviour
 	public static BasePlayer enemy;		// 敵プレイヤー
 	public BasePlayer playerReference; 	// プレイヤーの参照　直接プレイヤー側をみます
 	public BasePlayer enemyReference;	// 敵か参加者の参照　直接プレイヤー側をみます
+
+	public static Global Instance {
+		get { return SingleInstance<Global>.Instance; }
+	}
 	
 	public static float deltaTime {
 		get { return Time.fixedDeltaTime; }

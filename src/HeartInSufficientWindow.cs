@@ -34,7 +34,7 @@ public class HeartInSufficientWindow : WindowSceneRoot {
 
   private void BuyItemFunc(ProductItem item) {
     if (!IsNetworkAvailable) {
-      Singleton<SceneManager>.Instance.AddScene<ErrorPoupWindow>(errorCode: ErrorCode.NetworkNotAvaiable);
+      Singleton<SceneManager>.Instance.AddScene<ErrorPoupWindow>(sceneParam: ErrorCode.NetworkNotAvaiable);
       return;
     }
 

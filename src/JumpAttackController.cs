@@ -80,9 +80,9 @@ public class JumpAttackController : BaseAction
         }
     }
 
-    protected override void FixedLateUpdate()
+    internal override void __RB__FixedLateUpdate()
     {
-        base.FixedLateUpdate();
+        base.__RB__FixedLateUpdate();
 
         if (_isInvoke && Player.Animator.CurrentStateHash != AnimState.AttackShoryukenReady)
         {
@@ -167,9 +167,9 @@ public class JumpAttackController : BaseAction
         _target = Player.Target.transform;
 	}
 
-    protected override void FixedUpdate()
+    internal override void __RB__FixedUpdate()
     {
-        base.FixedUpdate();
+        base.__RB__FixedUpdate();
 
         if (_isInShoryukenFall)
         {

@@ -145,13 +145,13 @@ public class LobiScene : SceneRoot
             case EnterLobiTypes.EndOfGame:
                 switch (ResultParam.ErrorState)
                 {
-                    case EnumErrorState.None:
+                    case GameErrorState.None:
                         state = LobiViewStates.Result;
                         StaminaManager.OnEndGame();
                         break;
 
                     default:
-                        state = ResultParam.VsType == EnumVsType.Cpu ? LobiViewStates.CharaSelect : LobiViewStates.Room;
+                        state = ResultParam.VsType == VsTypes.VSCPU ? LobiViewStates.CharaSelect : LobiViewStates.Room;
                         break;
                 }
 
@@ -181,7 +181,7 @@ public class LobiScene : SceneRoot
             Singleton<ShieldManager>.Instance.HideClearShield();
             IsFading = false;
 
-            if (EnterType == EnterLobiTypes.EndOfGame && ResultParam.ErrorState != EnumErrorState.None)
+            if (EnterType == EnterLobiTypes.EndOfGame && ResultParam.ErrorState != GameErrorState.None)
             {
                 DisplayEndGameError(ErrorCode.NetworkDisconnected);
             }

@@ -335,7 +335,7 @@ public class LobiView : MonoBehaviour
         _charaData = master.CharaById(_charaInfo.Id);
 
         _sessionData.UsingCharaId = _charaInfo.Id;
-        AppLogger.Info(string.Format("UsingId={0} =>{1}", id, _sessionData.UsingCharaId));
+        AppLogger.Info(string.Format("UsingId={0} =>{1}", id, _sessionData.UsingCharaId), "LobiView");
 
         _isLocked = false;
         _nextId = _charaInfo.TexIds.Count;

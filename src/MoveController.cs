@@ -58,9 +58,9 @@ public class MoveController : BaseAction
         base.Start();
     }
 
-    protected override void FixedUpdate()
+    internal override void __RB__FixedUpdate()
     {
-        base.FixedUpdate();
+        base.__RB__FixedUpdate();
 
         Player.Pivots.localEulerAngles = Player.bodyTransform.localEulerAngles;
         if (!Player.CanAction && !Player.IsCoolDown)

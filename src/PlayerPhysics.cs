@@ -34,9 +34,9 @@ public class PlayerPhysics : BaseAction
         _isQuickJump = true;
     }
 
-    protected override void FixedUpdate()
+    internal override void __RB__FixedUpdate()
     {
-        base.FixedUpdate();
+        base.__RB__FixedUpdate();
 
         var tempVelocity = PhysicsVelocity;
         if (_isQuickJump && tempVelocity.y > 0)

@@ -46,6 +46,11 @@ public class RealtimeSession : RealTimeMultiplayerListener
 	{
 		get { return _rival; }
 	}
+
+	public bool IsConnected
+	{
+		get { return _isConnected; }
+	}
 	
 	public void SetHandler(ConnectionHandler handler)
 	{

@@ -396,7 +396,7 @@ public class RollbackManager : MonoBehaviour
 			return;
 		}
 
-		if (GameScene._sessionParams.VsType == VS_COM_TYPE.CHLG)
+		if (GameScene._sessionParams.VsType == VsTypes.VsFriend)
 		{
 			SingleInstance<GameScene>.Instance.Disconnected(errorState);
 		}

@@ -12,6 +12,8 @@ using GooglePlayGames.BasicApi.Multiplayer;
 
 public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 {
+	public static WaitingScene Instance { get { return SingleInstance<WaitingScene>.Instance; } }
+
 	#region 定数
 	const int PING_SIZE = 30;
 	const int MAX_PING_COUNT = 30;

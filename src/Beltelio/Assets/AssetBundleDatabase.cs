@@ -70,7 +70,7 @@ namespace Beltelio.Assets
 				#region Dispatch Asset bundle updated event
                 if (_AssetBundleUpdated != null) {
                     var eventArgs = new AssetBundleUpdatedEventArgs(
-                        oldInfo: oldData, newInfo: newData
+                        old: oldData, @new: newData
                     );
                     _AssetBundleUpdated(null, eventArgs);
                 }

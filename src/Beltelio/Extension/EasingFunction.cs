@@ -6,6 +6,12 @@ namespace Beltelio.Extension
 {
 	public static class EasingFunction
 	{
+		// With HOTween's default overshoot (1.70158) and period (0).
+		public static float Ease(this EaseType easeType, float time, float startValue, float changeValue, float duration)
+		{
+			return Ease(easeType, time, startValue, changeValue, duration, 1.70158f, 0);
+		}
+
 		public static float Ease(this EaseType easeType, float time, float startValue, float changeValue, float duration, float overShoot, float period)
 		{
 	    	switch ( easeType )
