@@ -20,9 +20,13 @@ public static class Commands
 			string[] d = w[2].Split(' ');
 			Find(w[1]).SendMessage("OnDrag", new Vector2(Number(d[0]), Number(d[1])));
 			break;
-		case "input": Find(w[1]).GetComponent<UIInput>().value = w.Length > 2 ? w[2] : ""; break;
+		case "input":
+			UIInput field = Find(w[1]).GetComponent<UIInput>();
+			field.value = "";
+			field.Insert(w.Length > 2 ? w[2] : "");
+			break;
 		case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
-		case "alert": EtceteraAndroid.AnswerAlert(w[1]); break;
+		case "alert": EtceteraAndroid.AnswerAlert(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
 		case "gui": Engine.PressGuiButton(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
 		default: throw new ArgumentException("unknown command " + w[0]);
 		}

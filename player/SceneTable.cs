@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-public static class SceneTable
+public static partial class SceneTable
 {
 	// Registers the scenes and the project settings, then loads the Launch scene (on the next frame).
 	public static void BuildLaunch()

@@ -310,7 +310,8 @@ namespace UnityEngine
 			Action builder;
 			if (Scenes.TryGetValue(name, out builder)) { builder(); return; }
 			var type = FindType(name);
-			if (type != null && typeof(MonoBehaviour).IsAssignableFrom(type)) new GameObject(name).AddComponent(type);
+			// Saved inactive, as the project's scenes are: the scene manager activates a loaded scene root.
+			if (type != null && typeof(MonoBehaviour).IsAssignableFrom(type)) { var g = new GameObject(name); g.SetActive(false); g.AddComponent(type); }
 			else Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
 		}
 
