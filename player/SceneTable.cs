@@ -20,6 +20,7 @@ public static partial class SceneTable
 	public static void Register()
 	{
 		Engine.Scenes["Launch"] = Launch;
+		RegisterLobby();
 
 		// Script execution order of the fixed step (see the fight's notes): the late pass of the
 		// previous step, rollback, input caches, input, then the ordered actions.
@@ -77,6 +78,7 @@ public static partial class SceneTable
 		Add<RankingManager>("RankingManager");
 		Add<InvitationManager>("InvitationManager");
 		Add<BashSocket>("BashSocket");
+		LaunchLobbyParts();
 
 		Add<LaunchScene>("LaunchScene");
 		Add<TopScene>("TopScene");

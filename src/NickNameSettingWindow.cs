@@ -14,6 +14,7 @@ public class NickNameSettingWindow : WindowSceneRoot
     #region 初期化
     public override void StartScene() {
         base.StartScene();
+        UserName.onValidate = Validate;
     }
 
     protected override void OnPopupCompleted() {

@@ -2,6 +2,9 @@
 // steps the frame loop without sleeping.
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +23,7 @@ public static class Play
 		Environment.SetEnvironmentVariable("GAME_SERVER", server);
 		Engine.Reset();
 		SceneTable.BuildLaunch();
+		Engine.Step(Frame);
 		return dataDir;
 	}
 
@@ -28,18 +32,79 @@ public static class Play
 		for(float t = 0; t < seconds && !Engine.QuitRequested; t += Frame) Engine.Step(Frame);
 	}
 
-	// Runs frames until the condition holds; fails after the time limit.
+	// Runs frames until the condition holds; fails once both the game's time and the real time
+	// (which web requests take) pass the limit.
 	public static void Until(Func<bool> condition, float seconds = 10f)
 	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
 		for(float t = 0; !condition(); t += Frame)
 		{
-			Assert.True(t < seconds, "timed out");
+			Assert.True(t < seconds || clock.Elapsed.TotalSeconds < seconds, "timed out");
 			Engine.Step(Frame);
+		}
+	}
+
+	// Runs body (a static method or a lambda that captures nothing) with the game loaded anew, as at a
+	// new start of the player: the scripts' static fields start over.
+	public static void Fresh(Action<string[]> body, params string[] args)
+	{
+		Assembly tests = new FreshStart().LoadFromAssemblyPath(typeof(Play).Assembly.Location);
+		var method = (MethodInfo)tests.ManifestModule.ResolveMethod(body.Method.MetadataToken);
+		object target = body.Target == null ? null : method.DeclaringType.GetField("<>9").GetValue(null);
+		try
+		{
+			method.Invoke(target, new object[] { args });
+		}
+		catch(TargetInvocationException e)
+		{
+			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+	}
+
+	class FreshStart : AssemblyLoadContext
+	{
+		protected override Assembly Load(AssemblyName name)
+		{
+			if(name.Name != "Game" && name.Name != "Player") return null;
+			return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
 		}
 	}
 
 	public static void Command(string line)
 	{
 		Commands.Run(line.Split(new[] { ' ' }, 3));
+	}
+}
+
+// The stand-in server (stubs/server), started on a free port of 127.0.0.1 with the given settings.
+public sealed class Server : IDisposable
+{
+	public readonly string Url;
+	readonly System.Diagnostics.Process process;
+
+	public Server(params string[] settings)
+	{
+		var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		Url = "http://127.0.0.1:" + port;
+
+		string root = AppContext.BaseDirectory;
+		while(!File.Exists(Path.Combine(root, "Game.csproj"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+		var start = new System.Diagnostics.ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+		start.ArgumentList.Add(Path.Combine(root, "stubs/server/bin/Debug/net10.0/Server.dll"));
+		start.ArgumentList.Add("--port");
+		start.ArgumentList.Add(port.ToString());
+		foreach(string s in settings) start.ArgumentList.Add(s);
+		process = System.Diagnostics.Process.Start(start);
+		string line;
+		while((line = process.StandardOutput.ReadLine()) != null && !line.Contains("Now listening")) {}
+	}
+
+	public void Dispose()
+	{
+		process.Kill();
+		process.WaitForExit();
 	}
 }

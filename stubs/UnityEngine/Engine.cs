@@ -87,7 +87,8 @@ namespace UnityEngine
 
 		internal static Type FindType(string name)
 		{
-			foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) {
+			// The scripts' own assembly first (it holds this stand-in), then the others.
+			foreach (var a in new[] { typeof(Engine).Assembly }.Concat(AppDomain.CurrentDomain.GetAssemblies())) {
 				Type[] types;
 				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
 				foreach (var t in types) if (t.Name == name || t.FullName == name) return t;

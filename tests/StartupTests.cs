@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using Beltelio;
+using UnityEngine;
+using Xunit;
+
+// The start-up as TopScene runs it from the Launch scene, against the stand-in server.
+public class StartupTests
+{
+	static SceneManager Scenes { get { return Singleton<SceneManager>.Instance; } }
+	static UserData User { get { return Singleton<ApplicationDataLoader>.Instance.AppData.UserData; } }
+
+	// Runs frames until the window T is open (popped up).
+	static T Window<T>() where T : WindowSceneRoot
+	{
+		Play.Until(() => Scenes.GetActiveScene<T>() != null);
+		Play.Wait(0.5f);
+		return Scenes.GetActiveScene<T>();
+	}
+
+	// A first run up to the nickname window: silent sign-in fails, the login button signs in.
+	static void SignIn()
+	{
+		Play.Until(() => Scenes.GetScene<TopScene>() != null && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
+		Play.Command("send TopScene OnLoginButtonClick");
+	}
+
+	[Fact]
+	public void FirstRunSignsInAsksTheNicknameAndEntersTheLobbyThenASecondRunReadsItBack()
+	{
+		using(var server = new Server())
+		{
+			string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			Play.Fresh(FirstRun, server.Url, dataDir);
+			Play.Fresh(SecondRun, server.Url, dataDir);
+		}
+	}
+
+	static void FirstRun(string[] args)
+	{
+		Play.Boot(args[0], args[1]);
+		SignIn();
+		Window<NickNameSettingWindow>();
+		Play.Command("input NickNameSettingWindow/UserName a");
+		Play.Command("send NickNameSettingWindow OnOK");
+		Play.Wait(0.5f);
+		Assert.NotNull(Scenes.GetActiveScene<NickNameSettingWindow>());
+		Play.Command("input NickNameSettingWindow/UserName hero");
+		Play.Command("send NickNameSettingWindow OnOK");
+		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene));
+		Assert.Equal("HERO", User.NickName);
+		Assert.NotEmpty(Singleton<CharaMasterData>.Instance.DataList);
+
+		User.FreeCoins += 500;
+		bool saved = false;
+		Singleton<ApplicationDataLoader>.Instance.Save(ok => saved = ok);
+		Play.Until(() => saved);
+	}
+
+	static void SecondRun(string[] args)
+	{
+		Play.Boot(args[0], args[1]);
+		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene));
+		Assert.Equal("HERO", User.NickName);
+		Assert.Equal(AppData.CreateDefaultAppData().UserData.FreeCoins + 500, User.FreeCoins);
+	}
+
+	[Fact]
+	public void AnotherVersionOpensTheDownloadWindowWhichOpensTheStoreAndQuits()
+	{
+		using(var server = new Server("--STATUS_VERSION", "1.0.1"))
+		{
+			var output = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(output);
+			try
+			{
+				Play.Fresh(args =>
+				{
+					Play.Boot(args[0]);
+					SignIn();
+					Window<DownLoadWindow>();
+					Play.Command("send DownLoadWindow OnOK");
+					Play.Until(() => Engine.QuitRequested);
+				}, server.Url);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.Contains("OpenURL: https://play.google.com/store/apps/details", output.ToString());
+		}
+	}
+
+	[Fact]
+	public void MaintenanceOpensItsPopupAndClosingItQuits()
+	{
+		using(var server = new Server("--STATUS_MAINTENANCE", "1"))
+		{
+			Play.Fresh(args =>
+			{
+				Play.Boot(args[0]);
+				SignIn();
+				Assert.Equal("maintain_notice_explain_text", Window<ErrorPoupWindow>().UILocalize.key);
+				Play.Command("send ErrorPoupWindow Close");
+				Play.Until(() => Engine.QuitRequested);
+			}, server.Url);
+		}
+	}
+
+	[Fact]
+	public void WithNoServerTheNetworkPopupOpensAndClosingItQuits()
+	{
+		Play.Fresh(_ =>
+		{
+			Play.Boot("http://127.0.0.1:1");
+			Assert.Equal("error_network_not_avaiable_explain_text", Window<ErrorPoupWindow>().UILocalize.key);
+			Assert.Equal(typeof(TopScene), Scenes.currentMainScene);
+			Play.Command("send ErrorPoupWindow Close");
+			Play.Until(() => Engine.QuitRequested);
+		});
+	}
+}
