@@ -28,7 +28,7 @@ public class StartupTests
 	[Fact]
 	public void FirstRunSignsInAsksTheNicknameAndEntersTheLobbyThenASecondRunReadsItBack()
 	{
-		using(var server = new Server())
+		using(var server = new Server("--STATUS_MATCHINGTIMEOUT", "40"))
 		{
 			string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Play.Fresh(FirstRun, server.Url, dataDir);
@@ -41,6 +41,7 @@ public class StartupTests
 		Play.Boot(args[0], args[1]);
 		SignIn();
 		Window<NickNameSettingWindow>();
+		Assert.Equal(40, Singleton<ApplicationVersion>.Instance.MatchingTimeOut);
 		Play.Command("input NickNameSettingWindow/UserName a");
 		Play.Command("send NickNameSettingWindow OnOK");
 		Play.Wait(0.5f);
@@ -63,6 +64,38 @@ public class StartupTests
 		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene));
 		Assert.Equal("HERO", User.NickName);
 		Assert.Equal(AppData.CreateDefaultAppData().UserData.FreeCoins + 500, User.FreeCoins);
+	}
+
+	[Fact]
+	public void AnUnreadableCloudSaveOpensTheSupportPopupWhoseCloseSignsOutAndQuits()
+	{
+		using(var server = new Server())
+		{
+			string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			Play.Fresh(args =>
+			{
+				Play.Boot(args[0], args[1]);
+				SignIn();
+				Window<NickNameSettingWindow>().UserName.value = "HERO";
+				Play.Command("send NickNameSettingWindow OnOK");
+				Play.Until(() => Scenes.currentMainScene == typeof(LobiScene));
+			}, server.Url, dataDir);
+			foreach(string slot in Directory.GetFiles(dataDir, "slot*", SearchOption.AllDirectories))
+				File.WriteAllText(slot, "not a save");
+
+			Play.Fresh(args =>
+			{
+				Play.Boot(args[0], args[1]);
+				Assert.Equal("error_data_resolve_failed_explain_text", Window<SupportPoupWindow>().UILocalize.key);
+				Play.Command("send SupportPoupWindow Close");
+				Play.Until(() => Engine.QuitRequested);
+			}, server.Url, dataDir);
+			Play.Fresh(args =>
+			{
+				Play.Boot(args[0], args[1]);
+				SignIn();
+			}, server.Url, dataDir);
+		}
 	}
 
 	[Fact]
