@@ -301,6 +301,7 @@ namespace UnityEngine
 				GameObject unused;
 				var made = Build(() => { LoadScene(name); return null; }, out unused);
 				_loadedLevel = name;
+				Console.WriteLine("[Player] Loaded scene " + name);
 				AwakeAll(made);
 				load.Value._done = true;
 			}
