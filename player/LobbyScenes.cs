@@ -15,7 +15,7 @@ public static partial class SceneTable
 		var names = Object.FindObjectOfType<CharaMasterData>().NameList.Split(',');
 		var loader = Add<CharaLoader>("CharaLoader");
 		loader.CharaPrefabs = new GameObject[names.Length];
-		for(int i = 0; i < names.Length; i++) loader.CharaPrefabs[i] = Add<Animator>(models, names[i]).gameObject;
+		for(int i = 0; i < names.Length; i++) loader.CharaPrefabs[i] = FighterModel(Add<Animator>(models, names[i]).gameObject);
 
 		Add<WinningStreakMasterData>("WinningStreakMasterData");
 	}
