@@ -84,7 +84,8 @@ public static partial class SceneTable
 		effects.Run = Effect(prefabs, "Run", 0.5f);
 		scene.rollbackManager.rollbackActions = new BaseAction[] { effects, Add<RollbackAudio>(r, "RollbackAudio") };
 
-		var camera = Add<BashCamera>(r, "BashCamera");
+		// The camera shakes by moving its parent.
+		var camera = Add<BashCamera>(Point(r, "CameraRig", Vector3.zero), "BashCamera");
 		camera.gameObject.AddComponent<Camera>();
 		camera.target = global.playerReference.transform;
 		camera.enemy = global.enemyReference.transform;
@@ -157,7 +158,7 @@ public static partial class SceneTable
 		var effect = Add<BashDeadTime>(parent, name);
 		effect.deadTime = deadTime;
 		Add<ParticleSystem>(effect.transform, "Particle");
-		if(animated) effect.gameObject.AddComponent<Animation>();
+		if(animated) effect.gameObject.AddComponent<Animation>().clip = new AnimationClip { name = name };
 		return effect.gameObject;
 	}
 

@@ -170,6 +170,11 @@ public class DamageController : BaseAction {
 		if(ACoroutineIsRunning) ACoroutine();
 	}
 
+	// A new round (GameScene.ResetGame) brings the fighter back to life.
+	private void CancelAction() {
+		_isDie = false;
+	}
+
 	public void SetSpecialHitStop(float _mt) {
 		_specialHitStop = true;
 		_specialLastHit = false;

@@ -42,11 +42,13 @@ public class TopbarUIController : MonoBehaviour
 
 	public void SetPlayerBar(float hp)
 	{
+		if (hp < playerBar.value * 100f) Debug.Log("[Topbar] player HP " + (int)System.Math.Ceiling(hp));
 		playerBar.value = hp / 100f;
 	}
 
 	public void SetEnemyBar(float hp)
 	{
+		if (hp < enemyBar.value * 100f) Debug.Log("[Topbar] enemy HP " + (int)System.Math.Ceiling(hp));
 		enemyBar.value = hp / 100f;
 	}
 

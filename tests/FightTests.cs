@@ -10,7 +10,7 @@ public class FightTests
 	static SceneManager Scenes { get { return Singleton<SceneManager>.Instance; } }
 
 	// Signs a new player in up to the lobby, then opens GameScene for training as the lobby does.
-	static void Training()
+	internal static void Training()
 	{
 		Play.Until(() => Scenes.GetScene<TopScene>() != null && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
 		Play.Command("send TopScene OnLoginButtonClick");
