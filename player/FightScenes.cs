@@ -11,6 +11,16 @@ public static partial class SceneTable
 	static void RegisterFight()
 	{
 		Engine.Scenes["GameScene"] = Game;
+		Engine.Scenes["TutorialScene"] = Tutorial;
+	}
+
+	// Training's way in: a tutorial page over the character's background, then GameScene.
+	static void Tutorial()
+	{
+		var root = new GameObject("TutorialScene");
+		root.SetActive(false);
+		root.AddComponent<TutorialScene>();
+		Add<TutorialAnim>(root.transform, "TutorialAnim");
 	}
 
 	// A character model as the fight takes it: the Animator runs the fighters' controller, the bones
