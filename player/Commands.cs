@@ -28,6 +28,8 @@ public static class Commands
 		case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
 		case "alert": EtceteraAndroid.AnswerAlert(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
 		case "gui": Engine.PressGuiButton(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
+		case "network": Engine.Reachability = w[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
+		case "show": Console.WriteLine(w[1] + ":" + Shown(Find(w[1]).transform)); break;
 		default: throw new ArgumentException("unknown command " + w[0]);
 		}
 	}
@@ -38,6 +40,21 @@ public static class Commands
 		GameObject go = GameObject.Find(name);
 		if(go == null) throw new ArgumentException("no active object " + name);
 		return go;
+	}
+
+	// What the screen shows below an object: the texts and the sprites of its active widgets.
+	static string Shown(Transform t)
+	{
+		string shown = "";
+		UILabel label = t.GetComponent<UILabel>();
+		PsdLayerSpriteFont font = t.GetComponent<PsdLayerSpriteFont>();
+		UISprite sprite = t.GetComponent<UISprite>();
+		if(label != null) shown += " " + t.name + "=\"" + label.text + "\"";
+		else if(font != null) shown += " " + t.name + "=\"" + font.text + "\"";
+		else if(sprite != null) shown += " " + (string.IsNullOrEmpty(sprite.spriteName) ? t.name : sprite.spriteName);
+		for(int i = 0; i < t.childCount; i++)
+			if(t.GetChild(i).gameObject.activeSelf) shown += Shown(t.GetChild(i));
+		return shown;
 	}
 
 	static float Number(string s)

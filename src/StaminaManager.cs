@@ -66,8 +66,8 @@ public class StaminaManager : Singleton<StaminaManager>
 			return;
 		}
 
-		if(_userData.TotalHearts() <= FreeHeartNumbers) {
-			if(_userData.TotalHearts() == FreeHeartNumbers) {
+		if(_userData.FreeHearts > 0 && _userData.FreeHearts <= FreeHeartNumbers) {
+			if(_userData.FreeHearts == FreeHeartNumbers) {
 				TimeSpan ts = TimeSpan.FromSeconds(RecoveryTimeInSeconds * (FreeHeartNumbers - 1));
 				_lastTime = (UTCTime.Now - ts);
 				_sessionData.LastTimeInterval = _lastTime.Ticks;
@@ -98,17 +98,17 @@ public class StaminaManager : Singleton<StaminaManager>
 		if(!_isEnabled)
 			return;
 
-		if(_userData.TotalHearts() >= FreeHeartNumbers)
+		if(_userData.FreeHearts >= FreeHeartNumbers)
 			return;
 
 		_delta = UTCTime.Now - _lastTime;
 		_deltaInSeconds = (float)Convert.ToSingle(_delta.TotalSeconds);
 		if(_deltaInSeconds >= 0) {
 			_userData.FreeHearts = Mathf.FloorToInt(_deltaInSeconds / RecoveryTimeInSeconds);
-			_userData.FreeHearts = Mathf.Min(_userData.FreeHearts, FreeHeartNumbers) - _userData.PaidHearts;
+			_userData.FreeHearts = Mathf.Min(_userData.FreeHearts, FreeHeartNumbers);
 
-			if(_userData.TotalHearts() < FreeHeartNumbers) {
-				_remain = TimeSpan.FromSeconds((_userData.TotalHearts() + 1) * RecoveryTimeInSeconds - _deltaInSeconds);
+			if(_userData.FreeHearts < FreeHeartNumbers) {
+				_remain = TimeSpan.FromSeconds((_userData.FreeHearts + 1) * RecoveryTimeInSeconds - _deltaInSeconds);
 			}
 
 			if(OnUpdateFunc != null) {

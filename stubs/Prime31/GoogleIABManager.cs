@@ -31,7 +31,9 @@ public class GoogleIABManager : MonoBehaviour
 
 	internal static void RaiseBillingSupported() { billingSupportedEvent?.Invoke(); }
 	internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) { queryInventorySucceededEvent?.Invoke(purchases, skus); }
+	internal static void RaisePurchaseSucceeded(GooglePurchase purchase) { purchaseSucceededEvent?.Invoke(purchase); }
 	internal static void RaisePurchaseFailed(string error) { purchaseFailedEvent?.Invoke(error); }
+	internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase) { consumePurchaseSucceededEvent?.Invoke(purchase); }
 	internal static void RaiseConsumePurchaseFailed(string error) { consumePurchaseFailedEvent?.Invoke(error); }
 
 	void Update()

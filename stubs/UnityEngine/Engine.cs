@@ -18,6 +18,7 @@ namespace UnityEngine
 		public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 		public static bool QuitRequested;
 		public static string DataDir, ServerUrl, ResourcesDir;
+		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		static Engine() { ReadSettings(); }
 
