@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Beltelio;
+using UnityEngine;
+using Xunit;
+
+// Hearts, coins and the coin shop, run from the lobby against the stand-in server and billing.
+public class ShopTests
+{
+	static SceneManager Scenes { get { return Singleton<SceneManager>.Instance; } }
+	static UserData User { get { return Singleton<ApplicationDataLoader>.Instance.AppData.UserData; } }
+	static SessionData Session { get { return Singleton<ApplicationDataLoader>.Instance.AppData.SessionData; } }
+	static InfoHeart Hearts { get { return SingleInstance<TopbarView>.Instance.InfoHeart; } }
+
+	// A run up to the lobby: the first signs in and names the player, a later one goes straight there.
+	static void Lobby(string server, string dataDir)
+	{
+		bool first = !Directory.Exists(dataDir);
+		Play.Boot(server, dataDir);
+		if(first)
+		{
+			Play.Until(() => Scenes.GetScene<TopScene>() != null && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
+			Play.Command("send TopScene OnLoginButtonClick");
+			Play.Until(() => Scenes.GetActiveScene<NickNameSettingWindow>() != null);
+			Play.Command("input NickNameSettingWindow/UserName hero");
+			Play.Command("send NickNameSettingWindow OnOK");
+		}
+		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene) && !SingleInstance<LobiView>.Instance.IsFading);
+		Play.Wait(0.1f);
+	}
+
+	static string NewDataDir()
+	{
+		return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	}
+
+	// Runs frames until the window T is open (popped up).
+	static T Window<T>() where T : WindowSceneRoot
+	{
+		Play.Until(() => Scenes.GetActiveScene<T>() != null);
+		Play.Wait(0.5f);
+		return Scenes.GetActiveScene<T>();
+	}
+
+	static void Closed<T>() where T : WindowSceneRoot
+	{
+		Play.Until(() => Scenes.GetActiveScene<T>() == null);
+	}
+
+	// Saved hearts, coins and the time the heart clock counts from, as start-up loads them.
+	static void Save(int freeHearts, int coins, double secondsAgo)
+	{
+		User.FreeHearts = freeHearts;
+		User.FreeCoins = coins;
+		Session.LastTimeInterval = (UTCTime.Now - TimeSpan.FromSeconds(secondsAgo)).Ticks;
+		Singleton<StaminaManager>.Instance.Load();
+		bool saved = false;
+		Singleton<ApplicationDataLoader>.Instance.Save(ok => saved = ok);
+		Play.Until(() => saved);
+	}
+
+	// The VS World mode chosen on the play select view (LobiView.OnNext hands it to PlayGame).
+	static void PlayVsWorld()
+	{
+		var game = new NewGameParams { NewGameType = NewGameTypes.QuickMatch };
+		typeof(LobiView).GetMethod("PlayGame", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(SingleInstance<LobiView>.Instance, new object[] { game });
+	}
+
+	static int HeartIcons()
+	{
+		return Hearts.HeartIcons.Count(icon => icon.gameObject.activeSelf);
+	}
+
+	// The billing stand-in's state, which only the tests change: paid, and the purchases it holds.
+	static void Billing(bool paid, params string[] owned)
+	{
+		typeof(GoogleIAB).GetField("paid", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, paid);
+		((List<string>)typeof(GoogleIAB).GetField("owned", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).AddRange(owned);
+	}
+
+	[Fact]
+	public void HeartsComeBackFromTheSavedTimeAcrossRunsAndAFinishedMatchUsesOne()
+	{
+		using(var server = new Server())
+		{
+			string dataDir = NewDataDir();
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				Assert.Equal(5, User.TotalHearts());
+				Save(0, 0, 650);
+			}, server.Url, dataDir);
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				StaminaManager stamina = Singleton<StaminaManager>.Instance;
+				Assert.Equal(2, User.TotalHearts());
+				Assert.Equal(2, HeartIcons());
+				Assert.StartsWith("04:", Hearts.TimerLabel.text);
+
+				bool used = false;
+				stamina.OnEndGame(ok => used = ok);
+				Play.Wait(0.5f);
+				Assert.True(used);
+				Assert.Equal(1, User.TotalHearts());
+				Assert.Equal(1, HeartIcons());
+				Assert.StartsWith("04:", Hearts.TimerLabel.text);
+				stamina.OnEndGame();
+				Play.Wait(0.5f);
+				Assert.False(stamina.IsEnough);
+				Assert.Equal(0, HeartIcons());
+			}, server.Url, dataDir);
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				Assert.Equal(0, User.TotalHearts());
+				Assert.StartsWith("04:", Hearts.TimerLabel.text);
+			}, server.Url, dataDir);
+		}
+	}
+
+	[Fact]
+	public void WithoutHeartsVsWorldOpensTheCountdownWindowWhoseExchangeNeedsCoinsThenAddsAHeartThatStays()
+	{
+		using(var server = new Server())
+		{
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				Save(0, 0, 10);
+				Play.Wait(0.1f);
+				PlayVsWorld();
+				HeartInSufficientWindow window = Window<HeartInSufficientWindow>();
+				Assert.StartsWith("04:", window.WaitForText.text);
+				Play.Command("send HeartInSufficientWindow/item_1 OnItemClick");
+				Closed<HeartInSufficientWindow>();
+				Window<CoinInSufficientTempWindow>();
+				Play.Command("send CoinInSufficientTempWindow OnOK");
+				Closed<CoinInSufficientTempWindow>();
+
+				User.FreeCoins = 150;
+				PlayVsWorld();
+				Window<HeartInSufficientWindow>();
+				Play.Command("send HeartInSufficientWindow/item_1 OnItemClick");
+				Window<ExchangeHeartConfirmWindow>();
+				Play.Wait(1f);
+				Assert.Equal(50, User.TotalCoins());
+				Assert.Equal(1, User.TotalHearts());
+				Assert.Equal(1, HeartIcons());
+				Assert.True(Singleton<StaminaManager>.Instance.IsEnough);
+
+				// A bought heart is used before the clock moves: the free count comes back as before.
+				Singleton<StaminaManager>.Instance.OnEndGame();
+				Play.Wait(0.5f);
+				Assert.Equal(0, User.TotalHearts());
+				Assert.StartsWith("04:", Hearts.TimerLabel.text);
+			}, server.Url, NewDataDir());
+		}
+	}
+
+	[Fact]
+	public void TheMenuExchangeIsRefusedOfflineThenSpendsCoinsAddsHeartsAndSavesTheSlot()
+	{
+		using(var server = new Server())
+		{
+			string dataDir = NewDataDir();
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				Save(5, 1000, 0);
+				Play.Command("send MenuPanelView OnExchange");
+				Window<ExchangeHeartWindow>();
+				Play.Command("network off");
+				Play.Command("send ExchangeHeartWindow/item_2 OnItemClick");
+				Assert.Equal("error_network_not_avaiable_explain_text", Window<ErrorPoupWindow>().UILocalize.key);
+				Assert.Equal(1000, User.TotalCoins());
+				Play.Command("send ErrorPoupWindow Close");
+				Closed<ErrorPoupWindow>();
+
+				Play.Command("network on");
+				Play.Command("send ExchangeHeartWindow/item_2 OnItemClick");
+				Window<ExchangeHeartConfirmWindow>();
+				Assert.Equal(600, User.TotalCoins());
+				Assert.Equal(10, User.TotalHearts());
+				Assert.Equal(5, HeartIcons());
+				Assert.True(Hearts.ExtraNum.gameObject.activeSelf);
+				Play.Until(() => Singleton<ApplicationDataLoader>.Instance.IsSaveSuccess);
+			}, server.Url, dataDir);
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				Assert.Equal(600, User.TotalCoins());
+				Assert.Equal(10, User.TotalHearts());
+			}, server.Url, dataDir);
+		}
+	}
+
+	[Fact]
+	public void BuyingCoinsUnpaidFailsAndKeepsTheCoinsWhileAPaidPurchaseCreditsSavesAndConsumes()
+	{
+		using(var server = new Server())
+		{
+			string dataDir = NewDataDir();
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				Assert.True(Singleton<ShopManager>.Instance.IsInitSuccess);
+				Scenes.AddScene<CoinInSufficientWindow>();
+				Window<CoinInSufficientWindow>();
+				Play.Command("send CoinInSufficientWindow OnOK");
+				Window<BuyCoinWindow>();
+				Assert.Equal("$0.99", Singleton<PurchaseManager>.Instance.Products["coin_1000"].TextPrice);
+				Play.Command("send BuyCoinWindow/item_1 OnItemClick");
+				Window<ErrorPoupWindow>();
+				Assert.Equal(0, User.TotalCoins());
+				Play.Command("send ErrorPoupWindow Close");
+				Closed<ErrorPoupWindow>();
+
+				Billing(true);
+				Play.Command("send BuyCoinWindow/item_2 OnItemClick");
+				Window<BuyCoinConfirmWindow>();
+				Assert.Equal(5500, User.TotalCoins());
+				Assert.Empty((List<string>)typeof(GoogleIAB).GetField("owned", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+				Play.Command("send BuyCoinConfirmWindow OnPrev");
+				Closed<BuyCoinConfirmWindow>();
+				Play.Command("send BuyCoinWindow OnPrev");
+				Closed<BuyCoinWindow>();
+			}, server.Url, dataDir);
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				Assert.Equal(5500, User.TotalCoins());
+			}, server.Url, dataDir);
+		}
+	}
+
+	[Fact]
+	public void StartUpCreditsAndConsumesAPurchaseLeftInTheStoreThenEntersTheLobby()
+	{
+		using(var server = new Server())
+		{
+			string dataDir = NewDataDir();
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				Assert.Equal(0, User.TotalCoins());
+			}, server.Url, dataDir);
+			Play.Fresh(args =>
+			{
+				Billing(false, "coin_1000");
+				Lobby(args[0], args[1]);
+				Assert.Equal(1000, User.PaidCoins);
+				Assert.True(Singleton<ShopManager>.Instance.IsInitSuccess);
+				Assert.Empty((List<string>)typeof(GoogleIAB).GetField("owned", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+			}, server.Url, dataDir);
+			Play.Fresh(args =>
+			{
+				Lobby(args[0], args[1]);
+				Assert.Equal(1000, User.TotalCoins());
+			}, server.Url, dataDir);
+		}
+	}
+}
