@@ -49,7 +49,15 @@ public static class Commands
 		UILabel label = t.GetComponent<UILabel>();
 		PsdLayerSpriteFont font = t.GetComponent<PsdLayerSpriteFont>();
 		UISprite sprite = t.GetComponent<UISprite>();
+		NumberImage number = t.GetComponent<NumberImage>();
+		if(number != null)
+		{
+			shown = " " + t.name + "=";
+			foreach(UISprite digit in t.GetComponentsInChildren<UISprite>()) shown += digit.spriteName.Replace(number.numberPrefixName, "");
+			return shown;
+		}
 		if(label != null) shown += " " + t.name + "=\"" + label.text + "\"";
+		else if(t.GetComponent<UILocalize>() != null) shown += " " + t.name + "=\"" + Localization.Get(t.GetComponent<UILocalize>().key) + "\"";
 		else if(font != null) shown += " " + t.name + "=\"" + font.text + "\"";
 		else if(sprite != null) shown += " " + (string.IsNullOrEmpty(sprite.spriteName) ? t.name : sprite.spriteName);
 		for(int i = 0; i < t.childCount; i++)
