@@ -18,7 +18,9 @@ public static class Commands
 		case "release": Find(w[1]).SendMessage("OnPress", false); break;
 		case "drag":
 			string[] d = w[2].Split(' ');
-			Find(w[1]).SendMessage("OnDrag", new Vector2(Number(d[0]), Number(d[1])));
+			UICamera.currentTouch.delta = new Vector2(Number(d[0]), Number(d[1]));
+			UICamera.currentTouch.pos += UICamera.currentTouch.delta;
+			Find(w[1]).SendMessage("OnDrag", UICamera.currentTouch.delta);
 			break;
 		case "input":
 			UIInput field = Find(w[1]).GetComponent<UIInput>();

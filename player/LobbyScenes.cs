@@ -6,6 +6,8 @@ public static partial class SceneTable
 	static void RegisterLobby()
 	{
 		Engine.Scenes["LobiScene"] = Lobby;
+		Engine.Scenes["ProfileWindow"] = Profile;
+		Engine.Scenes["SupportPoupWindow"] = Support;
 	}
 
 	static void LaunchLobbyParts()
@@ -18,6 +20,38 @@ public static partial class SceneTable
 		for(int i = 0; i < names.Length; i++) loader.CharaPrefabs[i] = Add<Animator>(models, names[i]).gameObject;
 
 		Add<WinningStreakMasterData>("WinningStreakMasterData");
+
+		// The camera the unlock effect is placed through.
+		Object.FindObjectOfType<CameraManager>().EffectCamera = Add<Camera>("EffectCamera").gameObject;
+	}
+
+	// The profile: one number a stat, drawn with digit sprites.
+	static void Profile()
+	{
+		var window = Window<ProfileWindow>();
+		GameObject digit = Add<UISprite>(Holder("Prefabs"), "NumberSprite").gameObject;
+		digit.transform.parent.parent = window.transform;
+		foreach(var field in typeof(ProfileWindow).GetFields())
+		{
+			if(field.FieldType != typeof(NumberImage)) continue;
+			var number = Add<NumberImage>(window.transform, field.Name);
+			number.numberSpritePrefab = digit;
+			field.SetValue(window, number);
+		}
+	}
+
+	// The support mail: its text format, where the log goes at {0}.
+	static void Support()
+	{
+		Window<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
+	}
+
+	// A window's scene root, saved inactive.
+	static T Window<T>() where T : Component
+	{
+		var root = new GameObject(typeof(T).Name);
+		root.SetActive(false);
+		return root.AddComponent<T>();
 	}
 
 	// The lobby: its views, each reached through SingleInstance, under the scene root (saved inactive).

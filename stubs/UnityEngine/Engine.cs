@@ -409,13 +409,14 @@ namespace UnityEngine
 			bool more;
 			try { more = c.routine.MoveNext(); }
 			catch (Exception e) { Debug.LogException(e); c.done = true; return; }
-			if (c.done) return;
+			// A routine that ends as it deactivates its own object (a fade-out's last step) still hands on.
 			if (!more) {
 				c.done = true;
 				var w = c.waiter;
 				if (w != null && !w.done && w.wait == c) Advance(w);
 				return;
 			}
+			if (c.done) return;
 			var y = c.routine.Current;
 			c.frame = Time.frameCount;
 			c.mark = _mark;
