@@ -8,6 +8,7 @@ public static partial class SceneTable
 		Engine.Scenes["LobiScene"] = Lobby;
 		Engine.Scenes["ProfileWindow"] = Profile;
 		Engine.Scenes["SupportPoupWindow"] = Support;
+		Engine.Scenes["TutorialScene"] = Tutorial;
 	}
 
 	static void LaunchLobbyParts()
@@ -17,7 +18,11 @@ public static partial class SceneTable
 		var names = Object.FindObjectOfType<CharaMasterData>().NameList.Split(',');
 		var loader = Add<CharaLoader>("CharaLoader");
 		loader.CharaPrefabs = new GameObject[names.Length];
-		for(int i = 0; i < names.Length; i++) loader.CharaPrefabs[i] = Add<Animator>(models, names[i]).gameObject;
+		for(int i = 0; i < names.Length; i++)
+		{
+			loader.CharaPrefabs[i] = Add<Animator>(models, names[i]).gameObject;
+			Add<SkinnedMeshRenderer>(loader.CharaPrefabs[i].transform, "Body"); // wears the costume's material
+		}
 
 		Add<WinningStreakMasterData>("WinningStreakMasterData");
 
@@ -44,6 +49,12 @@ public static partial class SceneTable
 	static void Support()
 	{
 		Window<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
+	}
+
+	// Training's title card before the fight: the tutorial picture over the character's background.
+	static void Tutorial()
+	{
+		Add<TutorialAnim>(Window<TutorialScene>().transform, "TutorialAnim");
 	}
 
 	// A window's scene root, saved inactive.

@@ -2,7 +2,7 @@
  * Plays the game's sound effects and music by name through AudioManager. Clips load from
  * Resources: "Sounds/SE/<name>" and "Sounds/BGM/<name>". SE plays a sound once, NSE plays one that
  * can loop and be stopped, BGM switches the music. The volumes scale what is played from then on
- * and what is playing now.
+ * and what is playing now, and are kept in PlayerPrefs across runs.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,6 +17,12 @@ public class SoundManager : Beltelio.Singleton<SoundManager>
 	private float _bgmVolume = 1f;
 	private float _seVolume = 1f;
 
+	public override void Init()
+	{
+		_bgmVolume = PlayerPrefs.GetFloat("BGMVolume", 1f);
+		_seVolume = PlayerPrefs.GetFloat("SEVolume", 1f);
+	}
+
 	public float BGMVolume
 	{
 		get { return _bgmVolume; }
@@ -24,6 +30,8 @@ public class SoundManager : Beltelio.Singleton<SoundManager>
 		{
 			_bgmVolume = value;
 			AudioManager.SetAudioMusicVolume(value);
+			PlayerPrefs.SetFloat("BGMVolume", value);
+			Debug.Log("[Sound] BGM volume " + value);
 		}
 	}
 
@@ -34,6 +42,8 @@ public class SoundManager : Beltelio.Singleton<SoundManager>
 		{
 			_seVolume = value;
 			AudioManager.SetAudioSoundVolume(value);
+			PlayerPrefs.SetFloat("SEVolume", value);
+			Debug.Log("[Sound] SE volume " + value);
 		}
 	}
 
@@ -84,6 +94,7 @@ public class SoundManager : Beltelio.Singleton<SoundManager>
 		{
 			_currentBGM = name;
 			AudioManager.PlayBGM(clip, _bgmVolume);
+			Debug.Log(string.Format("[Sound] BGM {0} at volume {1}", name, _bgmVolume));
 		}
 	}
 

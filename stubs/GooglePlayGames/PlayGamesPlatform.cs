@@ -1,8 +1,11 @@
 // Stand-in for Play Games' PlayGamesPlatform (headless). Sign-in: an interactive sign-in succeeds as the
 // local player named by the setting GAME_PLAYER (default "player1") and is remembered in the data folder;
 // a silent one succeeds only for a remembered player; SignOut forgets. Cloud save keeps each state slot in
-// a file per player under the data folder. Scores and achievements are kept in memory and logged. Every
-// answer comes on a later frame, on the main thread.
+// a file per player under the data folder, or under the folder GAME_CLOUD_DIR names, which several data
+// folders (devices) may share. Each slot has a revision; a device that saves over a slot whose revision
+// changed since it last loaded or saved it gets OnStateConflict with both versions, and the merged answer
+// is kept. Scores and achievements are kept in memory and logged. Every answer comes on a later frame,
+// on the main thread.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +27,7 @@ namespace GooglePlayGames
 		readonly Dictionary<string, double> _progress = new Dictionary<string, double>();
 		readonly Dictionary<string, int> _steps = new Dictionary<string, int>();
 		readonly RealTimeMultiplayerClient _realTime = new RealTimeMultiplayerClient();
+		readonly Dictionary<int, int> _seenRevision = new Dictionary<int, int>();
 
 		public static bool DebugLogEnabled { get; set; }
 
@@ -104,7 +108,17 @@ namespace GooglePlayGames
 
 		string SlotFile(int slot)
 		{
-			return Path.Combine(Engine.DataDir, "PlayGamesCloud", _userId, "slot" + slot);
+			string shared = Environment.GetEnvironmentVariable("GAME_CLOUD_DIR");
+			string cloud = string.IsNullOrEmpty(shared) ? Path.Combine(Engine.DataDir, "PlayGamesCloud") : shared;
+			return Path.Combine(cloud, _userId, "slot" + slot);
+		}
+
+		// How many times the slot was written, kept beside it.
+		int Revision(int slot)
+		{
+			int revision;
+			string file = SlotFile(slot) + ".rev";
+			return File.Exists(file) && int.TryParse(File.ReadAllText(file), out revision) ? revision : 0;
 		}
 
 		/// <summary>An empty slot loads as success with null data.</summary>
@@ -113,6 +127,8 @@ namespace GooglePlayGames
 			Callbacks.Enqueue(() => {
 				bool ok = IsAuthenticated();
 				byte[] data = ok && File.Exists(SlotFile(slot)) ? File.ReadAllBytes(SlotFile(slot)) : null;
+				if (ok)
+					_seenRevision[slot] = Revision(slot);
 				listener.OnStateLoaded(ok, slot, data);
 			});
 		}
@@ -124,7 +140,15 @@ namespace GooglePlayGames
 				if (ok)
 				{
 					Directory.CreateDirectory(Path.GetDirectoryName(SlotFile(slot)));
+					int revision = Revision(slot), seen;
+					if (File.Exists(SlotFile(slot)) && (!_seenRevision.TryGetValue(slot, out seen) || seen != revision))
+					{
+						Debug.Log(string.Format("[PlayGames] Cloud slot {0} changed on another device (revision {1}): merging", slot, revision));
+						data = listener.OnStateConflict(slot, data, File.ReadAllBytes(SlotFile(slot)));
+					}
 					File.WriteAllBytes(SlotFile(slot), data);
+					File.WriteAllText(SlotFile(slot) + ".rev", (revision + 1).ToString());
+					_seenRevision[slot] = revision + 1;
 				}
 				listener.OnStateSaved(ok, slot);
 			});

@@ -17,6 +17,8 @@ namespace UnityEngine
 		public static readonly Dictionary<string, Func<GameObject>> Prefabs = new Dictionary<string, Func<GameObject>>();
 		public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 		public static bool QuitRequested;
+		// The device's network switched off by the host (`network off`): Application.internetReachability.
+		public static bool Offline;
 		public static string DataDir, ServerUrl, ResourcesDir;
 
 		static Engine() { ReadSettings(); }
@@ -579,6 +581,7 @@ namespace UnityEngine
 			_loadedLevel = "";
 			_accumulator = 0;
 			QuitRequested = false;
+			Offline = false;
 			Time.Reset();
 			Input.Reset();
 			PlayerPrefs.Reset();
