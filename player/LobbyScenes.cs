@@ -26,6 +26,9 @@ public static partial class SceneTable
 
 		Add<WinningStreakMasterData>("WinningStreakMasterData");
 
+		// Answers the quit question that the lobby's back key asks.
+		Add<ApplicationEventListener>("ApplicationEventListener");
+
 		// The camera the unlock effect is placed through.
 		Object.FindObjectOfType<CameraManager>().EffectCamera = Add<Camera>("EffectCamera").gameObject;
 	}

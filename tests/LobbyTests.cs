@@ -28,7 +28,10 @@ public class LobbyTests
 		if(Scenes.currentMainScene != typeof(LobiScene))
 		{
 			Play.Command("send TopScene OnLoginButtonClick");
-			Play.Until(() => Scenes.GetActiveScene<NickNameSettingWindow>() != null);
+			Play.Until(() => Scenes.GetActiveScene<NickNameSettingWindow>() != null || Scenes.currentMainScene == typeof(LobiScene));
+		}
+		if(Scenes.GetActiveScene<NickNameSettingWindow>() != null)
+		{
 			Play.Wait(0.5f);
 			Play.Command("input NickNameSettingWindow/UserName hero");
 			Play.Command("send NickNameSettingWindow OnOK");
@@ -179,6 +182,205 @@ public class LobbyTests
 				Assert.True(User.IsHaveTex(id, 1));
 				Assert.Equal(1, View.CharaData.TexId);
 			}, server.Url, dataDir);
+		}
+	}
+
+	[Fact]
+	public void ModesLeadFromPlaySelectToWaitingForAMatchOrToTrainingAndTheFight()
+	{
+		using(var server = new Server())
+		{
+			string dataDir = NewDataDir();
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0], args[1]);
+				Send("send LobiView OnNext");
+				Assert.Equal(LobiViewStates.PlaySelect, View.ViewState);
+				Assert.Equal(PlayModes.VS_World, View.PlayMode);
+				Send("press PlaySelector", 0);
+				Send("drag PlaySelector 50 0", 0);
+				Send("release PlaySelector");
+				Assert.Equal(PlayModes.VS_Friend, View.PlayMode);
+				Send("send PlaySelector OnItemClick");
+				Assert.Equal(LobiViewStates.InvSelect, View.ViewState);
+				Send("send LobiView OnPrev");
+				Assert.Equal(LobiViewStates.PlaySelect, View.ViewState);
+				Send("press PlaySelector", 0);
+				Send("drag PlaySelector -50 0", 0);
+				Send("release PlaySelector");
+				Assert.Equal(PlayModes.VS_World, View.PlayMode);
+				Send("send PlaySelector OnItemClick", 0);
+				Play.Until(() => Application.loadedLevelName == "WaitingScene");
+			}, server.Url, dataDir);
+
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0], args[1]);
+				Send("send LobiView OnNext");
+				Send("press PlaySelector", 0);
+				Send("drag PlaySelector -50 0", 0);
+				Send("release PlaySelector");
+				Assert.Equal(PlayModes.Traning, View.PlayMode);
+				Send("send PlaySelector OnItemClick", 0);
+				Play.Until(() => Scenes.currentMainScene == typeof(TutorialScene));
+				Play.Until(() => Application.loadedLevelName == "GameScene");
+			}, server.Url, dataDir);
+		}
+	}
+
+	[Fact]
+	public void BackKeyClosesTheWindowThenTheMenuThenStepsBackThenAsksToQuitWhichSavesAndQuits()
+	{
+		using(var server = new Server())
+		{
+			string dataDir = NewDataDir();
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0], args[1]);
+				var menu = SingleInstance<MenuPanelView>.Instance;
+				Send("send MenuPanelView OnMenuArrow");
+				Assert.True(menu.IsFoldOut);
+				Send("send MenuPanelView OnProfile");
+				Window<ProfileWindow>();
+				Send("key Escape");
+				Closed<ProfileWindow>();
+				Assert.True(menu.IsFoldOut);
+				Send("key Escape");
+				Assert.False(menu.IsFoldOut);
+				Send("send LobiView OnNext");
+				Send("key Escape");
+				Assert.Equal(LobiViewStates.CharaSelect, View.ViewState);
+
+				Send("send ItemView_2 OnClick");
+				string output = Output(() => Send("key Escape"));
+				Assert.Contains("Alert: ", output);
+				Send("alert いいえ");
+				Assert.False(Engine.QuitRequested);
+				Send("key Escape");
+				Play.Command("alert はい");
+				Play.Until(() => Engine.QuitRequested);
+			}, server.Url, dataDir);
+
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0], args[1]);
+				Assert.Equal(Chara(2).Id, Session.UsingCharaId);
+			}, server.Url, dataDir);
+		}
+	}
+
+	// The digits a NumberImage draws.
+	static string Digits(NumberImage number)
+	{
+		return string.Concat(number.GetComponentsInChildren<UISprite>().Select(d => d.spriteName.Replace(number.numberPrefixName, "")));
+	}
+
+	[Fact]
+	public void SideMenuOpensProfileHelpGiftSupportMailTermsCommunityAchievementsAndLeaderboard()
+	{
+		using(var server = new Server())
+		{
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0], args[1]);
+				Send("send MenuPanelView OnMenuArrow");
+				Send("send MenuPanelView OnProfile");
+				var profile = Window<ProfileWindow>();
+				Assert.Equal(User.UnlockCharas().ToString(), Digits(profile.NumberOfUnlockChara));
+				Assert.Equal("0", Digits(profile.NumberOfFreeCoin));
+				Send("send ProfileWindow OnOK");
+				Closed<ProfileWindow>();
+
+				Send("send MenuPanelView OnHelp");
+				Window<HelpWindow1>();
+				Send("send HelpWindow1 OnOK");
+				Closed<HelpWindow1>();
+				Send("send MenuPanelView OnMenuArrow");
+				Send("send MenuPanelView OnGift");
+				Window<ShareWindow>();
+				Send("send ShareWindow OnOK");
+				Closed<ShareWindow>();
+
+				Send("send MenuPanelView OnSupport");
+				Window<SupportPoupWindow>();
+				string output = Output(() => Send("send SupportPoupWindow OnSubmit"));
+				Assert.Contains("Email composer: to support@mail.example", output);
+				Assert.Contains("Email attachment: " + Path.Combine(args[1], "LOG_TEMP_FILE.TXT"), output);
+				Assert.Contains("User DisplayName\tplayer1", output);
+				Closed<SupportPoupWindow>();
+
+				output = Output(() =>
+				{
+					Send("send MenuPanelView OnTerm");
+					Send("send MenuPanelView OnCommunity");
+					Send("send MenuPanelView OnMission");
+					Send("send MenuPanelView OnRanking");
+				});
+				Assert.Contains("OpenURL: http://game.example/terms.html", output);
+				Assert.Contains("OpenURL: https://web.lobi.co/category/155566", output);
+				Assert.Contains("[PlayGames] Achievements shown", output);
+				Assert.Contains("[PlayGames] Leaderboards shown", output);
+			}, server.Url, NewDataDir());
+		}
+	}
+
+	[Fact]
+	public void SettingsVolumesApplyToTheMusicPlayingAndAreKeptAcrossRunsAndSignOutReturnsToTheLoginButton()
+	{
+		using(var server = new Server())
+		{
+			string dataDir = NewDataDir();
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0], args[1]);
+				AudioSource music = Camera.main.GetComponents<AudioSource>().Single(a => a.isPlaying && a.clip.name == "1");
+				Send("send MenuPanelView OnMenuArrow");
+				Send("send MenuPanelView OnSetting");
+				Window<SettingWindow>();
+				Send("drag SettingWindow/BGMSlider -50 0");
+				Send("drag SettingWindow/SESlider -70 0");
+				Assert.Equal(0.5f, music.volume, 3);
+				Send("key Escape");
+				Closed<SettingWindow>();
+				var effects = Camera.main.GetComponents<AudioSource>().Where(a => a.clip == null).ToList();
+				Assert.NotEmpty(effects);
+				Assert.All(effects, se => Assert.Equal(0.3f, se.volume, 3));
+
+				Send("send MenuPanelView OnSignOut", 0);
+				Play.Until(() => Scenes.currentMainScene == typeof(TopScene) && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
+			}, server.Url, dataDir);
+
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0], args[1]);
+				Assert.Equal(0.5f, SingleInstance<SoundManager>.Instance.BGMVolume, 3);
+				Assert.Equal(0.3f, SingleInstance<SoundManager>.Instance.SEVolume, 3);
+				Assert.Equal(0.5f, Camera.main.GetComponents<AudioSource>().Single(a => a.isPlaying && a.clip.name == "1").volume, 3);
+			}, server.Url, dataDir);
+		}
+	}
+
+	[Fact]
+	public void TheLobbyModelTurnsWhenDraggedAttacksWhenTappedAndJumpsWhenSwipedUp()
+	{
+		using(var server = new Server())
+		{
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0], args[1]);
+				var anim = SingleInstance<CharaAnim>.Instance;
+				Quaternion before = anim.Target.localRotation;
+				Send("drag CharacterPivot 40 0");
+				Assert.Equal(before.eulerAngles.y - 20f, anim.Target.localRotation.eulerAngles.y, 2);
+
+				Send("send CharacterPivot OnClick", 0.1f);
+				Assert.True(anim.Animator.GetBool(AnimBool.Attack) || anim.Animator.GetBool(AnimBool.AttackStrong));
+				Play.Wait(2f);
+				Send("press CharacterPivot", 0);
+				Send("drag CharacterPivot 0 30", 0);
+				Send("release CharacterPivot", 0.1f);
+				Assert.True(anim.Animator.GetBool(AnimBool.Jump));
+			}, server.Url, NewDataDir());
 		}
 	}
 }
