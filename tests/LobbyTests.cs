@@ -383,4 +383,53 @@ public class LobbyTests
 			}, server.Url, NewDataDir());
 		}
 	}
+
+	// Two data folders (devices) signed in as the same player share the cloud slots: device A loads,
+	// device B saves over the slot, then A saves (quitting) and its save is merged with B's.
+	[Fact]
+	public void ASaveOverASlotThatAnotherDeviceChangedIsMergedThroughOnStateConflict()
+	{
+		using(var server = new Server())
+		{
+			Environment.SetEnvironmentVariable("GAME_CLOUD_DIR", NewDataDir());
+			try
+			{
+				Play.Fresh(DeviceA, server.Url, NewDataDir(), NewDataDir());
+				Play.Fresh(args =>
+				{
+					EnterLobby(args[0], args[1]);
+					Assert.Equal(500, User.FreeCoins);
+					Assert.Equal(Chara(2).Id, Session.UsingCharaId);
+				}, server.Url, NewDataDir());
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_CLOUD_DIR", null);
+			}
+		}
+	}
+
+	static void DeviceA(string[] args)
+	{
+		EnterLobby(args[0], args[1]);
+		Play.Fresh(DeviceB, args[0], args[2]);
+		Send("send ItemView_2 OnClick");
+		string output = Output(() =>
+		{
+			Send("key Escape");
+			Play.Command("alert はい");
+			Play.Until(() => Engine.QuitRequested);
+		});
+		Assert.Contains("[PlayGames] Cloud slot 0 changed on another device", output);
+	}
+
+	static void DeviceB(string[] args)
+	{
+		EnterLobby(args[0], args[1]);
+		Assert.Equal("HERO", User.NickName);
+		User.FreeCoins = 500;
+		bool saved = false;
+		Singleton<ApplicationDataLoader>.Instance.Save(ok => saved = ok);
+		Play.Until(() => saved);
+	}
 }
