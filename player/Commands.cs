@@ -29,6 +29,7 @@ public static class Commands
 			break;
 		case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
 		case "alert": EtceteraAndroid.AnswerAlert(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
+		case "look": Look(Find(w[1]).transform, ""); break;
 		case "network": Engine.Offline = w[1] == "off"; break;
 		case "gui": Engine.PressGuiButton(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
 		default: throw new ArgumentException("unknown command " + w[0]);
@@ -41,6 +42,24 @@ public static class Commands
 		GameObject go = GameObject.Find(name);
 		if(go == null) throw new ArgumentException("no active object " + name);
 		return go;
+	}
+
+	// Prints what the screen shows at and below an object: each active widget's text, sprite, texture or
+	// value, and each model's material.
+	static void Look(Transform t, string path)
+	{
+		if(!t.gameObject.activeInHierarchy) return;
+		path += (path.Length > 0 ? "/" : "") + t.name;
+		foreach(Component c in t.GetComponents<Component>())
+		{
+			string shown = c is UILabel l ? l.text : c is UISprite s ? s.spriteName : c is PsdLayerSpriteFont f ? f.text
+				: c is UILocalize z && !string.IsNullOrEmpty(z.key) ? Localization.Get(z.key)
+				: c is UITexture x && x.mainTexture != null ? x.mainTexture.name
+				: c is Renderer r && r.sharedMaterial != null ? r.sharedMaterial.name
+				: c is UISlider v ? v.value.ToString("0.##", CultureInfo.InvariantCulture) : null;
+			if(!string.IsNullOrEmpty(shown)) Console.WriteLine("  " + path + ": " + shown);
+		}
+		foreach(Transform child in t) Look(child, path);
 	}
 
 	static float Number(string s)
