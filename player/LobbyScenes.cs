@@ -121,16 +121,19 @@ public static partial class SceneTable
 		tex.TexViews = new TexView[3];
 		for(int i = 0; i < 3; i++) tex.TexViews[i] = Add<TexView>(tex.transform, "TexView" + i);
 
-		// The character list: a scrolled panel whose row loops and centres; the ray from RayStart to
-		// RayEnd picks the item (layer 11, tag "charaItemView") at the centre of the view.
+		// The character list: a panel scrolled by dragging an item, whose row loops and centres; the ray
+		// from RayStart to RayEnd picks the item (layer 11, tag "charaItemView") at the centre of the view.
 		var selector = Panel<CharaSelector>(r, "CharaSelector");
 		var item = Add<CharaItemView>(prefabs, "ItemView");
 		item.gameObject.AddComponent<UICenterOnClickEx>();
+		item.gameObject.AddComponent<UIDragScrollView>();
 		item.gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
 		item.gameObject.layer = 11;
 		item.tag = "charaItemView";
 		selector.ItemPrefab = item.gameObject;
-		var grid = Add<UIWrapContentEx>(Add<UIPanel>(selector.transform, "ScrollView").transform, "Grid");
+		var scroll = Add<UIPanel>(selector.transform, "ScrollView");
+		scroll.gameObject.AddComponent<UIScrollView>();
+		var grid = Add<UIWrapContentEx>(scroll.transform, "Grid");
 		grid.gameObject.AddComponent<UICenterOnChildEx>();
 		selector.RayStart = Point(selector.transform, "RayStart", new Vector3(0, 0, -10));
 		selector.RayEnd = Point(selector.transform, "RayEnd", new Vector3(0, 0, 10));

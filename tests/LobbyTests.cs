@@ -79,13 +79,17 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void TappingACharacterSelectsItAndShowsItsBackgroundNameStatsAndCostumes()
+	public void DraggingOrTappingACharacterSelectsItAndShowsItsBackgroundNameStatsAndCostumes()
 	{
 		using(var server = new Server())
 		{
 			Play.Fresh(args =>
 			{
 				EnterLobby(args[0], args[1]);
+				Send("press ItemView_0", 0);
+				Send("drag ItemView_0 -100 0", 0);
+				Send("release ItemView_0");
+				Assert.Equal(Chara(1).Id, Session.UsingCharaId);
 				Send("send ItemView_2 OnClick");
 				CharaData chara = Chara(2);
 				Assert.Equal(chara.Id, Session.UsingCharaId);
