@@ -49,7 +49,7 @@ public class NavBarView : MonoBehaviour
         get { return _activeViewIndex; }
         set
         {
-            if (_activeViewIndex < 0 || _activeViewIndex > TextViews.Length - 1)
+            if (value < 0 || value > TextViews.Length - 1)
             {
                 return;
             }

@@ -207,12 +207,21 @@ public class LobbyTests
 				Assert.Equal(PlayModes.VS_Friend, View.PlayMode);
 				Send("send PlaySelector OnItemClick");
 				Assert.Equal(LobiViewStates.InvSelect, View.ViewState);
+				Assert.True(SingleInstance<NavBarView>.Instance.VsFriendModeTextViews[0].activeSelf);
 				Send("send LobiView OnPrev");
 				Assert.Equal(LobiViewStates.PlaySelect, View.ViewState);
-				Send("press PlaySelector", 0);
-				Send("drag PlaySelector -50 0", 0);
-				Send("release PlaySelector");
-				Assert.Equal(PlayModes.VS_World, View.PlayMode);
+				Send("send LobiView OnPrev");
+				Assert.Equal(LobiViewStates.CharaSelect, View.ViewState);
+				Send("send LobiView OnNext");
+				Send("send LobiView OnNext");
+				Send("send InvSelector OnItemClick", 0);
+				Play.Until(() => Application.loadedLevelName == "WaitingScene");
+			}, server.Url, dataDir);
+
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0], args[1]);
+				Send("send LobiView OnNext");
 				Send("send PlaySelector OnItemClick", 0);
 				Play.Until(() => Application.loadedLevelName == "WaitingScene");
 			}, server.Url, dataDir);
