@@ -149,6 +149,7 @@ public class LobiView : MonoBehaviour
                 _isLocked = false;
 
                 _charaInfo = _userData.FindCharaById(_charaData.Id);
+                _charaData.TexId = _charaInfo.TexId;
                 _nextId = _charaInfo.TexIds.Count;
                 _charaView.UpdateModel(_charaData, false);
                 _texSelector.Set(_charaData, true, _nextId);

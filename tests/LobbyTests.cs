@@ -151,6 +151,12 @@ public class LobbyTests
 		}
 	}
 
+	// The material the lobby model wears.
+	static string Material()
+	{
+		return SingleInstance<CharaView>.Instance.CharacterPivot.GetComponentInChildren<SkinnedMeshRenderer>().material.name;
+	}
+
 	[Fact]
 	public void AnOwnedCostumeIsChosenAndAnotherBoughtWithCoinsAndBothAreReadBackOnTheNextRun()
 	{
@@ -175,16 +181,22 @@ public class LobbyTests
 				Assert.True(User.IsHaveTex(id, 1));
 				Assert.Equal(400 - Chara(1).Price, User.TotalCoins());
 				Assert.Equal(1, User.FindCharaById(id).TexId);
-				Assert.StartsWith(Chara(1).Mode + "_1", SingleInstance<CharaView>.Instance.CharacterPivot.GetComponentInChildren<SkinnedMeshRenderer>().material.name);
+				Assert.StartsWith(Chara(1).Mode + "_1", Material());
+				Send("send ItemView_2 OnClick");
+				Send("key Escape");
+				Play.Command("alert はい");
+				Play.Until(() => Engine.QuitRequested);
 			}, server.Url, dataDir);
 
 			Play.Fresh(args =>
 			{
 				EnterLobby(args[0], args[1]);
-				int id = Chara(1).Id;
-				Assert.Equal(id, Session.UsingCharaId);
-				Assert.True(User.IsHaveTex(id, 1));
+				Assert.Equal(Chara(2).Id, Session.UsingCharaId);
+				Send("send ItemView_1 OnClick", 3f);
+				Assert.Equal(Chara(1).Id, View.CharaId);
+				Assert.True(User.IsHaveTex(Chara(1).Id, 1));
 				Assert.Equal(1, View.CharaData.TexId);
+				Assert.StartsWith(Chara(1).Mode + "_1", Material());
 			}, server.Url, dataDir);
 		}
 	}
