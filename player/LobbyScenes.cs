@@ -6,9 +6,9 @@ public static partial class SceneTable
 	static void RegisterLobby()
 	{
 		Engine.Scenes["LobiScene"] = Lobby;
-		Engine.Scenes["ProfileWindow"] = Profile;
-		Engine.Scenes["SupportPoupWindow"] = Support;
-		Engine.Scenes["TutorialScene"] = Tutorial;
+		Engine.Scenes["ProfileWindow"] = LobbyProfileWindow;
+		Engine.Scenes["SupportPoupWindow"] = LobbySupportWindow;
+		Engine.Scenes["TutorialScene"] = LobbyTutorialScene;
 	}
 
 	static void LaunchLobbyParts()
@@ -34,9 +34,9 @@ public static partial class SceneTable
 	}
 
 	// The profile: one number a stat, drawn with digit sprites.
-	static void Profile()
+	static void LobbyProfileWindow()
 	{
-		var window = Window<ProfileWindow>();
+		var window = LobbyRoot<ProfileWindow>();
 		GameObject digit = Add<UISprite>(Holder("Prefabs"), "NumberSprite").gameObject;
 		digit.transform.parent.parent = window.transform;
 		foreach(var field in typeof(ProfileWindow).GetFields())
@@ -49,19 +49,19 @@ public static partial class SceneTable
 	}
 
 	// The support mail: its text format, where the log goes at {0}.
-	static void Support()
+	static void LobbySupportWindow()
 	{
-		Window<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
+		LobbyRoot<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
 	}
 
 	// Training's title card before the fight: the tutorial picture over the character's background.
-	static void Tutorial()
+	static void LobbyTutorialScene()
 	{
-		Add<TutorialAnim>(Window<TutorialScene>().transform, "TutorialAnim");
+		Add<TutorialAnim>(LobbyRoot<TutorialScene>().transform, "TutorialAnim");
 	}
 
-	// A window's scene root, saved inactive.
-	static T Window<T>() where T : Component
+	// A scene root of the lobby's windows and scenes, saved inactive.
+	static T LobbyRoot<T>() where T : Component
 	{
 		var root = new GameObject(typeof(T).Name);
 		root.SetActive(false);
