@@ -38,7 +38,7 @@ public class LobbyTests
 		}
 		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene) && Scenes.GetScene<LobiScene>().isInitialized);
 		Play.Until(() => SingleInstance<CharaSelector>.Instance.gameObject.activeSelf && !View.IsFading);
-		Play.Wait(1f);
+		Play.Wait(2f); // the list springs to the character in use
 	}
 
 	static T Window<T>() where T : WindowSceneRoot
@@ -192,7 +192,7 @@ public class LobbyTests
 			{
 				EnterLobby(args[0], args[1]);
 				Assert.Equal(Chara(2).Id, Session.UsingCharaId);
-				Send("send ItemView_1 OnClick", 3f);
+				Send("send ItemView_1 OnClick", 2f);
 				Assert.Equal(Chara(1).Id, View.CharaId);
 				Assert.True(User.IsHaveTex(Chara(1).Id, 1));
 				Assert.Equal(1, View.CharaData.TexId);
