@@ -98,6 +98,7 @@ public class LobbyTests
 				Assert.Equal(chara.Attack, SingleInstance<CharaInfoView>.Instance.AttackSlider.Value);
 				Assert.Equal(chara.Speed, SingleInstance<CharaInfoView>.Instance.SpeedSlider.Value);
 				Assert.Equal(chara.Id, SingleInstance<TexSelector>.Instance.TexViews[0].Data.Id);
+				Assert.StartsWith(chara.Mode + "_0", Material());
 				Assert.False(SingleInstance<NavBarView>.Instance.BuyButton.gameObject.activeSelf);
 
 				// A character not owned: shown locked with "buy", and not taken into play.
