@@ -18,7 +18,9 @@ public static class Commands
 		case "release": Find(w[1]).SendMessage("OnPress", false); break;
 		case "drag":
 			string[] d = w[2].Split(' ');
-			Find(w[1]).SendMessage("OnDrag", new Vector2(Number(d[0]), Number(d[1])));
+			UICamera.currentTouch.delta = new Vector2(Number(d[0]), Number(d[1]));
+			UICamera.currentTouch.pos += UICamera.currentTouch.delta;
+			Find(w[1]).SendMessage("OnDrag", UICamera.currentTouch.delta);
 			break;
 		case "input":
 			UIInput field = Find(w[1]).GetComponent<UIInput>();
@@ -27,8 +29,8 @@ public static class Commands
 			break;
 		case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
 		case "alert": EtceteraAndroid.AnswerAlert(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
+		case "network": Engine.Offline = w[1] == "off"; break;
 		case "gui": Engine.PressGuiButton(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
-		case "network": Engine.Reachability = w[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
 		case "show": Console.WriteLine(w[1] + ":" + Shown(Find(w[1]).transform)); break;
 		default: throw new ArgumentException("unknown command " + w[0]);
 		}
@@ -42,7 +44,8 @@ public static class Commands
 		return go;
 	}
 
-	// What the screen shows below an object: the texts and the sprites of its active widgets.
+	// What the screen shows below an object: the texts, sprites, textures and values of its active
+	// widgets, and its models' materials.
 	static string Shown(Transform t)
 	{
 		string shown = "";
@@ -60,6 +63,12 @@ public static class Commands
 		else if(t.GetComponent<UILocalize>() != null) shown += " " + t.name + "=\"" + Localization.Get(t.GetComponent<UILocalize>().key) + "\"";
 		else if(font != null) shown += " " + t.name + "=\"" + font.text + "\"";
 		else if(sprite != null) shown += " " + (string.IsNullOrEmpty(sprite.spriteName) ? t.name : sprite.spriteName);
+		UITexture texture = t.GetComponent<UITexture>();
+		Renderer model = t.GetComponent<Renderer>();
+		UISlider slider = t.GetComponent<UISlider>();
+		if(texture != null && texture.mainTexture != null) shown += " " + t.name + "=" + texture.mainTexture.name;
+		if(model != null && model.sharedMaterial != null) shown += " " + t.name + "=" + model.sharedMaterial.name;
+		if(slider != null) shown += " " + t.name + "=" + slider.value.ToString("0.##", CultureInfo.InvariantCulture);
 		for(int i = 0; i < t.childCount; i++)
 			if(t.GetChild(i).gameObject.activeSelf) shown += Shown(t.GetChild(i));
 		return shown;

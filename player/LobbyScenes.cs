@@ -6,6 +6,8 @@ public static partial class SceneTable
 	static void RegisterLobby()
 	{
 		Engine.Scenes["LobiScene"] = Lobby;
+		Engine.Scenes["ProfileWindow"] = LobbyProfileWindow;
+		Engine.Scenes["SupportPoupWindow"] = LobbySupportWindow;
 	}
 
 	static void LaunchLobbyParts()
@@ -18,6 +20,41 @@ public static partial class SceneTable
 		for(int i = 0; i < names.Length; i++) loader.CharaPrefabs[i] = FighterModel(Add<Animator>(models, names[i]).gameObject);
 
 		Add<WinningStreakMasterData>("WinningStreakMasterData");
+
+		// Answers the quit question that the lobby's back key asks.
+		Add<ApplicationEventListener>("ApplicationEventListener");
+
+		// The camera the unlock effect is placed through.
+		Object.FindObjectOfType<CameraManager>().EffectCamera = Add<Camera>("EffectCamera").gameObject;
+	}
+
+	// The profile: one number a stat, drawn with digit sprites.
+	static void LobbyProfileWindow()
+	{
+		var window = LobbyRoot<ProfileWindow>();
+		GameObject digit = Add<UISprite>(Holder("Prefabs"), "NumberSprite").gameObject;
+		digit.transform.parent.parent = window.transform;
+		foreach(var field in typeof(ProfileWindow).GetFields())
+		{
+			if(field.FieldType != typeof(NumberImage)) continue;
+			var number = Add<NumberImage>(window.transform, field.Name);
+			number.numberSpritePrefab = digit;
+			field.SetValue(window, number);
+		}
+	}
+
+	// The support mail: its text format, where the log goes at {0}.
+	static void LobbySupportWindow()
+	{
+		LobbyRoot<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
+	}
+
+	// A scene root of the lobby's windows and scenes, saved inactive.
+	static T LobbyRoot<T>() where T : Component
+	{
+		var root = new GameObject(typeof(T).Name);
+		root.SetActive(false);
+		return root.AddComponent<T>();
 	}
 
 	// The lobby: its views, each reached through SingleInstance, under the scene root (saved inactive).
@@ -73,16 +110,19 @@ public static partial class SceneTable
 		tex.TexViews = new TexView[3];
 		for(int i = 0; i < 3; i++) tex.TexViews[i] = Add<TexView>(tex.transform, "TexView" + i);
 
-		// The character list: a scrolled panel whose row loops and centres; the ray from RayStart to
-		// RayEnd picks the item (layer 11, tag "charaItemView") at the centre of the view.
+		// The character list: a panel scrolled by dragging an item, whose row loops and centres; the ray
+		// from RayStart to RayEnd picks the item (layer 11, tag "charaItemView") at the centre of the view.
 		var selector = Panel<CharaSelector>(r, "CharaSelector");
 		var item = Add<CharaItemView>(prefabs, "ItemView");
 		item.gameObject.AddComponent<UICenterOnClickEx>();
+		item.gameObject.AddComponent<UIDragScrollView>();
 		item.gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
 		item.gameObject.layer = 11;
 		item.tag = "charaItemView";
 		selector.ItemPrefab = item.gameObject;
-		var grid = Add<UIWrapContentEx>(Add<UIPanel>(selector.transform, "ScrollView").transform, "Grid");
+		var scroll = Add<UIPanel>(selector.transform, "ScrollView");
+		scroll.gameObject.AddComponent<UIScrollView>();
+		var grid = Add<UIWrapContentEx>(scroll.transform, "Grid");
 		grid.gameObject.AddComponent<UICenterOnChildEx>();
 		selector.RayStart = Point(selector.transform, "RayStart", new Vector3(0, 0, -10));
 		selector.RayEnd = Point(selector.transform, "RayEnd", new Vector3(0, 0, 10));

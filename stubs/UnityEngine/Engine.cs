@@ -17,8 +17,9 @@ namespace UnityEngine
 		public static readonly Dictionary<string, Func<GameObject>> Prefabs = new Dictionary<string, Func<GameObject>>();
 		public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 		public static bool QuitRequested;
+		// The device's network switched off by the host (`network off`): Application.internetReachability.
+		public static bool Offline;
 		public static string DataDir, ServerUrl, ResourcesDir;
-		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		static Engine() { ReadSettings(); }
 
@@ -410,13 +411,14 @@ namespace UnityEngine
 			bool more;
 			try { more = c.routine.MoveNext(); }
 			catch (Exception e) { Debug.LogException(e); c.done = true; return; }
-			if (c.done) return;
+			// A routine that ends as it deactivates its own object (a fade-out's last step) still hands on.
 			if (!more) {
 				c.done = true;
 				var w = c.waiter;
 				if (w != null && !w.done && w.wait == c) Advance(w);
 				return;
 			}
+			if (c.done) return;
 			var y = c.routine.Current;
 			c.frame = Time.frameCount;
 			c.mark = _mark;
@@ -579,6 +581,7 @@ namespace UnityEngine
 			_loadedLevel = "";
 			_accumulator = 0;
 			QuitRequested = false;
+			Offline = false;
 			Time.Reset();
 			Input.Reset();
 			PlayerPrefs.Reset();
