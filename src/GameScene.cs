@@ -546,7 +546,7 @@ public class GameScene : SceneRoot, ConnectionHandler {
 
     _instance._isEnemyAI = true;
     if (Global.enemy.gameObject.GetComponent<AutoPlayer>() == null) {
-      Global.enemy.gameObject.AddComponent<AutoPlayer>();
+      Global.enemy.gameObject.AddComponent<AutoPlayer>().Level = _sessionParams.AILevel;
     }
     else {
       Global.enemy.gameObject.GetComponent<AutoPlayer>().enabled = true;

@@ -10,16 +10,16 @@ public class MatchTests
 	static SceneManager Scenes { get { return Singleton<SceneManager>.Instance; } }
 
 	// A first run up to the lobby, signed in and named.
-	static void EnterLobby(string server)
+	static void EnterLobby(string server, string dataDir = null)
 	{
-		Play.Boot(server);
+		Play.Boot(server, dataDir);
 		Play.Until(() => Scenes.GetScene<TopScene>() != null && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
 		Play.Command("send TopScene OnLoginButtonClick");
 		Play.Until(() => Scenes.GetActiveScene<NickNameSettingWindow>() != null);
 		Play.Wait(0.5f);
 		Play.Command("input NickNameSettingWindow/UserName hero");
 		Play.Command("send NickNameSettingWindow OnOK");
-		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene) && !SingleInstance<LobiView>.Instance.IsFading);
+		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene) && SingleInstance<LobiView>.Instance != null && !SingleInstance<LobiView>.Instance.IsFading);
 	}
 
 	// What the lobby's VS World button starts: a quick match with the selected character.
@@ -52,6 +52,119 @@ public class MatchTests
 				Assert.InRange(vs.RivalHighScore.number, 4000, 8000);
 				Assert.Equal(2, vs.Pivot.childCount);
 			}, server.Url);
+		}
+	}
+
+	// Runs a VS World match with no second player up to the fight against the CPU.
+	static void FightCpu()
+	{
+		VsWorld();
+		Play.Until(() => Scenes.currentMainScene == typeof(GameScene), 20);
+	}
+
+	static bool InLobby { get { return Scenes.currentMainScene == typeof(LobiScene) && SingleInstance<LobiView>.Instance != null && !SingleInstance<LobiView>.Instance.IsFading; } }
+
+	static bool Over { get { return GameScene.currentState == GameState.WIN || GameScene.currentState == GameState.LOSE; } }
+
+	// The CPU (at the level of the AI data's row for a new player) moves and attacks on its own
+	// until the round ends in a win or a loss, which the result screen then counts.
+	[Fact]
+	public void TheCpuFightsOnItsOwnUntilTheRoundEndsInAWinOrALoss()
+	{
+		using(var server = new Server("--STATUS_MATCHINGTIMEOUT", "1"))
+		{
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0]);
+				FightCpu();
+				Play.Until(() => GameScene.currentState == GameState.BATTLE, 10);
+				Vector3 start = Global.enemy.transform.position;
+				Play.Until(() => Global.enemy.GetComponent<AutoPlayer>() != null);
+				Assert.Equal(2, Global.enemy.GetComponent<AutoPlayer>().Level);
+				Play.Until(() => Over, 70);
+				Assert.NotEqual(start, Global.enemy.transform.position);
+				Assert.True(Global.player.HPController.HP < 100);
+				Play.Until(() => InLobby, 20);
+				Assert.Equal(1, Singleton<ApplicationDataLoader>.Instance.AppData.SessionData.WordBattles);
+			}, server.Url);
+		}
+	}
+
+	// At time up the side with more HP left wins; even HP is a loss.
+	[Fact]
+	public void TimeUpWithEvenHpIsALoss()
+	{
+		using(var server = new Server("--STATUS_MATCHINGTIMEOUT", "1"))
+		{
+			Play.Fresh(args =>
+			{
+				EnterLobby(args[0]);
+				FightCpu();
+				UnityEngine.Object.FindObjectOfType<TimerController>().TimeLimit = 0.5f;
+				Play.Until(() => Over, 10);
+				Assert.Equal(GameState.LOSE, GameScene.currentState);
+				Assert.Equal(Global.player.HPController.HP, Global.enemy.HPController.HP);
+			}, server.Url);
+		}
+	}
+
+	// A win's result: points counted up, the VS World record, coins, leaderboard and achievements,
+	// a heart used and the slot saved to the cloud (read back on the next run). Change goes back to
+	// character select; Retry replays the last set-up.
+	[Fact]
+	public void AWinsResultIsCountedSavedAndReadBackThenChangeAndRetry()
+	{
+		using(var server = new Server("--STATUS_MATCHINGTIMEOUT", "1"))
+		{
+			string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			var output = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(output);
+			try
+			{
+				Play.Fresh(args =>
+				{
+					EnterLobby(args[0], args[1]);
+					var data = Singleton<ApplicationDataLoader>.Instance.AppData;
+					int coins = data.UserData.FreeCoins, hearts = data.UserData.TotalHearts();
+					FightCpu();
+					GameScene.Win(1500, 800, 2000);
+					Play.Until(() => InLobby, 20);
+					var result = SingleInstance<ResultView>.Instance;
+					Assert.Equal(4300, result.TotalPoint.Number);
+					Assert.Equal(43, result.TotalCoin.Number);
+					Assert.Equal(coins + 43, data.UserData.FreeCoins);
+					Assert.Equal(new[] { 1, 1, 1, 4300, 0 }, new[] { data.SessionData.WordBattles, data.SessionData.WorldWins,
+						data.SessionData.WStreakWins, data.SessionData.WHighScore, data.SessionData.FriendBattles });
+					Assert.Equal(hearts - 1, data.UserData.TotalHearts());
+					Play.Command("send LobiView OnChange");
+					Play.Until(() => InLobby);
+					Assert.False(result.gameObject.activeSelf);
+					Assert.True(SingleInstance<CharaSelector>.Instance.gameObject.activeSelf);
+				}, server.Url, dataDir);
+				Assert.Contains("[PlayGames] Score 4300 posted", output.ToString());
+				Assert.Contains("[PlayGames] Achievement", output.ToString());
+				Assert.Contains("[ResultView]: Save data to clound success=True", output.ToString());
+
+				Play.Fresh(args =>
+				{
+					Play.Boot(args[0], args[1]);
+					Play.Until(() => InLobby, 20);
+					var data = Singleton<ApplicationDataLoader>.Instance.AppData;
+					Assert.Equal(AppData.CreateDefaultAppData().UserData.FreeCoins + 43, data.UserData.FreeCoins);
+					Assert.Equal(1, data.SessionData.WorldWins);
+					FightCpu();
+					GameScene.Lose(0, 0, 0);
+					Play.Until(() => InLobby, 20);
+					Assert.Equal(new[] { 2, 1, 0 }, new[] { data.SessionData.WordBattles, data.SessionData.WorldWins, data.SessionData.WStreakWins });
+					Play.Command("send LobiView OnRetry");
+					Play.Until(() => Scenes.currentMainScene == typeof(WaitingScene));
+				}, server.Url, dataDir);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
 		}
 	}
 }
