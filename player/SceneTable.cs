@@ -23,6 +23,7 @@ public static partial class SceneTable
 		RegisterLobby();
 		RegisterMatch();
 		RegisterFight();
+		RegisterShop();
 
 		// Script execution order of the fixed step (see the fight's notes): the late pass of the
 		// previous step, rollback, input caches, input, then the ordered actions.
