@@ -31,7 +31,7 @@ public static partial class SceneTable
 		var anim = root.AddComponent<MatchingAnim>();
 		anim.UIPanels = new[] { root.AddComponent<UIPanel>() };
 		Transform r = root.transform;
-		GameObject digit = Digit(r);
+		GameObject digit = Digits(r);
 		anim.leftAnchor = Point(r, "LeftAnchor", Vector3.zero).gameObject;
 		anim.rightAnchor = Point(r, "RightAnchor", Vector3.zero).gameObject;
 		anim.selfInfo = Point(anim.leftAnchor.transform, "SelfInfo", Vector3.zero);
@@ -66,7 +66,7 @@ public static partial class SceneTable
 		ResultView result = null;
 		foreach(ResultView v in Resources.FindObjectsOfTypeAll(typeof(ResultView))) if(v.transform.root.name == "LobiScene") result = v;
 		Transform r = result.transform;
-		GameObject digit = Digit(r);
+		GameObject digit = Digits(r);
 		result.BashPoint = Counter(r, "BashPoint", digit);
 		result.TimeBonus = Counter(r, "TimeBonus", digit);
 		result.WinBonus = Counter(r, "WinBonus", digit);
@@ -84,7 +84,7 @@ public static partial class SceneTable
 	}
 
 	// A digit sprite template kept out of the running scene.
-	static GameObject Digit(Transform parent)
+	static GameObject Digits(Transform parent)
 	{
 		Transform prefabs = Holder("Prefabs");
 		prefabs.parent = parent;

@@ -22,14 +22,6 @@ public static partial class SceneTable
 		};
 	}
 
-	// The window's scene root, saved inactive.
-	static T Window<T>() where T : Component
-	{
-		var root = new GameObject(typeof(T).Name);
-		root.SetActive(false);
-		return root.AddComponent<T>();
-	}
-
 	static void StaminaItems(Component window)
 	{
 		GameObject digit = Digit(window.transform);
