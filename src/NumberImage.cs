@@ -79,7 +79,7 @@ public class NumberImage : UIWidgetGroup
 		}
 		set
 		{
-			if(_number != value)
+			if(_number != value || numbersContainer == null)
 			{
 				_number = value;
 				SetNumber(_number);

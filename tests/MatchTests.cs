@@ -157,6 +157,7 @@ public class MatchTests
 					GameScene.Lose(0, 0, 0);
 					Play.Until(() => InLobby, 20);
 					Assert.Equal(new[] { 2, 1, 0 }, new[] { data.SessionData.WordBattles, data.SessionData.WorldWins, data.SessionData.WStreakWins });
+					Assert.Equal("score_num_0", SingleInstance<ResultView>.Instance.TotalCoin.GetComponentInChildren<UISprite>().spriteName);
 					Play.Command("send LobiView OnRetry");
 					Play.Until(() => Scenes.currentMainScene == typeof(WaitingScene));
 				}, server.Url, dataDir);
