@@ -48,7 +48,7 @@ public class BashSocket : MonoBehaviour {
 	/// Each entry is {callback name, payload}; the payload is Base64 text for messages and empty
 	/// otherwise.
 	/// </summary>
-	Queue<string[]> callbackMap;
+	System.Collections.Concurrent.ConcurrentQueue<string[]> callbackMap;
 
 	public static string userID {
 		get {
@@ -73,7 +73,7 @@ public class BashSocket : MonoBehaviour {
 	void Awake() {
 		instance = this;
 		isConnected = false;
-		callbackMap = new Queue<string[]> ();
+		callbackMap = new System.Collections.Concurrent.ConcurrentQueue<string[]> ();
 
 		PlayGamesPlatform.Activate ();
 		PlayGamesPlatform.Instance.Authenticate (null, true);
@@ -119,8 +119,8 @@ public class BashSocket : MonoBehaviour {
 	}
 
 	void FixedUpdate () {
-		while (callbackMap.Count > 0) {
-			string[] data = callbackMap.Dequeue ();
+		string[] data;
+		while (callbackMap.TryDequeue (out data)) {
 
 			string method = data [0];
 			string content = data [1];

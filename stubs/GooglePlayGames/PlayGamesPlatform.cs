@@ -192,10 +192,16 @@ namespace GooglePlayGames
 			Debug.Log(string.Format("[PlayGames] Achievements shown ({0})", _progress.Count + _steps.Count));
 		}
 
-		/// <summary>Kept; the relay carries no invitations, so none arrive.</summary>
+		/// <summary>Kept; an invitation from the other player (RealTime) is handed to it.</summary>
 		public void RegisterInvitationDelegate(InvitationReceivedDelegate deleg)
 		{
 			_invitationDelegate = deleg;
+		}
+
+		internal void InvitationReceived(Invitation invitation)
+		{
+			if (_invitationDelegate != null)
+				_invitationDelegate(invitation, false);
 		}
 	}
 }
