@@ -111,6 +111,24 @@ public class OnlineTests
 		lock(seen) seen[(string)args[1]] = fighter.transform.position.x;
 	}
 
+	// Both choose VS World; once the fight runs, bob quits the game and alice goes on against the CPU.
+	static IEnumerable<bool> Quitting(object[] args)
+	{
+		foreach(var s in Lobby(args)) yield return s;
+		PlayGame(NewGameTypes.QuickMatch);
+		foreach(var s in Until(() => GameScene.currentState == GameState.BATTLE, 40)) yield return s;
+		Assert.Null(Global.enemy.GetComponent<AutoPlayer>());
+		foreach(var s in Wait(1f)) yield return s;
+		if((string)args[1] == "bob")
+		{
+			Application.Quit();
+			Engine.Reset();
+			yield break;
+		}
+		foreach(var s in Until(() => Global.enemy.GetComponent<AutoPlayer>() != null)) yield return s;
+		Assert.Equal(GameState.BATTLE, GameScene.currentState);
+	}
+
 	static IEnumerable<bool> Inviter(object[] args)
 	{
 		foreach(var s in Lobby(args)) yield return s;
@@ -138,6 +156,15 @@ public class OnlineTests
 		foreach(var s in Wait(3f)) yield return s;
 		Play.Command("send LobiView OnNext");
 		foreach(var s in Until(() => Scenes.currentMainScene == typeof(GameScene), 40)) yield return s;
+	}
+
+	[Fact]
+	public void WhenThePeerQuitsMidFightTheCpuTakesOver()
+	{
+		using(var server = new Server())
+		{
+			Run(Load(Quitting, server.Url, "alice"), Load(Quitting, server.Url, "bob"));
+		}
 	}
 
 	[Fact]
