@@ -73,7 +73,7 @@ public class MatchingScene : SceneRoot {
 		{
 			return VsTypes.TrainingMode;
 		}
-		else if(newGameType == NewGameTypes.VsAi)
+		else if(newGameType == NewGameTypes.QuickMatch || newGameType == NewGameTypes.VsAi)
 		{
 			return VsTypes.VsWord;
 		}

@@ -82,23 +82,44 @@ public class OnlineTests
 		foreach(var s in Wait(2f)) yield return s;
 	}
 
-	static void PlayGame(NewGameTypes type)
+	static bool Ready { get { return SingleInstance<LobiView>.Instance != null && !SingleInstance<LobiView>.Instance.IsFading; } }
+
+	// Taps the lobby's next button once the view stands still: from character select to the play
+	// modes, then on to the mode in front (VS World; VS Friend's Invite).
+	static IEnumerable<bool> Next(int times)
 	{
-		var user = Singleton<ApplicationDataLoader>.Instance.AppData.UserData;
-		var p = new NewGameParams { NewGameType = type, NickName = user.NickName, CharaData = UnityEngine.Object.FindObjectOfType<LobiView>().CharaData };
-		Scenes.ChangeScene<WaitingScene>(p);
+		for(int i = 0; i < times; i++)
+		{
+			foreach(var s in Until(() => Ready)) yield return s;
+			Play.Command("send LobiView OnNext");
+		}
 	}
 
-	// Both choose VS World; alice walks right on the pad; each side notes where alice's fighter stands.
+	// The VS screen, with the other's nickname as the data sync brought it.
+	static IEnumerable<bool> VsScreen(string rival)
+	{
+		foreach(var s in Until(() => Scenes.GetActiveScene<MatchingScene>() != null)) yield return s;
+		foreach(var s in Wait(0.5f)) yield return s;
+		Assert.Equal(rival, Scenes.GetActiveScene<MatchingScene>().GetComponent<MatchingAnim>().RivalName.text);
+	}
+
+	// Both choose VS World and reach the fight against each other.
+	static IEnumerable<bool> Fight(object[] args)
+	{
+		foreach(var s in Lobby(args)) yield return s;
+		foreach(var s in Next(2)) yield return s;
+		foreach(var s in VsScreen((string)args[1] == "alice" ? "BOB" : "ALICE")) yield return s;
+		foreach(var s in Until(() => GameScene.currentState == GameState.BATTLE)) yield return s;
+		Assert.Null(Global.enemy.GetComponent<AutoPlayer>());
+		foreach(var s in Wait(1f)) yield return s;
+	}
+
+	// alice walks right on the pad; each side notes where alice's fighter stands.
 	static IEnumerable<bool> QuickMatch(object[] args)
 	{
 		var seen = (Dictionary<string, float>)args[2];
-		foreach(var s in Lobby(args)) yield return s;
-		PlayGame(NewGameTypes.QuickMatch);
-		foreach(var s in Until(() => GameScene.currentState == GameState.BATTLE, 40)) yield return s;
-		Assert.Null(Global.enemy.GetComponent<AutoPlayer>());
+		foreach(var s in Fight(args)) yield return s;
 		bool alice = (string)args[1] == "alice";
-		foreach(var s in Wait(1f)) yield return s;
 		if(alice)
 		{
 			Play.Command("press JoyMove");
@@ -111,14 +132,10 @@ public class OnlineTests
 		lock(seen) seen[(string)args[1]] = fighter.transform.position.x;
 	}
 
-	// Both choose VS World; once the fight runs, bob quits the game and alice goes on against the CPU.
+	// bob quits the game mid-fight; alice fights on against the CPU.
 	static IEnumerable<bool> Quitting(object[] args)
 	{
-		foreach(var s in Lobby(args)) yield return s;
-		PlayGame(NewGameTypes.QuickMatch);
-		foreach(var s in Until(() => GameScene.currentState == GameState.BATTLE, 40)) yield return s;
-		Assert.Null(Global.enemy.GetComponent<AutoPlayer>());
-		foreach(var s in Wait(1f)) yield return s;
+		foreach(var s in Fight(args)) yield return s;
 		if((string)args[1] == "bob")
 		{
 			Application.Quit();
@@ -129,33 +146,53 @@ public class OnlineTests
 		Assert.Equal(GameState.BATTLE, GameScene.currentState);
 	}
 
+	// What the lobby's Invite button starts: a friend match with the selected character.
+	static void Invite()
+	{
+		var lobby = SingleInstance<LobiView>.Instance;
+		var user = Singleton<ApplicationDataLoader>.Instance.AppData.UserData;
+		lobby.SendMessage("PlayGame", new NewGameParams { NewGameType = NewGameTypes.Invite, NickName = user.NickName, CharaData = lobby.CharaData });
+	}
+
+	// alice invites bob twice: bob declines the first invitation, which ends alice's wait with the
+	// disconnection popup, and accepts the second.
 	static IEnumerable<bool> Inviter(object[] args)
 	{
 		foreach(var s in Lobby(args)) yield return s;
-		PlayGame(NewGameTypes.Invite);
+		foreach(var s in Until(() => Ready)) yield return s;
+		Invite();
 		foreach(var s in Until(() => Scenes.GetActiveScene<ErrorPoupWindow>() != null)) yield return s;
-		foreach(var s in Wait(1f)) yield return s;
+		foreach(var s in Wait(0.5f)) yield return s;
 		Play.Command("send ErrorPoupWindow Close");
-		foreach(var s in Until(() => Scenes.currentMainScene == typeof(LobiScene))) yield return s;
-		foreach(var s in Wait(2f)) yield return s;
-		PlayGame(NewGameTypes.Invite);
-		foreach(var s in Until(() => Scenes.currentMainScene == typeof(GameScene), 40)) yield return s;
+		foreach(var s in Until(() => Scenes.currentMainScene == typeof(LobiScene) && Ready)) yield return s;
+		Invite();
+		foreach(var s in VsScreen("BOB")) yield return s;
 	}
 
 	static IEnumerable<bool> Invited(object[] args)
 	{
 		foreach(var s in Lobby(args)) yield return s;
-		foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() != null)) yield return s;
-		foreach(var s in Wait(1f)) yield return s;
-		Assert.Equal("from alice", Scenes.GetActiveScene<InvArrivedWindow>().InviterName.text);
-		Play.Command("send InvArrivedWindow Close");
-		foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() == null)) yield return s;
-		foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() != null)) yield return s;
-		foreach(var s in Wait(1f)) yield return s;
-		Play.Command("send InvArrivedWindow OnOK");
-		foreach(var s in Wait(3f)) yield return s;
-		Play.Command("send LobiView OnNext");
-		foreach(var s in Until(() => Scenes.currentMainScene == typeof(GameScene), 40)) yield return s;
+		for(int i = 0; i < 2; i++)
+		{
+			foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() != null)) yield return s;
+			foreach(var s in Wait(0.5f)) yield return s;
+			Assert.Equal("from alice", Scenes.GetActiveScene<InvArrivedWindow>().InviterName.text);
+			Play.Command(i == 0 ? "send InvArrivedWindow Close" : "send InvArrivedWindow OnOK");
+			foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() == null)) yield return s;
+		}
+		foreach(var s in Next(1)) yield return s;
+		foreach(var s in VsScreen("ALICE")) yield return s;
+	}
+
+	[Fact]
+	public void TwoPlayersMeetThroughTheRelayAndAWalkOnOneSideIsSeenOnTheOther()
+	{
+		using(var server = new Server())
+		{
+			var seen = new Dictionary<string, float>();
+			Run(Load(QuickMatch, server.Url, "alice", seen), Load(QuickMatch, server.Url, "bob", seen));
+			Assert.Equal(seen["alice"], seen["bob"], 3);
+		}
 	}
 
 	[Fact]
@@ -168,22 +205,11 @@ public class OnlineTests
 	}
 
 	[Fact]
-	public void Invitation()
+	public void AFriendsInvitationIsShownDeclinedThenAccepted()
 	{
 		using(var server = new Server())
 		{
 			Run(Load(Inviter, server.Url, "alice"), Load(Invited, server.Url, "bob"));
-		}
-	}
-
-	[Fact]
-	public void TwoPlayersMeetThroughTheRelayAndFight()
-	{
-		using(var server = new Server())
-		{
-			var seen = new Dictionary<string, float>();
-			Run(Load(QuickMatch, server.Url, "alice", seen), Load(QuickMatch, server.Url, "bob", seen));
-			Assert.Equal(seen["alice"], seen["bob"], 2);
 		}
 	}
 }
