@@ -768,6 +768,7 @@ public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 		_rivalCharaData = Singleton<CharaMasterData>.Instance.DataList.Find((c) =>{
 			return c.Id == charaId;		//idなんだけど・・・
 		});
+		_rivalCharaData = new CharaData(_rivalCharaData);
 		_rivalCharaData.TexId = texId;
 		
 		_rivalNickName = LoadNames();

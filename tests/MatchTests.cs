@@ -32,7 +32,8 @@ public class MatchTests
 	}
 
 	// With no second player, VS World falls back to the CPU at the matching timeout (the server's
-	// setting) and the VS screen shows both sides: names, wins, high scores and models.
+	// setting) and the VS screen shows both sides: names, wins, high scores and models. The CPU may
+	// take the player's character (it does with this seed) in another costume: the player's stays.
 	[Fact]
 	public void VsWorldWithNoPeerFallsBackToTheCpuOnTheVsScreen()
 	{
@@ -41,6 +42,8 @@ public class MatchTests
 			Play.Fresh(args =>
 			{
 				EnterLobby(args[0]);
+				CharaData self = SingleInstance<LobiView>.Instance.CharaData;
+				UnityEngine.Random.seed = 1;
 				VsWorld();
 				Play.Until(() => Scenes.GetActiveScene<MatchingScene>() != null, 20);
 				var vs = Scenes.GetActiveScene<MatchingScene>().GetComponent<MatchingAnim>();
@@ -51,6 +54,7 @@ public class MatchTests
 				Assert.InRange(vs.RivalWin.number, 10, 100);
 				Assert.InRange(vs.RivalHighScore.number, 4000, 8000);
 				Assert.Equal(2, vs.Pivot.childCount);
+				Assert.Equal(0, self.TexId);
 			}, server.Url);
 		}
 	}
@@ -100,8 +104,8 @@ public class MatchTests
 			{
 				EnterLobby(args[0]);
 				FightCpu();
-				UnityEngine.Object.FindObjectOfType<TimerController>().TimeLimit = 0.5f;
-				Play.Until(() => Over, 10);
+				UnityEngine.Object.FindObjectOfType<TimerController>().TimeLimit = 0.05f;
+				Play.Until(() => Over, 3);
 				Assert.Equal(GameState.LOSE, GameScene.currentState);
 				Assert.Equal(Global.player.HPController.HP, Global.enemy.HPController.HP);
 			}, server.Url);
