@@ -19,16 +19,15 @@ public class MatchTests
 		Play.Wait(0.5f);
 		Play.Command("input NickNameSettingWindow/UserName hero");
 		Play.Command("send NickNameSettingWindow OnOK");
-		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene) && SingleInstance<LobiView>.Instance != null && !SingleInstance<LobiView>.Instance.IsFading);
+		Play.Until(() => InLobby);
 	}
 
-	// What the lobby's VS World button starts: a quick match with the selected character.
+	// The lobby's Next button twice: to the play modes, then VS World (the first mode).
 	static void VsWorld()
 	{
-		var lobby = SingleInstance<LobiView>.Instance;
-		var data = Singleton<ApplicationDataLoader>.Instance.AppData;
-		lobby.SendMessage("PlayGame", new NewGameParams { NewGameType = NewGameTypes.QuickMatch, NickName = data.UserData.NickName,
-			CharaData = lobby.CharaData, Win = data.SessionData.WorldWins, HighScore = data.SessionData.WHighScore });
+		Play.Command("send LobiView OnNext");
+		Play.Until(() => InLobby);
+		Play.Command("send LobiView OnNext");
 	}
 
 	// With no second player, VS World falls back to the CPU at the matching timeout (the server's
