@@ -31,9 +31,8 @@ public static partial class SceneTable
 	// The profile: one number a stat, drawn with digit sprites.
 	static void LobbyProfileWindow()
 	{
-		var window = LobbyRoot<ProfileWindow>();
-		GameObject digit = Add<UISprite>(Holder("Prefabs"), "NumberSprite").gameObject;
-		digit.transform.parent.parent = window.transform;
+		var window = Window<ProfileWindow>();
+		GameObject digit = Digit(window.transform);
 		foreach(var field in typeof(ProfileWindow).GetFields())
 		{
 			if(field.FieldType != typeof(NumberImage)) continue;
@@ -46,16 +45,9 @@ public static partial class SceneTable
 	// The support mail: its text format, where the log goes at {0}.
 	static void LobbySupportWindow()
 	{
-		LobbyRoot<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
+		Window<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
 	}
 
-	// A scene root of the lobby's windows and scenes, saved inactive.
-	static T LobbyRoot<T>() where T : Component
-	{
-		var root = new GameObject(typeof(T).Name);
-		root.SetActive(false);
-		return root.AddComponent<T>();
-	}
 
 	// The lobby: its views, each reached through SingleInstance, under the scene root (saved inactive).
 	static void Lobby()

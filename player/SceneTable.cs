@@ -21,6 +21,7 @@ public static partial class SceneTable
 	{
 		Engine.Scenes["Launch"] = Launch;
 		RegisterLobby();
+		RegisterMatch();
 		RegisterFight();
 		RegisterShop();
 

@@ -41,7 +41,7 @@ public static partial class SceneTable
 		}
 	}
 
-	// The digit sprite that NumberImage clones, kept in an inactive holder of the window.
+	// The digit sprite that NumberImage clones, kept in an inactive holder under a scene root.
 	static GameObject Digit(Transform window)
 	{
 		Transform prefabs = Holder("Prefabs");
