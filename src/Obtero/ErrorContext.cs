@@ -2,12 +2,14 @@
  * Runs an operation through ScriptRunner. Whenever the operation ends Faulted, it passes an
  * ErrorContext to a handler, which can call Retry to run it again. WrapRunImpl calls contextInvoke
  * with invokeState and yields Progress while it waits, repeating only when the handler asked for a
- * retry. A success yields the operation's Result; any other outcome yields default(TResult).
+ * retry (with the state Retry gave). A success yields the operation's Result; any other outcome yields default(TResult).
  */
 using System;
 using System.Collections;
 
 using Beltelio;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
 
 namespace Obtero
 {
@@ -76,6 +78,7 @@ namespace Obtero
 						if (ctx._retry)
 						{
 							done = false;
+							invokeState = ctx._invokeState;
 						}
 						ctx = null;
 					}

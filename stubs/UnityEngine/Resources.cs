@@ -101,6 +101,14 @@ namespace UnityEngine
 				.FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name);
 		}
 
+		// An asset of a bundle file's entry, typed by the entry's extension.
+		internal static Object FromBytes(byte[] bytes, string entry)
+		{
+			var name = Path.GetFileNameWithoutExtension(entry);
+			if (TextExt.Contains(Path.GetExtension(entry).ToLowerInvariant())) return new TextAsset { name = name, _bytes = bytes };
+			return FromFile(entry, typeof(Object), name);
+		}
+
 		static Object FromFile(string file, Type type, string name)
 		{
 			var ext = Path.GetExtension(file).ToLowerInvariant();

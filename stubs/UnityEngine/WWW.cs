@@ -1,8 +1,11 @@
 // Stand-in for Unity's WWW (headless): a real HTTP request on a background task; the address goes
 // through Engine.Redirect (the setting GAME_SERVER). isDone turns true when the answer is in.
-// Caching: nothing is kept between downloads, so no version is ever cached.
+// Caching: LoadFromCacheOrDownload keeps each version of a file under GAME_DATA_DIR/Cache and reads it
+// from there again; a CRC other than 0 that differs from the data's CRC-32 is an error and drops the
+// cached copy. assetBundle reads the answer as a bundle file (see AssetBundle).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -35,7 +38,16 @@ namespace UnityEngine
 			}
 		}
 		public Dictionary<string, string> responseHeaders { get { return _done ? _headers : new Dictionary<string, string>(); } }
-		public AssetBundle assetBundle { get { return null; } }
+		AssetBundle _bundle;
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				if (_bundle == null && _done && _error == null)
+					try { _bundle = AssetBundle.FromBytes(_bytes); } catch (InvalidDataException) { }
+				return _bundle;
+			}
+		}
 
 		public WWW(string url) : this(url, null) { }
 		public WWW(string url, byte[] postData)
@@ -46,10 +58,34 @@ namespace UnityEngine
 			Task.Run(() => Send(request));
 		}
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return LoadFromCacheOrDownload(url, version, 0); }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url, Caching.PathOf(url, version), crc); }
 
-		async Task Send(HttpRequestMessage request)
+		WWW(string url, string cacheFile, uint crc)
+		{
+			this.url = url;
+			Action check = () => {
+				if (_error == null && crc != 0 && Caching.Crc32(_bytes) != crc) {
+					_error = "CRC mismatch";
+					_bytes = new byte[0];
+					File.Delete(cacheFile);
+				}
+			};
+			if (File.Exists(cacheFile)) {
+				_bytes = File.ReadAllBytes(cacheFile);
+				check();
+				_done = true;
+				return;
+			}
+			Task.Run(() => Send(new HttpRequestMessage(HttpMethod.Get, Engine.Redirect(url)), () => {
+				if (_error != null) return;
+				Directory.CreateDirectory(Path.GetDirectoryName(cacheFile));
+				File.WriteAllBytes(cacheFile, _bytes);
+				check();
+			}));
+		}
+
+		async Task Send(HttpRequestMessage request, Action after = null)
 		{
 			try {
 				using (var response = await Http.SendAsync(request, _cancel.Token)) {
@@ -63,6 +99,7 @@ namespace UnityEngine
 			} catch (Exception e) {
 				_error = e.GetBaseException().Message;
 			}
+			if (after != null) after();
 			_done = true;
 		}
 
@@ -72,6 +109,22 @@ namespace UnityEngine
 	public sealed class Caching
 	{
 		public static bool ready { get { return true; } }
-		public static bool IsVersionCached(string url, int version) { return false; }
+		public static bool IsVersionCached(string url, int version) { return url != null && File.Exists(PathOf(url, version)); }
+
+		internal static string PathOf(string url, int version)
+		{
+			var hash = System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(url));
+			return Path.Combine(Engine.DataDir, "Cache", Convert.ToHexString(hash) + "_" + version);
+		}
+
+		internal static uint Crc32(byte[] data)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (var b in data) {
+				crc ^= b;
+				for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
+			}
+			return ~crc;
+		}
 	}
 }

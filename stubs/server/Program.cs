@@ -31,6 +31,18 @@ app.Map("/socket", async (HttpContext context) =>
     await Relay.Run(socket);
 });
 
+// Asset bundles: GET /bundles/<name>[.ext] answers the folder bundles/<name> beside the program as a
+// bundle file (a zip archive of its files, one asset each); 404 for a bundle it doesn't hold.
+app.MapGet("/bundles/{file}", (string file) =>
+{
+    var dir = Path.Combine(AppContext.BaseDirectory, "bundles", Path.GetFileNameWithoutExtension(file));
+    if (file.StartsWith('.') || !Directory.Exists(dir))
+        return Results.NotFound();
+    var zip = new MemoryStream();
+    System.IO.Compression.ZipFile.CreateFromDirectory(dir, zip);
+    return Results.File(zip.ToArray(), "application/octet-stream");
+});
+
 app.MapGet("/{**path}", () => Results.Ok());
 
 app.Run("http://127.0.0.1:" + (config["port"] ?? "3998"));

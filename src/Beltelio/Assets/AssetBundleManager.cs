@@ -289,8 +289,9 @@ namespace Beltelio.Assets {
                 zeroProgress = null;
             }
 
-            asLock.Release();
-            abLock.Release();
+            // A cancellation has released the locks already and cleared them.
+            if (asLock != null) { asLock.Release(); }
+            if (abLock != null) { abLock.Release(); }
 
             asLock = null;
             abLock = null;

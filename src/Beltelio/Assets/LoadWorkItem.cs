@@ -5,6 +5,8 @@ using UnityEngine;
 using System.IO;
 using Beltelio.Util;
 
+[assembly: PoolActivator(typeof(Beltelio.Assets.LoadWorkItem.PoolActivator), typeof(Beltelio.Assets.LoadWorkItem))]
+
 namespace Beltelio.Assets
 {
 	internal class LoadWorkItem : IReusable

@@ -168,7 +168,7 @@ namespace Beltelio.Assets
 				}
 
 				var job = _jobs[_schedulerIndex];
-				if (!job.WorkItem.CancellationToken.IsCancellationRequested)
+				// A cancelled job runs as well: its Load reports it Canceled at once, then it is released and counted.
 				{
 					yield return Job.Run(job);
 				}

@@ -85,7 +85,7 @@ namespace Beltelio.Scene {
 
 		IContext AssetContext {
 			get {
-				return null;
+				return _assetContext ?? (_assetContext = AssetBundleManager.GetContext());
 			}
 		}
 		HashSet<CancellationToken> CancelList {

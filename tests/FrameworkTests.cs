@@ -1,0 +1,92 @@
+using System;
+using System.Collections;
+using System.IO;
+using Beltelio;
+using Beltelio.Assets;
+using Beltelio.Collections;
+using Beltelio.Util;
+using UnityEngine;
+using Xunit;
+
+// The framework's calls as a caller makes them: asset bundles from the stand-in server through a
+// scene root, the logs, the utilities.
+public class FrameworkTests
+{
+	static LaunchScene Root { get { return Singleton<SceneManager>.Instance.GetScene<LaunchScene>(); } }
+
+	static T Done<T>(T op) where T : Operation
+	{
+		Play.Until(() => op.IsCompleted);
+		return op;
+	}
+
+	[Fact]
+	public void ASceneRootLoadsAnAssetFromAServedBundleKeepsItWhileReferencedAndReleasesItByCount()
+	{
+		using(var server = new Server())
+		{
+			Play.Fresh(args =>
+			{
+				Play.Boot(args[0]);
+				AssetBundleDatabase.Set("sample", 1, "http://bundles.example/bundles/sample.unity3d");
+				var first = Done(Root.BeginLoad<TextAsset>("sample", "hello"));
+				Assert.Equal("Hello from the sample bundle.\n", first.Result.text);
+				Assert.True(AssetBundleDatabase.IsCached("sample"));
+				Assert.Same(first.Result, Done(Root.BeginLoad<TextAsset>("sample", "hello")).Result);
+
+				// Two references: one release keeps the asset, the scene's unload drops the other.
+				AssetBundleManager.ReleaseLoadedObject("sample", "hello");
+				Assert.Same(first.Result, Done(AssetBundleManager.Load<TextAsset>("sample", "hello", AssetBundleLoadOptions.Default, CancellationToken.None)).Result);
+				Root.UnloadAssets();
+				AssetBundleManager.ReleaseLoadedObject("sample", "hello");
+				Assert.NotSame(first.Result, Done(Root.BeginLoad<TextAsset>("sample", "hello")).Result);
+
+				Assert.Null(Done(Root.BeginLoad<TextAsset>("sample", "absent")).Result);
+			}, server.Url);
+		}
+	}
+
+	[Fact]
+	public void ACancelledLoadEndsCanceledAndFreesTheBundleForTheNext()
+	{
+		using(var server = new Server())
+		{
+			Play.Fresh(args =>
+			{
+				Play.Boot(args[0]);
+				AssetBundleDatabase.Set("sample", 1, "http://bundles.example/bundles/sample");
+				var cancel = new CancellationToken();
+				var load = Root.BeginLoad<TextAsset>("sample", "hello", cancel);
+				cancel.Cancel();
+				Assert.Equal(OperationStatus.Canceled, Done(load).Status);
+				Assert.Equal("Hello from the sample bundle.\n", Done(Root.BeginLoad<TextAsset>("sample", "hello")).Result.text);
+			}, server.Url);
+		}
+	}
+
+	[Fact]
+	public void AFailedDownloadGoesToTheErrorHandlerAndARetryWithANewStateLoads()
+	{
+		using(var server = new Server())
+		{
+			Play.Fresh(args =>
+			{
+				Play.Boot(args[0]);
+				AssetBundleDatabase.Set("sample", 1, "http://bundles.example/bundles/sample");
+				AssetBundleDatabase.Set("missing", 1, "http://bundles.example/bundles/missing");
+				string failed = null;
+				AssetBundleDownloadErrorHandler handler = (e, bundle) => { failed = bundle.Name + ": " + e.Message; return null; };
+				Done(AssetBundleManager.DownloadAll(new[] { "sample", "missing" }, handler));
+				Assert.Equal("missing: 404 Not Found", failed);
+				Assert.True(AssetBundleDatabase.IsCached("sample"));
+
+				int tries = 0;
+				var load = Obtero.ErrorContext<TextAsset>.WrapRun(
+					url => { tries++; AssetBundleDatabase.Set("other", tries, (string)url); return AssetBundleManager.Load<TextAsset>("other", "hello", AssetBundleLoadOptions.Default, CancellationToken.None); },
+					"http://bundles.example/bundles/other", ctx => ctx.Retry("http://bundles.example/bundles/sample"));
+				Assert.Equal("Hello from the sample bundle.\n", Done(load).Result.text);
+				Assert.Equal(2, tries);
+			}, server.Url);
+		}
+	}
+}
