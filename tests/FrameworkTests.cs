@@ -89,4 +89,43 @@ public class FrameworkTests
 			}, server.Url);
 		}
 	}
+
+	[Fact]
+	public void LogLinesAreAppendedStartOverPastTheSizeLimitAndAreReadBackForTheSupportMail()
+	{
+		Play.Fresh(_ =>
+		{
+			string log = Path.Combine(Play.Boot(), AppLogger.ERROR_TEMP_FILE);
+			File.WriteAllText(log, new string('x', (int)AppLogger.FILE_SIZE_LIMIT) + "\n");
+			AppLogger.Info("first", "Test");
+			AppLogger.Warning("second", "Test");
+			AppLogger.Exception(new InvalidOperationException("third"), "Test");
+			string[] lines = File.ReadAllLines(log);
+			Assert.Equal(new[] { ",info,Test,first", ",warning,Test,second", ",exception,Test,third" },
+				Array.ConvertAll(lines, l => l.Substring("yyyy-MM-dd HH:mm:ss".Length)));
+
+			Singleton<ApplicationDataLoader>.Instance.Reset(ok => { });
+			string mail = File.ReadAllText(AppLogger.ReadLast);
+			Assert.Contains(lines[2], mail);
+			Assert.Contains("Free Hearts\t5", mail);
+		});
+	}
+
+	[Fact]
+	public void CompressedTextIsRestoredAndAPoolHandsBackTheObjectsReturnedToIt()
+	{
+		Play.Fresh(_ =>
+		{
+			const string text = "ヒーロー hero hero hero hero";
+			Assert.Equal(text, StringUtil.CompressedDataToText(StringUtil.TextToCompressedData(text)));
+
+			new ReusableList<int>.PoolActivator();
+			var list = ObjectPool<ReusableList<int>>.Obtain();
+			list.Add(1);
+			ObjectPool<ReusableList<int>>.Return(list);
+			Assert.Empty(list);
+			Assert.Same(list, ObjectPool<ReusableList<int>>.Obtain());
+			Assert.NotSame(list, ObjectPool<ReusableList<int>>.Obtain());
+		});
+	}
 }
