@@ -1,5 +1,9 @@
-// The scene table's framework part: the support window's mail format and the developer tools.
+// The scene table's framework part: the support window's mail format, and the developer tools that a
+// development build's scenes hold, named by the setting GAME_DEV_TOOLS (comma-separated): the panels
+// and ByteStreamTester in the Launch scene, RollbackTester in the fight's scene.
+using System;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static partial class SceneTable
 {
@@ -14,5 +18,24 @@ public static partial class SceneTable
 		var root = new GameObject("SupportPoupWindow");
 		root.SetActive(false);
 		root.AddComponent<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
+	}
+
+	static void LaunchFrameworkParts()
+	{
+		string tools = "," + (Environment.GetEnvironmentVariable("GAME_DEV_TOOLS") ?? "").Replace(" ", "") + ",";
+		if(tools.Contains(",ByteStreamTester,")) Add<ByteStreamTester>("ByteStreamTester");
+		if(tools.Contains(",BaseHUD,")) Add<BaseHUD>("BaseHUD");
+		if(tools.Contains(",SoundHUD,")) Add<SoundHUD>("SoundHUD");
+		if(tools.Contains(",PurchaseHUD,")) Add<PurchaseHUD>("PurchaseHUD").purchase = Object.FindObjectOfType<PurchaseManager>();
+		if(tools.Contains(",AnimatedNumberHUD,"))
+		{
+			var number = Add<NumberImage>("AnimatedNumberHUD");
+			number.numberSpritePrefab = Add<UISprite>(number.transform, "NumberSprite").gameObject;
+			number.gameObject.AddComponent<AnimatedNumber>().AnimateTime = 1f;
+			number.gameObject.AddComponent<AnimatedNumberHUD>();
+		}
+		Action fight;
+		if(tools.Contains(",RollbackTester,") && Engine.Scenes.TryGetValue("GameScene", out fight))
+			Engine.Scenes["GameScene"] = () => { fight(); Add<RollbackTester>("RollbackTester"); };
 	}
 }

@@ -80,6 +80,7 @@ public static partial class SceneTable
 		Add<InvitationManager>("InvitationManager");
 		Add<BashSocket>("BashSocket");
 		LaunchLobbyParts();
+		LaunchFrameworkParts();
 
 		Add<LaunchScene>("LaunchScene");
 		Add<TopScene>("TopScene");

@@ -587,5 +587,6 @@ namespace UnityEngine
 		}
 
 		public static void PressGuiButton(string label) { GUI._pressed.Add(label); }
+		public static string[] GuiShown() { return GUI.Shown; }
 	}
 }
