@@ -25,12 +25,10 @@ public static class Commands
 			field.value = "";
 			field.Insert(w.Length > 2 ? w[2] : "");
 			break;
+		case "gui" when w.Length == 1: Console.WriteLine("[GUI] " + string.Join(" ", Engine.GuiShown())); break;
 		case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
 		case "alert": EtceteraAndroid.AnswerAlert(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
-		case "gui":
-			if(w.Length == 1) Console.WriteLine("[GUI] " + string.Join(" ", Engine.GuiShown()));
-			else Engine.PressGuiButton(w.Length > 2 ? w[1] + " " + w[2] : w[1]);
-			break;
+		case "gui": Engine.PressGuiButton(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
 		default: throw new ArgumentException("unknown command " + w[0]);
 		}
 	}

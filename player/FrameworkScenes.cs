@@ -1,25 +1,12 @@
-// The scene table's framework part: the support window's mail format, and the developer tools that a
-// development build's scenes hold, named by the setting GAME_DEV_TOOLS (comma-separated): the panels
-// and ByteStreamTester in the Launch scene, RollbackTester in the fight's scene.
+// The scene table's framework part: the developer tools that a development build's scenes hold,
+// named by the setting GAME_DEV_TOOLS (comma-separated): ByteStreamTester and the OnGUI panels in
+// the Launch scene, RollbackTester in the fight's scene.
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
 public static partial class SceneTable
 {
-	static void RegisterFramework()
-	{
-		Engine.Scenes["SupportPoupWindow"] = SupportWindow;
-	}
-
-	// The support window: the mail text is the format file with the log's summary in it.
-	static void SupportWindow()
-	{
-		var root = new GameObject("SupportPoupWindow");
-		root.SetActive(false);
-		root.AddComponent<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
-	}
-
 	static void LaunchFrameworkParts()
 	{
 		string tools = "," + (Environment.GetEnvironmentVariable("GAME_DEV_TOOLS") ?? "").Replace(" ", "") + ",";

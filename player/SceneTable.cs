@@ -21,7 +21,6 @@ public static partial class SceneTable
 	{
 		Engine.Scenes["Launch"] = Launch;
 		RegisterLobby();
-		RegisterFramework();
 
 		// Script execution order of the fixed step (see the fight's notes): the late pass of the
 		// previous step, rollback, input caches, input, then the ordered actions.
