@@ -23,6 +23,11 @@ public static partial class SceneTable
 		}
 		Action fight;
 		if(tools.Contains(",RollbackTester,") && Engine.Scenes.TryGetValue("GameScene", out fight))
-			Engine.Scenes["GameScene"] = () => { fight(); Add<RollbackTester>("RollbackTester"); };
+			Engine.Scenes["GameScene"] = () =>
+			{
+				fight();
+				var scenes = Resources.FindObjectsOfTypeAll(typeof(GameScene));
+				Add<RollbackTester>(((GameScene)scenes[scenes.Length - 1]).transform, "RollbackTester");
+			};
 	}
 }

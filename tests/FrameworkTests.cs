@@ -128,4 +128,50 @@ public class FrameworkTests
 			Assert.NotSame(list, ObjectPool<ReusableList<int>>.Obtain());
 		});
 	}
+
+	[Fact]
+	public void TheDevToolsTheSettingNamesRunTheirChecksAndAnswerTheirButtons()
+	{
+		var output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Play.Fresh(_ =>
+			{
+				Environment.SetEnvironmentVariable("GAME_DEV_TOOLS", "ByteStreamTester,AnimatedNumberHUD");
+				Play.Boot();
+				Environment.SetEnvironmentVariable("GAME_DEV_TOOLS", null);
+				Play.Wait(0.1f);
+				Play.Command("gui SetNumber");
+				Play.Wait(1.5f);
+				Assert.NotEqual(0, UnityEngine.Object.FindObjectOfType<AnimatedNumber>().Number);
+			});
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		string[] lines = output.ToString().Split('\n');
+		Assert.Equal(55, Array.FindAll(lines, l => l.Trim() == "True").Length);
+		Assert.DoesNotContain(lines, l => l.Trim() == "False");
+	}
+
+	[Fact]
+	public void TheRollbackTesterForcesRollbacksThatAFightWithFrameStatesReplays()
+	{
+		using(var server = new Server())
+		{
+			Play.Fresh(args =>
+			{
+				Environment.SetEnvironmentVariable("GAME_DEV_TOOLS", "RollbackTester");
+				Play.Boot(args[0]);
+				Environment.SetEnvironmentVariable("GAME_DEV_TOOLS", null);
+				FightTests.Training();
+				RollbackManager.Instance.StartFrameStateBuffer();
+				Play.Wait(1f);
+				Assert.True(RollbackManager.StartRollbackFrame > 0);
+			}, server.Url);
+		}
+	}
 }
