@@ -47,7 +47,7 @@ public class FrameworkTests
 	}
 
 	[Fact]
-	public void ACancelledLoadEndsCanceledAndFreesTheBundleForTheNext()
+	public void CancelledLoadsEndCanceledAndFreeTheBundleAndTheQueueForTheNext()
 	{
 		using(var server = new Server())
 		{
@@ -60,6 +60,12 @@ public class FrameworkTests
 				cancel.Cancel();
 				Assert.Equal(OperationStatus.Canceled, Done(load).Status);
 				Assert.Equal("Hello from the sample bundle.\n", Done(Root.BeginLoad<TextAsset>("sample", "hello")).Result.text);
+
+				// CancelAll drops what the queue holds; the queue takes the next load.
+				var queued = Root.BeginLoad<TextAsset>("sample", "info");
+				AssetBundleManager.CancelAll();
+				Assert.Equal(OperationStatus.Canceled, Done(queued).Status);
+				Assert.NotNull(Done(Root.BeginLoad<TextAsset>("sample", "info")).Result);
 			}, server.Url);
 		}
 	}

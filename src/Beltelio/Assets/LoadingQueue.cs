@@ -161,10 +161,17 @@ namespace Beltelio.Assets
 			{
 				if (CancellationToken.IsCancellationRequested)
 				{
+					// The jobs not started are reported Canceled, released and counted; scheduling stops.
 					for (int i = _schedulerIndex, c = _jobs.Count; i < c; i++)
 					{
+						var item = _jobs[i].WorkItem;
+						item.Status = JobStatus.Canceled;
+						item.Callback(item, null, null);
 						Job.Release(_jobs[i]);
+						_loadedCount++;
 					}
+					_schedulerIndex = _jobs.Count;
+					break;
 				}
 
 				var job = _jobs[_schedulerIndex];
