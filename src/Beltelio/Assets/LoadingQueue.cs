@@ -176,9 +176,7 @@ namespace Beltelio.Assets
 
 				var job = _jobs[_schedulerIndex];
 				// A cancelled job runs as well: its Load reports it Canceled at once, then it is released and counted.
-				{
-					yield return Job.Run(job);
-				}
+				yield return Job.Run(job);
 				_schedulerIndex++;
 			}
 
