@@ -117,8 +117,14 @@ public class FrameworkTests
 		});
 	}
 
+	static IEnumerator Count(Action step)
+	{
+		yield return null;
+		step();
+	}
+
 	[Fact]
-	public void CompressedTextIsRestoredAndAPoolHandsBackTheObjectsReturnedToIt()
+	public void CompressedTextIsRestoredAPoolHandsBackWhatIsReturnedAndParallelRunsAllRoutines()
 	{
 		Play.Fresh(_ =>
 		{
@@ -132,6 +138,14 @@ public class FrameworkTests
 			Assert.Empty(list);
 			Assert.Same(list, ObjectPool<ReusableList<int>>.Obtain());
 			Assert.NotSame(list, ObjectPool<ReusableList<int>>.Obtain());
+
+			// Null routines are skipped without keeping a worker slot.
+			var routines = new IEnumerator[Parallel.ParallelDegree + 1];
+			int ran = 0;
+			routines[routines.Length - 1] = Count(() => ran++);
+			Play.Boot();
+			Done(ScriptRunner.Run(Parallel.RunAll(routines)));
+			Assert.Equal(1, ran);
 		});
 	}
 

@@ -81,6 +81,7 @@ namespace Beltelio.Collections
 						var routine = routineEnumerator.Current;
 						if (routine == null)
 						{
+							_Workers++;
 							continue;
 						}
 
