@@ -55,6 +55,14 @@ public class FrameworkTests
 			{
 				Play.Boot(args[0]);
 				AssetBundleDatabase.Set("sample", 1, "http://bundles.example/bundles/sample");
+				// A scene root's own cancel reaches its loads with options too.
+				var loader = new GameObject("Loader").AddComponent<Loader>();
+				var withOptions = loader.BeginLoad<TextAsset>("sample", "hello", AssetBundleLoadOptions.Default);
+				var withBoth = loader.BeginLoad<TextAsset>("sample", "info", AssetBundleLoadOptions.Default, new CancellationToken());
+				loader.CancelLoads();
+				Assert.Equal(OperationStatus.Canceled, Done(withOptions).Status);
+				Assert.Equal(OperationStatus.Canceled, Done(withBoth).Status);
+
 				var cancel = new CancellationToken();
 				var load = Root.BeginLoad<TextAsset>("sample", "hello", cancel);
 				cancel.Cancel();
@@ -115,6 +123,14 @@ public class FrameworkTests
 			Assert.Contains(lines[2], mail);
 			Assert.Contains("Free Hearts\t5", mail);
 		});
+	}
+
+	class Loader : LaunchScene
+	{
+		public void CancelLoads()
+		{
+			CancelAllAssetsLoading();
+		}
 	}
 
 	static IEnumerator Count(Action step)

@@ -126,7 +126,7 @@ namespace Beltelio.Scene {
 			CancellationToken cancel = new CancellationToken();
 			CancelList.Add(cancel);
 						
-			var result = AssetContext.BeginLoad<TAsset>(assetBundleName, assetName, options)
+			var result = AssetContext.BeginLoad<TAsset>(assetBundleName, assetName, options, cancel)
 					.OnCompleted((load)=>{ CancelList.Remove(cancel); });
 			
 			return result;
@@ -139,7 +139,7 @@ namespace Beltelio.Scene {
 			cancellationToken.Register(()=>{ cancel.Cancel(); });
 			CancelList.Add(cancel);
 					
-			var result = AssetContext.BeginLoad<TAsset>(assetBundleName, assetName, options, cancellationToken)
+			var result = AssetContext.BeginLoad<TAsset>(assetBundleName, assetName, options, cancel)
 					.OnCompleted((load)=>{ CancelList.Remove(cancel); });
 			return result;
 		}
