@@ -82,6 +82,7 @@ public static partial class SceneTable
 		Add<InvitationManager>("InvitationManager");
 		Add<BashSocket>("BashSocket");
 		LaunchLobbyParts();
+		LaunchFrameworkParts();
 
 		Add<LaunchScene>("LaunchScene");
 		Add<TopScene>("TopScene");

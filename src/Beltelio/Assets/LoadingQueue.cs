@@ -161,17 +161,22 @@ namespace Beltelio.Assets
 			{
 				if (CancellationToken.IsCancellationRequested)
 				{
+					// The jobs not started are reported Canceled, released and counted; scheduling stops.
 					for (int i = _schedulerIndex, c = _jobs.Count; i < c; i++)
 					{
+						var item = _jobs[i].WorkItem;
+						item.Status = JobStatus.Canceled;
+						item.Callback(item, null, null);
 						Job.Release(_jobs[i]);
+						_loadedCount++;
 					}
+					_schedulerIndex = _jobs.Count;
+					break;
 				}
 
 				var job = _jobs[_schedulerIndex];
-				if (!job.WorkItem.CancellationToken.IsCancellationRequested)
-				{
-					yield return Job.Run(job);
-				}
+				// A cancelled job runs as well: its Load reports it Canceled at once, then it is released and counted.
+				yield return Job.Run(job);
 				_schedulerIndex++;
 			}
 
