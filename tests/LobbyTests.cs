@@ -400,7 +400,8 @@ public class LobbyTests
 				Assert.Equal(before.eulerAngles.y - 20f, anim.Target.localRotation.eulerAngles.y, 2);
 
 				Send("send CharacterPivot OnClick", 0.1f);
-				Assert.True(anim.Animator.GetBool(AnimBool.Attack) || anim.Animator.GetBool(AnimBool.AttackStrong));
+				int state = anim.Animator.IsInTransition(0) ? anim.Animator.GetNextAnimatorStateInfo(0).nameHash : anim.Animator.GetCurrentAnimatorStateInfo(0).nameHash;
+				Assert.True(state == AnimState.Attack || state == AnimState.AttackStrong);
 				Play.Wait(2f);
 				Send("press CharacterPivot", 0);
 				Send("drag CharacterPivot 0 30", 0);
