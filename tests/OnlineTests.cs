@@ -33,7 +33,7 @@ public class OnlineTests
 
 	// Runs the copies a frame each in turn. Their messages cross the server in real time, so the game
 	// time runs at most Speed times as fast as the clock: a packet then takes a few frames, as on a device.
-	const double Speed = 4;
+	const double Speed = 2;
 
 	static void Run(params IEnumerator[] players)
 	{

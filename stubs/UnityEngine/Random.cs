@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static int _seed = System.Environment.TickCount;
+		static int _seed = System.Guid.NewGuid().GetHashCode();
 		static System.Random _rng = new System.Random(_seed);
 
 		public static int seed
