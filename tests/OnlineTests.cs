@@ -31,21 +31,23 @@ public class OnlineTests
 		}
 	}
 
-	// Runs the copies a frame each in turn. Their messages cross the server in real time, so the game
-	// time runs at most Speed times as fast as the clock: a packet then takes a few frames, as on a device.
-	const double Speed = 2;
-
+	// Runs the copies a frame each in turn. Their messages cross the server in real time: while one of
+	// them runs the ping test or the fight, where the game times the packets, the frames keep the
+	// clock's pace; elsewhere they run four times as fast.
 	static void Run(params IEnumerator[] players)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		bool running = true;
-		for(double time = 0; running; time += Play.Frame)
+		double due = 0;
+		for(bool running = true, paced = false; running; )
 		{
-			while(time > clock.Elapsed.TotalSeconds * Speed) System.Threading.Thread.Sleep(1);
-			running = false;
-			foreach(IEnumerator player in players) running |= player.MoveNext();
+			while(due > clock.Elapsed.TotalSeconds) System.Threading.Thread.Sleep(1);
+			running = paced = false;
+			foreach(IEnumerator player in players) if(player.MoveNext()) { running = true; paced |= (bool)player.Current; }
+			due = Math.Max(due, clock.Elapsed.TotalSeconds) + (paced ? Play.Frame : Play.Frame / 4);
 		}
 	}
+
+	static bool Paced { get { return Scenes.currentMainScene == typeof(WaitingScene) || GameScene.currentState == GameState.BATTLE; } }
 
 	static IEnumerable<bool> Until(Func<bool> condition, float seconds = 20f)
 	{
@@ -54,7 +56,7 @@ public class OnlineTests
 		{
 			Assert.True(t < seconds || clock.Elapsed.TotalSeconds < seconds, "timed out");
 			Engine.Step(Play.Frame);
-			yield return true;
+			yield return Paced;
 		}
 	}
 
@@ -63,7 +65,7 @@ public class OnlineTests
 		for(float t = 0; t < seconds; t += Play.Frame)
 		{
 			Engine.Step(Play.Frame);
-			yield return true;
+			yield return Paced;
 		}
 	}
 
@@ -79,7 +81,6 @@ public class OnlineTests
 		Play.Command("input NickNameSettingWindow/UserName " + args[1]);
 		Play.Command("send NickNameSettingWindow OnOK");
 		foreach(var s in Until(() => Scenes.currentMainScene == typeof(LobiScene))) yield return s;
-		foreach(var s in Wait(2f)) yield return s;
 	}
 
 	static bool Ready { get { return SingleInstance<LobiView>.Instance != null && !SingleInstance<LobiView>.Instance.IsFading; } }
@@ -111,7 +112,7 @@ public class OnlineTests
 		foreach(var s in VsScreen((string)args[1] == "alice" ? "BOB" : "ALICE")) yield return s;
 		foreach(var s in Until(() => GameScene.currentState == GameState.BATTLE)) yield return s;
 		Assert.Null(Global.enemy.GetComponent<AutoPlayer>());
-		foreach(var s in Wait(1f)) yield return s;
+		foreach(var s in Wait(0.5f)) yield return s;
 	}
 
 	// alice walks right on the pad; each side notes where alice's fighter stands.
@@ -125,9 +126,9 @@ public class OnlineTests
 			Play.Command("press JoyMove");
 			Play.Command("drag JoyMove 30 0");
 		}
-		foreach(var s in Wait(1f)) yield return s;
+		foreach(var s in Wait(0.5f)) yield return s;
 		if(alice) Play.Command("release JoyMove");
-		foreach(var s in Wait(2f)) yield return s;
+		foreach(var s in Wait(1f)) yield return s;
 		BasePlayer fighter = alice ? Global.player : Global.enemy;
 		lock(seen) seen[(string)args[1]] = fighter.transform.position.x;
 	}
