@@ -62,11 +62,11 @@ public class ShopTests
 		Play.Until(() => saved);
 	}
 
-	// The VS World mode chosen on the play select view (LobiView.OnNext hands it to PlayGame).
+	// The lobby's Next button on the play select view, where VS World is the first mode.
 	static void PlayVsWorld()
 	{
-		var game = new NewGameParams { NewGameType = NewGameTypes.QuickMatch };
-		typeof(LobiView).GetMethod("PlayGame", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(SingleInstance<LobiView>.Instance, new object[] { game });
+		Play.Command("send LobiView OnNext");
+		Play.Wait(1f);
 	}
 
 	static int HeartIcons()
@@ -131,7 +131,7 @@ public class ShopTests
 			{
 				Lobby(args[0], args[1]);
 				Save(0, 0, 10);
-				Play.Wait(0.1f);
+				PlayVsWorld(); // character select to play select
 				PlayVsWorld();
 				HeartInSufficientWindow window = Window<HeartInSufficientWindow>();
 				Assert.StartsWith("04:", window.WaitForText.text);
