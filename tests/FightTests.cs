@@ -15,13 +15,7 @@ public class FightTests
 	// directly, or through TutorialScene.
 	internal static void Training(bool tutorial = false)
 	{
-		Play.Until(() => Scenes.GetScene<TopScene>() != null && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
-		Play.Command("send TopScene OnLoginButtonClick");
-		Play.Until(() => Scenes.GetActiveScene<NickNameSettingWindow>() != null);
-		Play.Wait(0.5f);
-		Play.Command("input NickNameSettingWindow/UserName hero");
-		Play.Command("send NickNameSettingWindow OnOK");
-		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene));
+		Play.ToLobby();
 		var master = Singleton<CharaMasterData>.Instance;
 		var session = new SessionParams { VsType = VsTypes.TrainingMode, GameType = NewGameTypes.Single };
 		session.SelfChara = master.DataList[0];

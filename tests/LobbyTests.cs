@@ -4,6 +4,7 @@ using System.Linq;
 using Beltelio;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The lobby as the player reaches it from the Launch scene, signed in against the stand-in server.
 public class LobbyTests
@@ -13,45 +14,6 @@ public class LobbyTests
 	static SessionData Session { get { return Singleton<ApplicationDataLoader>.Instance.AppData.SessionData; } }
 	static LobiView View { get { return SingleInstance<LobiView>.Instance; } }
 	static CharaData Chara(int index) { return CharaMasterData.Instance.DataList[index]; }
-
-	static string NewDataDir()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-	}
-
-	// Boots on the data folder and enters the lobby (signing in and naming the player on a first
-	// run), until character select has faded in.
-	static void EnterLobby(string server, string dataDir)
-	{
-		Play.Boot(server, dataDir);
-		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene) || Scenes.GetScene<TopScene>() != null && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
-		if(Scenes.currentMainScene != typeof(LobiScene))
-		{
-			Play.Command("send TopScene OnLoginButtonClick");
-			Play.Until(() => Scenes.GetActiveScene<NickNameSettingWindow>() != null || Scenes.currentMainScene == typeof(LobiScene));
-		}
-		if(Scenes.GetActiveScene<NickNameSettingWindow>() != null)
-		{
-			Play.Wait(0.5f);
-			Play.Command("input NickNameSettingWindow/UserName hero");
-			Play.Command("send NickNameSettingWindow OnOK");
-		}
-		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene) && Scenes.GetScene<LobiScene>().isInitialized);
-		Play.Until(() => SingleInstance<CharaSelector>.Instance.gameObject.activeSelf && !View.IsFading);
-		Play.Wait(2f); // the list springs to the character in use
-	}
-
-	static T Window<T>() where T : WindowSceneRoot
-	{
-		Play.Until(() => Scenes.GetActiveScene<T>() != null);
-		Play.Wait(0.5f);
-		return Scenes.GetActiveScene<T>();
-	}
-
-	static void Closed<T>() where T : WindowSceneRoot
-	{
-		Play.Until(() => Scenes.GetActiveScene<T>() == null);
-	}
 
 	static void Send(string line, float wait = 1f)
 	{

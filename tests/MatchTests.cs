@@ -3,24 +3,12 @@ using System.IO;
 using Beltelio;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Fights against the CPU: the waiting room's fallback, the VS screen, the fight and the result screen.
 public class MatchTests
 {
 	static SceneManager Scenes { get { return Singleton<SceneManager>.Instance; } }
-
-	// A first run up to the lobby, signed in and named.
-	static void EnterLobby(string server, string dataDir = null)
-	{
-		Play.Boot(server, dataDir);
-		Play.Until(() => Scenes.GetScene<TopScene>() != null && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
-		Play.Command("send TopScene OnLoginButtonClick");
-		Play.Until(() => Scenes.GetActiveScene<NickNameSettingWindow>() != null);
-		Play.Wait(0.5f);
-		Play.Command("input NickNameSettingWindow/UserName hero");
-		Play.Command("send NickNameSettingWindow OnOK");
-		Play.Until(() => InLobby);
-	}
 
 	// The lobby's Next button twice: to the play modes, then VS World (the first mode).
 	static void VsWorld()

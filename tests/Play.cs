@@ -1,5 +1,5 @@
-// Test helper: boots the game as the player does (the same scene table) on a fresh data folder and
-// steps the frame loop without sleeping.
+// Test helper: boots the game as the player does (the same scene table) on a fresh data folder,
+// steps the frame loop without sleeping, and walks the start-up into the lobby.
 using System;
 using System.IO;
 using System.Reflection;
@@ -68,6 +68,54 @@ public static class Play
 			if(name.Name != "Game" && name.Name != "Player") return null;
 			return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
 		}
+	}
+
+	static SceneManager Scenes { get { return Beltelio.Singleton<SceneManager>.Instance; } }
+
+	public static string NewDataDir()
+	{
+		return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	}
+
+	// Boots on the data folder (a new one if none is given) and enters the lobby.
+	public static void EnterLobby(string server, string dataDir = null)
+	{
+		Boot(server, dataDir);
+		ToLobby();
+	}
+
+	// From the Launch scene into the lobby (signing in and naming the player on a first run), until
+	// character select has faded in.
+	public static void ToLobby()
+	{
+		Until(() => Scenes.currentMainScene == typeof(LobiScene) || Scenes.GetScene<TopScene>() != null && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
+		if(Scenes.currentMainScene != typeof(LobiScene))
+		{
+			Command("send TopScene OnLoginButtonClick");
+			Until(() => Scenes.GetActiveScene<NickNameSettingWindow>() != null || Scenes.currentMainScene == typeof(LobiScene));
+		}
+		if(Scenes.GetActiveScene<NickNameSettingWindow>() != null)
+		{
+			Wait(0.5f);
+			Command("input NickNameSettingWindow/UserName hero");
+			Command("send NickNameSettingWindow OnOK");
+		}
+		Until(() => Scenes.currentMainScene == typeof(LobiScene) && Scenes.GetScene<LobiScene>().isInitialized);
+		Until(() => SingleInstance<CharaSelector>.Instance.gameObject.activeSelf && !SingleInstance<LobiView>.Instance.IsFading);
+		Wait(2f); // the list springs to the character in use
+	}
+
+	// Runs frames until the window T is open (popped up).
+	public static T Window<T>() where T : WindowSceneRoot
+	{
+		Until(() => Scenes.GetActiveScene<T>() != null);
+		Wait(0.5f);
+		return Scenes.GetActiveScene<T>();
+	}
+
+	public static void Closed<T>() where T : WindowSceneRoot
+	{
+		Until(() => Scenes.GetActiveScene<T>() == null);
 	}
 
 	public static void Command(string line)

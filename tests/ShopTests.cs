@@ -6,6 +6,7 @@ using System.Reflection;
 using Beltelio;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Hearts, coins and the coin shop, run from the lobby against the stand-in server and billing.
 public class ShopTests
@@ -14,41 +15,6 @@ public class ShopTests
 	static UserData User { get { return Singleton<ApplicationDataLoader>.Instance.AppData.UserData; } }
 	static SessionData Session { get { return Singleton<ApplicationDataLoader>.Instance.AppData.SessionData; } }
 	static InfoHeart Hearts { get { return SingleInstance<TopbarView>.Instance.InfoHeart; } }
-
-	// A run up to the lobby: the first signs in and names the player, a later one goes straight there.
-	static void Lobby(string server, string dataDir)
-	{
-		bool first = !Directory.Exists(dataDir);
-		Play.Boot(server, dataDir);
-		if(first)
-		{
-			Play.Until(() => Scenes.GetScene<TopScene>() != null && Scenes.GetScene<TopScene>().LoginButton.activeSelf);
-			Play.Command("send TopScene OnLoginButtonClick");
-			Play.Until(() => Scenes.GetActiveScene<NickNameSettingWindow>() != null);
-			Play.Command("input NickNameSettingWindow/UserName hero");
-			Play.Command("send NickNameSettingWindow OnOK");
-		}
-		Play.Until(() => Scenes.currentMainScene == typeof(LobiScene) && !SingleInstance<LobiView>.Instance.IsFading);
-		Play.Wait(0.1f);
-	}
-
-	static string NewDataDir()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-	}
-
-	// Runs frames until the window T is open (popped up).
-	static T Window<T>() where T : WindowSceneRoot
-	{
-		Play.Until(() => Scenes.GetActiveScene<T>() != null);
-		Play.Wait(0.5f);
-		return Scenes.GetActiveScene<T>();
-	}
-
-	static void Closed<T>() where T : WindowSceneRoot
-	{
-		Play.Until(() => Scenes.GetActiveScene<T>() == null);
-	}
 
 	// Saved hearts, coins and the time the heart clock counts from, as start-up loads them.
 	static void Save(int freeHearts, int coins, double secondsAgo)
@@ -89,13 +55,13 @@ public class ShopTests
 			string dataDir = NewDataDir();
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Assert.Equal(5, User.TotalHearts());
 				Save(0, 0, 650);
 			}, server.Url, dataDir);
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				StaminaManager stamina = Singleton<StaminaManager>.Instance;
 				Assert.Equal(2, User.TotalHearts());
 				Assert.Equal(2, HeartIcons());
@@ -115,7 +81,7 @@ public class ShopTests
 			}, server.Url, dataDir);
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Assert.Equal(0, User.TotalHearts());
 				Assert.StartsWith("04:", Hearts.TimerLabel.text);
 			}, server.Url, dataDir);
@@ -129,7 +95,7 @@ public class ShopTests
 		{
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Save(0, 0, 10);
 				PlayVsWorld(); // character select to play select
 				PlayVsWorld();
@@ -169,7 +135,7 @@ public class ShopTests
 			string dataDir = NewDataDir();
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Save(5, 1000, 0);
 				Play.Command("send MenuPanelView OnExchange");
 				Window<ExchangeHeartWindow>();
@@ -191,7 +157,7 @@ public class ShopTests
 			}, server.Url, dataDir);
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Assert.Equal(600, User.TotalCoins());
 				Assert.Equal(10, User.TotalHearts());
 			}, server.Url, dataDir);
@@ -206,7 +172,7 @@ public class ShopTests
 			string dataDir = NewDataDir();
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Assert.True(Singleton<ShopManager>.Instance.IsInitSuccess);
 				Scenes.AddScene<CoinInSufficientWindow>();
 				Window<CoinInSufficientWindow>();
@@ -231,7 +197,7 @@ public class ShopTests
 			}, server.Url, dataDir);
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Assert.Equal(5500, User.TotalCoins());
 			}, server.Url, dataDir);
 		}
@@ -245,20 +211,20 @@ public class ShopTests
 			string dataDir = NewDataDir();
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Assert.Equal(0, User.TotalCoins());
 			}, server.Url, dataDir);
 			Play.Fresh(args =>
 			{
 				Billing(false, "coin_1000");
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Assert.Equal(1000, User.PaidCoins);
 				Assert.True(Singleton<ShopManager>.Instance.IsInitSuccess);
 				Assert.Empty((List<string>)typeof(GoogleIAB).GetField("owned", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
 			}, server.Url, dataDir);
 			Play.Fresh(args =>
 			{
-				Lobby(args[0], args[1]);
+				EnterLobby(args[0], args[1]);
 				Assert.Equal(1000, User.TotalCoins());
 			}, server.Url, dataDir);
 		}

@@ -3,20 +3,13 @@ using System.IO;
 using Beltelio;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The start-up as TopScene runs it from the Launch scene, against the stand-in server.
 public class StartupTests
 {
 	static SceneManager Scenes { get { return Singleton<SceneManager>.Instance; } }
 	static UserData User { get { return Singleton<ApplicationDataLoader>.Instance.AppData.UserData; } }
-
-	// Runs frames until the window T is open (popped up).
-	static T Window<T>() where T : WindowSceneRoot
-	{
-		Play.Until(() => Scenes.GetActiveScene<T>() != null);
-		Play.Wait(0.5f);
-		return Scenes.GetActiveScene<T>();
-	}
 
 	// A first run up to the nickname window: silent sign-in fails, the login button signs in.
 	static void SignIn()
