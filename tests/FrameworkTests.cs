@@ -168,12 +168,7 @@ public class FrameworkTests
 	[Fact]
 	public void TheDevToolsTheSettingNamesRunTheirChecksAndAnswerTheirButtons()
 	{
-		var output = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(output);
-		try
-		{
-			Play.Fresh(_ =>
+		string output = Play.Output(() => Play.Fresh(_ =>
 			{
 				Environment.SetEnvironmentVariable("GAME_DEV_TOOLS", "ByteStreamTester,AnimatedNumberHUD");
 				Play.Boot();
@@ -182,13 +177,8 @@ public class FrameworkTests
 				Play.Command("gui SetNumber");
 				Play.Wait(1.5f);
 				Assert.NotEqual(0, UnityEngine.Object.FindObjectOfType<AnimatedNumber>().Number);
-			});
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		string[] lines = output.ToString().Split('\n');
+			}));
+		string[] lines = output.Split('\n');
 		Assert.Equal(55, Array.FindAll(lines, l => l.Trim() == "True").Length);
 		Assert.DoesNotContain(lines, l => l.Trim() == "False");
 	}

@@ -23,23 +23,6 @@ public class LobbyTests
 
 	static string ShopItem { get { return SingleInstance<NavBarShop>.Instance.ShopItem.name; } }
 
-	// What the game prints while body runs.
-	static string Output(Action body)
-	{
-		var output = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(output);
-		try
-		{
-			body();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return output.ToString();
-	}
-
 	[Fact]
 	public void DraggingOrTappingACharacterSelectsItAndShowsItsBackgroundNameStatsAndCostumes()
 	{

@@ -107,56 +107,46 @@ public class MatchTests
 	{
 		using(var server = new Server("--STATUS_MATCHINGTIMEOUT", "1"))
 		{
-			string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-			var output = new StringWriter();
-			TextWriter console = Console.Out;
-			Console.SetOut(output);
-			try
+			string dataDir = NewDataDir();
+			string output = Play.Output(() => Play.Fresh(args =>
 			{
-				Play.Fresh(args =>
-				{
-					EnterLobby(args[0], args[1]);
-					var data = Singleton<ApplicationDataLoader>.Instance.AppData;
-					int coins = data.UserData.FreeCoins, hearts = data.UserData.TotalHearts();
-					FightCpu();
-					GameScene.Win(1500, 800, 2000);
-					Play.Until(() => InLobby, 20);
-					var result = SingleInstance<ResultView>.Instance;
-					Assert.Equal(4300, result.TotalPoint.Number);
-					Assert.Equal(43, result.TotalCoin.Number);
-					Assert.Equal(coins + 43, data.UserData.FreeCoins);
-					Assert.Equal(new[] { 1, 1, 1, 4300, 0 }, new[] { data.SessionData.WordBattles, data.SessionData.WorldWins,
-						data.SessionData.WStreakWins, data.SessionData.WHighScore, data.SessionData.FriendBattles });
-					Assert.Equal(hearts - 1, data.UserData.TotalHearts());
-					Play.Command("send LobiView OnChange");
-					Play.Until(() => InLobby);
-					Assert.False(result.gameObject.activeSelf);
-					Assert.True(SingleInstance<CharaSelector>.Instance.gameObject.activeSelf);
-				}, server.Url, dataDir);
-				Assert.Contains("[PlayGames] Score 4300 posted", output.ToString());
-				Assert.Contains("[PlayGames] Achievement", output.ToString());
-				Assert.Contains("[ResultView]: Save data to clound success=True", output.ToString());
+				EnterLobby(args[0], args[1]);
+				var data = Singleton<ApplicationDataLoader>.Instance.AppData;
+				int coins = data.UserData.FreeCoins, hearts = data.UserData.TotalHearts();
+				FightCpu();
+				GameScene.Win(1500, 800, 2000);
+				Play.Until(() => InLobby, 20);
+				var result = SingleInstance<ResultView>.Instance;
+				Assert.Equal(4300, result.TotalPoint.Number);
+				Assert.Equal(43, result.TotalCoin.Number);
+				Assert.Equal(coins + 43, data.UserData.FreeCoins);
+				Assert.Equal(new[] { 1, 1, 1, 4300, 0 }, new[] { data.SessionData.WordBattles, data.SessionData.WorldWins,
+					data.SessionData.WStreakWins, data.SessionData.WHighScore, data.SessionData.FriendBattles });
+				Assert.Equal(hearts - 1, data.UserData.TotalHearts());
+				Play.Command("send LobiView OnChange");
+				Play.Until(() => InLobby);
+				Assert.False(result.gameObject.activeSelf);
+				Assert.True(SingleInstance<CharaSelector>.Instance.gameObject.activeSelf);
+			}, server.Url, dataDir));
+			Assert.Contains("[PlayGames] Score 4300 posted", output);
+			Assert.Contains("[PlayGames] Achievement", output);
+			Assert.Contains("[ResultView]: Save data to clound success=True", output);
 
-				Play.Fresh(args =>
-				{
-					Play.Boot(args[0], args[1]);
-					Play.Until(() => InLobby, 20);
-					var data = Singleton<ApplicationDataLoader>.Instance.AppData;
-					Assert.Equal(AppData.CreateDefaultAppData().UserData.FreeCoins + 43, data.UserData.FreeCoins);
-					Assert.Equal(1, data.SessionData.WorldWins);
-					FightCpu();
-					GameScene.Lose(0, 0, 0);
-					Play.Until(() => InLobby, 20);
-					Assert.Equal(new[] { 2, 1, 0 }, new[] { data.SessionData.WordBattles, data.SessionData.WorldWins, data.SessionData.WStreakWins });
-					Assert.Equal("score_num_0", SingleInstance<ResultView>.Instance.TotalCoin.GetComponentInChildren<UISprite>().spriteName);
-					Play.Command("send LobiView OnRetry");
-					Play.Until(() => Scenes.currentMainScene == typeof(WaitingScene));
-				}, server.Url, dataDir);
-			}
-			finally
+			Play.Fresh(args =>
 			{
-				Console.SetOut(console);
-			}
+				Play.Boot(args[0], args[1]);
+				Play.Until(() => InLobby, 20);
+				var data = Singleton<ApplicationDataLoader>.Instance.AppData;
+				Assert.Equal(AppData.CreateDefaultAppData().UserData.FreeCoins + 43, data.UserData.FreeCoins);
+				Assert.Equal(1, data.SessionData.WorldWins);
+				FightCpu();
+				GameScene.Lose(0, 0, 0);
+				Play.Until(() => InLobby, 20);
+				Assert.Equal(new[] { 2, 1, 0 }, new[] { data.SessionData.WordBattles, data.SessionData.WorldWins, data.SessionData.WStreakWins });
+				Assert.Equal("score_num_0", SingleInstance<ResultView>.Instance.TotalCoin.GetComponentInChildren<UISprite>().spriteName);
+				Play.Command("send LobiView OnRetry");
+				Play.Until(() => Scenes.currentMainScene == typeof(WaitingScene));
+			}, server.Url, dataDir);
 		}
 	}
 }

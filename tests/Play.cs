@@ -118,6 +118,23 @@ public static class Play
 		Until(() => Scenes.GetActiveScene<T>() == null);
 	}
 
+	// What the game prints while body runs.
+	public static string Output(Action body)
+	{
+		var output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			body();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return output.ToString();
+	}
+
 	public static void Command(string line)
 	{
 		Commands.Run(line.Split(new[] { ' ' }, 3));

@@ -96,25 +96,15 @@ public class StartupTests
 	{
 		using(var server = new Server("--STATUS_VERSION", "1.0.1"))
 		{
-			var output = new StringWriter();
-			TextWriter console = Console.Out;
-			Console.SetOut(output);
-			try
+			string output = Play.Output(() => Play.Fresh(args =>
 			{
-				Play.Fresh(args =>
-				{
-					Play.Boot(args[0]);
-					SignIn();
-					Window<DownLoadWindow>();
-					Play.Command("send DownLoadWindow OnOK");
-					Play.Until(() => Engine.QuitRequested);
-				}, server.Url);
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			Assert.Contains("OpenURL: https://play.google.com/store/apps/details", output.ToString());
+				Play.Boot(args[0]);
+				SignIn();
+				Window<DownLoadWindow>();
+				Play.Command("send DownLoadWindow OnOK");
+				Play.Until(() => Engine.QuitRequested);
+			}, server.Url));
+			Assert.Contains("OpenURL: https://play.google.com/store/apps/details", output);
 		}
 	}
 
