@@ -17,10 +17,7 @@ public static partial class SceneTable
 	// Training's way in: a tutorial page over the character's background, then GameScene.
 	static void Tutorial()
 	{
-		var root = new GameObject("TutorialScene");
-		root.SetActive(false);
-		root.AddComponent<TutorialScene>();
-		Add<TutorialAnim>(root.transform, "TutorialAnim");
+		Add<TutorialAnim>(Root<TutorialScene>().transform, "TutorialAnim");
 	}
 
 	// A character model as the fight takes it: the Animator runs the fighters' controller, the bones
@@ -43,10 +40,8 @@ public static partial class SceneTable
 
 	static void Game()
 	{
-		var root = new GameObject("GameScene");
-		root.SetActive(false);
-		var scene = root.AddComponent<GameScene>();
-		Transform r = root.transform;
+		var scene = Root<GameScene>();
+		Transform r = scene.transform;
 		Transform prefabs = Holder("Prefabs");
 		prefabs.parent = r;
 

@@ -31,7 +31,7 @@ public static partial class SceneTable
 	// The profile: one number a stat, drawn with digit sprites.
 	static void LobbyProfileWindow()
 	{
-		var window = Window<ProfileWindow>();
+		var window = Root<ProfileWindow>();
 		GameObject digit = Digit(window.transform);
 		foreach(var field in typeof(ProfileWindow).GetFields())
 		{
@@ -45,17 +45,14 @@ public static partial class SceneTable
 	// The support mail: its text format, where the log goes at {0}.
 	static void LobbySupportWindow()
 	{
-		Window<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
+		Root<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
 	}
 
 
 	// The lobby: its views, each reached through SingleInstance, under the scene root (saved inactive).
 	static void Lobby()
 	{
-		var root = new GameObject("LobiScene");
-		root.SetActive(false);
-		root.AddComponent<LobiScene>();
-		Transform r = root.transform;
+		Transform r = Root<LobiScene>().transform;
 		Transform prefabs = Holder("Prefabs");
 		prefabs.parent = r;
 		GameObject digit = Add<UISprite>(prefabs, "NumberSprite").gameObject;
@@ -63,7 +60,9 @@ public static partial class SceneTable
 		Add<LobiView>(r, "LobiView");
 		Add<MenuPanelView>(r, "MenuPanelView");
 		Add<BackgroundView>(r, "BackgroundView");
-		Add<ResultView>(r, "ResultView").gameObject.AddComponent<UIPanel>();
+		var result = Add<ResultView>(r, "ResultView");
+		result.gameObject.AddComponent<UIPanel>();
+		Result(result);
 		Add<CharaTextAnim>(r, "CharaTextAnim");
 		Add<EffectUI>(r, "EffectUI");
 		var shop = Add<NavBarShop>(r, "NavBarShop");

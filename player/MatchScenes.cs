@@ -1,5 +1,5 @@
 // The scene table's match part: the waiting room (WaitingScene), the VS screen (MatchingScene) and
-// what the lobby's result screen (ResultView) needs beyond the lobby's builder.
+// the counters of the lobby's result screen (ResultView).
 using UnityEngine;
 
 public static partial class SceneTable
@@ -8,26 +8,19 @@ public static partial class SceneTable
 	{
 		Engine.Scenes["WaitingScene"] = Waiting;
 		Engine.Scenes["MatchingScene"] = Matching;
-		System.Action lobby = Engine.Scenes["LobiScene"];
-		Engine.Scenes["LobiScene"] = () => { lobby(); Result(); };
 	}
 
 	// The waiting room: the progress bar and the tutorial pages shown while matching.
 	static void Waiting()
 	{
-		var root = new GameObject("WaitingScene");
-		root.SetActive(false);
-		root.AddComponent<WaitingScene>();
-		Add<TutorialAnim>(root.transform, "TutorialAnim");
+		Add<TutorialAnim>(Root<WaitingScene>().transform, "TutorialAnim");
 	}
 
 	// The VS screen: both players' info (name, wins, high score) at the bottom corners, their
 	// avatars, and the two models in front of a 3D camera, placed by character type.
 	static void Matching()
 	{
-		var root = new GameObject("MatchingScene");
-		root.SetActive(false);
-		root.AddComponent<MatchingScene>();
+		var root = Root<MatchingScene>().gameObject;
 		var anim = root.AddComponent<MatchingAnim>();
 		anim.UIPanels = new[] { root.AddComponent<UIPanel>() };
 		Transform r = root.transform;
@@ -61,10 +54,8 @@ public static partial class SceneTable
 	}
 
 	// The result screen's counters (a NumberImage each) under the lobby's ResultView.
-	static void Result()
+	static void Result(ResultView result)
 	{
-		ResultView result = null;
-		foreach(ResultView v in Resources.FindObjectsOfTypeAll(typeof(ResultView))) if(v.transform.root.name == "LobiScene") result = v;
 		Transform r = result.transform;
 		GameObject digit = Digit(r);
 		result.BashPoint = Counter(r, "BashPoint", digit);

@@ -88,6 +88,14 @@ public static partial class SceneTable
 		Add<TopScene>("TopScene");
 	}
 
+	// A scene's or window's root, saved inactive, holding the component of the scene's name.
+	static T Root<T>() where T : Component
+	{
+		var root = new GameObject(typeof(T).Name);
+		root.SetActive(false);
+		return root.AddComponent<T>();
+	}
+
 	static T Add<T>(string name) where T : Component
 	{
 		return new GameObject(name).AddComponent<T>();

@@ -7,11 +7,11 @@ public static partial class SceneTable
 {
 	static void RegisterShop()
 	{
-		Engine.Scenes["HeartInSufficientWindow"] = () => StaminaItems(Window<HeartInSufficientWindow>());
-		Engine.Scenes["ExchangeHeartWindow"] = () => StaminaItems(Window<ExchangeHeartWindow>());
+		Engine.Scenes["HeartInSufficientWindow"] = () => StaminaItems(Root<HeartInSufficientWindow>());
+		Engine.Scenes["ExchangeHeartWindow"] = () => StaminaItems(Root<ExchangeHeartWindow>());
 		Engine.Scenes["BuyCoinWindow"] = () =>
 		{
-			var window = Window<BuyCoinWindow>();
+			var window = Root<BuyCoinWindow>();
 			GameObject digit = Digit(window.transform);
 			for(int i = 0; i < 3; i++)
 			{
@@ -20,14 +20,6 @@ public static partial class SceneTable
 				(item.Quantity = Add<NumberImage>(item.transform, "Quantity")).numberSpritePrefab = digit;
 			}
 		};
-	}
-
-	// The window's scene root, saved inactive.
-	static T Window<T>() where T : Component
-	{
-		var root = new GameObject(typeof(T).Name);
-		root.SetActive(false);
-		return root.AddComponent<T>();
 	}
 
 	static void StaminaItems(Component window)
