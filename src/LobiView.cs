@@ -387,6 +387,7 @@ public class LobiView : MonoBehaviour
                 StartCoroutine(IEFadeInInvitePlayMode(onComplete));
                 break;
             default:
+                _state = LobiViewStates.CharaSelect;
                 StartCoroutine(IEFadeIn(onComplete));
                 break;
         }

@@ -956,6 +956,7 @@ public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 		
 		//ブレられて変なことしないように
 		_rivalCharaData = Singleton<CharaMasterData>.Instance.Find(charId);
+		_rivalCharaData = new CharaData(_rivalCharaData);
 		_rivalCharaData.TexId = texId;
 
 			_rivalNickName = System.Text.Encoding.Default.GetString(nickName);

@@ -104,12 +104,32 @@ public class OnlineTests
 		Assert.Equal(rival, Scenes.GetActiveScene<MatchingScene>().GetComponent<MatchingAnim>().RivalName.text);
 	}
 
-	// Both choose VS World and reach the fight against each other.
-	static IEnumerable<bool> Fight(object[] args)
+	// Both choose VS World (the same character, bob in costume 1), or alice invites bob to a friend
+	// match and bob accepts, and they reach the fight against each other.
+	static IEnumerable<bool> Fight(object[] args, bool friend = false)
 	{
+		bool alice = (string)args[1] == "alice";
 		foreach(var s in Lobby(args)) yield return s;
-		foreach(var s in Next(2)) yield return s;
-		foreach(var s in VsScreen((string)args[1] == "alice" ? "BOB" : "ALICE")) yield return s;
+		if(!alice && !friend) SingleInstance<LobiView>.Instance.CharaData.TexId = 1;
+		if(!friend) foreach(var s in Next(2)) yield return s;
+		else if(alice) { foreach(var s in Until(() => Ready)) yield return s; Invite(); }
+		else
+		{
+			foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() != null)) yield return s;
+			foreach(var s in Wait(0.5f)) yield return s;
+			Play.Command("send InvArrivedWindow OnOK");
+			foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() == null)) yield return s;
+			foreach(var s in Next(1)) yield return s;
+		}
+		foreach(var s in VsScreen(alice ? "BOB" : "ALICE")) yield return s;
+		if(!friend)
+		{
+			var worn = new List<string>();
+			var models = Scenes.GetActiveScene<MatchingScene>().GetComponent<MatchingAnim>().Pivot;
+			foreach(var model in models.GetComponentsInChildren<SkinnedMeshRenderer>()) worn.Add(model.material.name);
+			Assert.Contains(worn, name => name.Contains("_0"));
+			Assert.Contains(worn, name => name.Contains("_1"));
+		}
 		foreach(var s in Until(() => GameScene.currentState == GameState.BATTLE)) yield return s;
 		Assert.Null(Global.enemy.GetComponent<AutoPlayer>());
 		foreach(var s in Wait(0.5f)) yield return s;
@@ -133,14 +153,26 @@ public class OnlineTests
 		lock(seen) seen[(string)args[1]] = fighter.transform.position.x;
 	}
 
-	// bob quits the game mid-fight; alice fights on against the CPU.
+	// bob quits the game mid-fight. In VS World alice fights on against the CPU; a friend match
+	// (args[2]) ends with the disconnection popup, and after it the lobby goes on to the mode select.
 	static IEnumerable<bool> Quitting(object[] args)
 	{
-		foreach(var s in Fight(args)) yield return s;
+		bool friend = (bool)args[2];
+		foreach(var s in Fight(args, friend)) yield return s;
 		if((string)args[1] == "bob")
 		{
 			Application.Quit();
 			Engine.Reset();
+			yield break;
+		}
+		if(friend)
+		{
+			foreach(var s in Until(() => Scenes.GetActiveScene<ErrorPoupWindow>() != null)) yield return s;
+			foreach(var s in Wait(0.5f)) yield return s;
+			Play.Command("send ErrorPoupWindow Close");
+			foreach(var s in Next(1)) yield return s;
+			foreach(var s in Until(() => Ready)) yield return s;
+			Assert.Equal(LobiViewStates.PlaySelect, SingleInstance<LobiView>.Instance.ViewState);
 			yield break;
 		}
 		foreach(var s in Until(() => Global.enemy.GetComponent<AutoPlayer>() != null)) yield return s;
@@ -201,7 +233,11 @@ public class OnlineTests
 	{
 		using(var server = new Server())
 		{
-			Run(Load(Quitting, server.Url, "alice"), Load(Quitting, server.Url, "bob"));
+			Run(Load(Quitting, server.Url, "alice", false), Load(Quitting, server.Url, "bob", false));
+		}
+		using(var server = new Server())
+		{
+			Run(Load(Quitting, server.Url, "alice", true), Load(Quitting, server.Url, "bob", true));
 		}
 	}
 
