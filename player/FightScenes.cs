@@ -118,6 +118,8 @@ public static partial class SceneTable
 		var attack = button.gameObject.AddComponent<JoyAttack>();
 		attack.button = button.thumb = Point(button.transform, "Thumb", Vector3.zero);
 		attack.Manager = scene.inputSourceManager;
+
+		if(DevTool("RollbackTester")) Add<RollbackTester>(r, "RollbackTester");
 	}
 
 	// A fighter: the player's own components with its tuning (the inspector values), the pivots the

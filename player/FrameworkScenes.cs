@@ -7,27 +7,27 @@ using Object = UnityEngine.Object;
 
 public static partial class SceneTable
 {
+	// The tools the setting names, as read at launch.
+	static string _devTools;
+
+	static bool DevTool(string name)
+	{
+		return _devTools.Contains("," + name + ",");
+	}
+
 	static void LaunchFrameworkParts()
 	{
-		string tools = "," + (Environment.GetEnvironmentVariable("GAME_DEV_TOOLS") ?? "").Replace(" ", "") + ",";
-		if(tools.Contains(",ByteStreamTester,")) Add<ByteStreamTester>("ByteStreamTester");
-		if(tools.Contains(",BaseHUD,")) Add<BaseHUD>("BaseHUD");
-		if(tools.Contains(",SoundHUD,")) Add<SoundHUD>("SoundHUD");
-		if(tools.Contains(",PurchaseHUD,")) Add<PurchaseHUD>("PurchaseHUD").purchase = Object.FindObjectOfType<PurchaseManager>();
-		if(tools.Contains(",AnimatedNumberHUD,"))
+		_devTools = "," + (Environment.GetEnvironmentVariable("GAME_DEV_TOOLS") ?? "").Replace(" ", "") + ",";
+		if(DevTool("ByteStreamTester")) Add<ByteStreamTester>("ByteStreamTester");
+		if(DevTool("BaseHUD")) Add<BaseHUD>("BaseHUD");
+		if(DevTool("SoundHUD")) Add<SoundHUD>("SoundHUD");
+		if(DevTool("PurchaseHUD")) Add<PurchaseHUD>("PurchaseHUD").purchase = Object.FindObjectOfType<PurchaseManager>();
+		if(DevTool("AnimatedNumberHUD"))
 		{
 			var number = Add<NumberImage>("AnimatedNumberHUD");
 			number.numberSpritePrefab = Add<UISprite>(number.transform, "NumberSprite").gameObject;
 			number.gameObject.AddComponent<AnimatedNumber>().AnimateTime = 1f;
 			number.gameObject.AddComponent<AnimatedNumberHUD>();
 		}
-		Action fight;
-		if(tools.Contains(",RollbackTester,") && Engine.Scenes.TryGetValue("GameScene", out fight))
-			Engine.Scenes["GameScene"] = () =>
-			{
-				fight();
-				var scenes = Resources.FindObjectsOfTypeAll(typeof(GameScene));
-				Add<RollbackTester>(((GameScene)scenes[scenes.Length - 1]).transform, "RollbackTester");
-			};
 	}
 }
