@@ -48,21 +48,19 @@ public static partial class SceneTable
 		Root<SupportPoupWindow>().TextFormat = Text("Datas/SupportMailFormat");
 	}
 
-
 	// The lobby: its views, each reached through SingleInstance, under the scene root (saved inactive).
 	static void Lobby()
 	{
 		Transform r = Root<LobiScene>().transform;
-		Transform prefabs = Holder("Prefabs");
-		prefabs.parent = r;
-		GameObject digit = Add<UISprite>(prefabs, "NumberSprite").gameObject;
+		GameObject digit = Digit(r);
+		Transform prefabs = digit.transform.parent;
 
 		Add<LobiView>(r, "LobiView");
 		Add<MenuPanelView>(r, "MenuPanelView");
 		Add<BackgroundView>(r, "BackgroundView");
 		var result = Add<ResultView>(r, "ResultView");
 		result.gameObject.AddComponent<UIPanel>();
-		Result(result);
+		Result(result, digit);
 		Add<CharaTextAnim>(r, "CharaTextAnim");
 		Add<EffectUI>(r, "EffectUI");
 		var shop = Add<NavBarShop>(r, "NavBarShop");

@@ -53,11 +53,10 @@ public static partial class SceneTable
 		UICameras();
 	}
 
-	// The result screen's counters (a NumberImage each) under the lobby's ResultView.
-	static void Result(ResultView result)
+	// The result screen's counters (a NumberImage each, cloning the lobby's digit) under the lobby's ResultView.
+	static void Result(ResultView result, GameObject digit)
 	{
 		Transform r = result.transform;
-		GameObject digit = Digit(r);
 		result.BashPoint = Counter(r, "BashPoint", digit);
 		result.TimeBonus = Counter(r, "TimeBonus", digit);
 		result.WinBonus = Counter(r, "WinBonus", digit);
