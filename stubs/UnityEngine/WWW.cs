@@ -65,7 +65,7 @@ namespace UnityEngine
 		{
 			this.url = url;
 			Action check = () => {
-				if (_error == null && crc != 0 && Caching.Crc32(_bytes) != crc) {
+				if (_error == null && crc != 0 && System.IO.Hashing.Crc32.HashToUInt32(_bytes) != crc) {
 					_error = "CRC mismatch";
 					_bytes = new byte[0];
 					File.Delete(cacheFile);
@@ -115,16 +115,6 @@ namespace UnityEngine
 		{
 			var hash = System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(url));
 			return Path.Combine(Engine.DataDir, "Cache", Convert.ToHexString(hash) + "_" + version);
-		}
-
-		internal static uint Crc32(byte[] data)
-		{
-			uint crc = 0xFFFFFFFF;
-			foreach (var b in data) {
-				crc ^= b;
-				for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
-			}
-			return ~crc;
 		}
 	}
 }
