@@ -115,10 +115,7 @@ public class OnlineTests
 		else if(alice) { foreach(var s in Until(() => Ready)) yield return s; Invite(); }
 		else
 		{
-			foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() != null)) yield return s;
-			foreach(var s in Wait(0.5f)) yield return s;
-			Play.Command("send InvArrivedWindow OnOK");
-			foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() == null)) yield return s;
+			foreach(var s in Answer("OnOK")) yield return s;
 			foreach(var s in Next(1)) yield return s;
 		}
 		foreach(var s in VsScreen(alice ? "BOB" : "ALICE")) yield return s;
@@ -167,9 +164,7 @@ public class OnlineTests
 		}
 		if(friend)
 		{
-			foreach(var s in Until(() => Scenes.GetActiveScene<ErrorPoupWindow>() != null)) yield return s;
-			foreach(var s in Wait(0.5f)) yield return s;
-			Play.Command("send ErrorPoupWindow Close");
+			foreach(var s in ClosePopup()) yield return s;
 			foreach(var s in Next(1)) yield return s;
 			foreach(var s in Until(() => Ready)) yield return s;
 			Assert.Equal(LobiViewStates.PlaySelect, SingleInstance<LobiView>.Instance.ViewState);
@@ -177,6 +172,24 @@ public class OnlineTests
 		}
 		foreach(var s in Until(() => Global.enemy.GetComponent<AutoPlayer>() != null)) yield return s;
 		Assert.Equal(GameState.BATTLE, GameScene.currentState);
+	}
+
+	// The disconnection popup, closed once it has popped up.
+	static IEnumerable<bool> ClosePopup()
+	{
+		foreach(var s in Until(() => Scenes.GetActiveScene<ErrorPoupWindow>() != null)) yield return s;
+		foreach(var s in Wait(0.5f)) yield return s;
+		Play.Command("send ErrorPoupWindow Close");
+	}
+
+	// bob's answer to alice's invitation (the window's button Close or OnOK), once it shows who invites.
+	static IEnumerable<bool> Answer(string button)
+	{
+		foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() != null)) yield return s;
+		foreach(var s in Wait(0.5f)) yield return s;
+		Assert.Equal("from alice", Scenes.GetActiveScene<InvArrivedWindow>().InviterName.text);
+		Play.Command("send InvArrivedWindow " + button);
+		foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() == null)) yield return s;
 	}
 
 	// What the lobby's Invite button starts: a friend match with the selected character.
@@ -194,9 +207,7 @@ public class OnlineTests
 		foreach(var s in Lobby(args)) yield return s;
 		foreach(var s in Until(() => Ready)) yield return s;
 		Invite();
-		foreach(var s in Until(() => Scenes.GetActiveScene<ErrorPoupWindow>() != null)) yield return s;
-		foreach(var s in Wait(0.5f)) yield return s;
-		Play.Command("send ErrorPoupWindow Close");
+		foreach(var s in ClosePopup()) yield return s;
 		foreach(var s in Until(() => Scenes.currentMainScene == typeof(LobiScene) && Ready)) yield return s;
 		Invite();
 		foreach(var s in VsScreen("BOB")) yield return s;
@@ -205,14 +216,8 @@ public class OnlineTests
 	static IEnumerable<bool> Invited(object[] args)
 	{
 		foreach(var s in Lobby(args)) yield return s;
-		for(int i = 0; i < 2; i++)
-		{
-			foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() != null)) yield return s;
-			foreach(var s in Wait(0.5f)) yield return s;
-			Assert.Equal("from alice", Scenes.GetActiveScene<InvArrivedWindow>().InviterName.text);
-			Play.Command(i == 0 ? "send InvArrivedWindow Close" : "send InvArrivedWindow OnOK");
-			foreach(var s in Until(() => Scenes.GetActiveScene<InvArrivedWindow>() == null)) yield return s;
-		}
+		foreach(var s in Answer("Close")) yield return s;
+		foreach(var s in Answer("OnOK")) yield return s;
 		foreach(var s in Next(1)) yield return s;
 		foreach(var s in VsScreen("ALICE")) yield return s;
 	}
