@@ -42,6 +42,12 @@ public class FrameworkTests
 				Assert.NotSame(first.Result, Done(Root.BeginLoad<TextAsset>("sample", "hello")).Result);
 
 				Assert.Null(Done(Root.BeginLoad<TextAsset>("sample", "absent")).Result);
+
+				// A load with no options keeps its bundle, and a load that releases the compressed data leaves it loaded.
+				Root.UnloadAssets();
+				Assert.NotNull(Done(Root.BeginLoad<TextAsset>("sample", "info", AssetBundleLoadOptions.None)).Result);
+				Assert.Null(Done(Root.BeginLoad<TextAsset>("sample", "absent")).Result);
+				Assert.NotNull(Done(Root.BeginLoad<TextAsset>("sample", "hello")).Result);
 			}, server.Url);
 		}
 	}
@@ -93,6 +99,8 @@ public class FrameworkTests
 				Done(AssetBundleManager.DownloadAll(new[] { "sample", "missing" }, handler));
 				Assert.Equal("missing: 404 Not Found", failed);
 				Assert.True(AssetBundleDatabase.IsCached("sample"));
+				AssetBundleDatabase.Set("text", 1, "http://bundles.example/text");
+				Assert.Null(Done(AssetBundleManager.Load<TextAsset>("text", "hello", AssetBundleLoadOptions.Default, CancellationToken.None)).Result);
 
 				int tries = 0;
 				var load = Obtero.ErrorContext<TextAsset>.WrapRun(

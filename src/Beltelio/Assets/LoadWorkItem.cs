@@ -98,7 +98,7 @@ namespace Beltelio.Assets
 		
 		public IEnumerator Load()
 		{
-			if (this.CancellationToken.IsCancellationRequested || this.Options == AssetBundleLoadOptions.None)
+			if (this.CancellationToken.IsCancellationRequested)
 			{
 				this.Status = JobStatus.Canceled;
 				Callback(this, null, null);
@@ -116,6 +116,7 @@ namespace Beltelio.Assets
 			var assetBundleName = Path.GetFileNameWithoutExtension(new Uri(Url).LocalPath);
 
 			AssetBundle assetBundle;
+			var shared = !force && reference.ContainsAssetBundle(assetBundleName);
 			if (force || !reference.TryGetAssetBundle(assetBundleName, out assetBundle))
 			{
 				WWW download;
@@ -146,7 +147,10 @@ namespace Beltelio.Assets
 
 				if (this.CancellationToken.IsCancellationRequested && download.error == null)
 				{
-					download.assetBundle.Unload(true);
+					if (download.assetBundle != null)
+					{
+						download.assetBundle.Unload(true);
+					}
 					this.Status = JobStatus.Canceled;
 					download.Dispose();
 					Callback(this, null, null);
@@ -162,6 +166,12 @@ namespace Beltelio.Assets
 				}
 				assetBundle = download.assetBundle;
 				download.Dispose();
+				if (assetBundle == null)
+				{
+					this.Status = JobStatus.MissingAssetBundle;
+					Callback(this, null, null);
+					yield break;
+				}
 			}
 
 			UnityEngine.Object asset = null;
@@ -184,7 +194,10 @@ namespace Beltelio.Assets
 
 				if (this.CancellationToken.IsCancellationRequested)
 				{
-					assetBundle.Unload(true);
+					if (!shared)
+					{
+						assetBundle.Unload(true);
+					}
 					this.Status = JobStatus.Canceled;
 					Callback(this, null, null);
 					yield break;
@@ -193,7 +206,10 @@ namespace Beltelio.Assets
 
 			if (unload)
 			{
-				assetBundle.Unload(false);
+				if (!shared)
+				{
+					assetBundle.Unload(false);
+				}
 				assetBundle = null;
 			}
 
