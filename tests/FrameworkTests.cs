@@ -73,7 +73,9 @@ public class FrameworkTests
 				var load = Root.BeginLoad<TextAsset>("sample", "hello", cancel);
 				cancel.Cancel();
 				Assert.Equal(OperationStatus.Canceled, Done(load).Status);
-				Assert.Equal("Hello from the sample bundle.\n", Done(Root.BeginLoad<TextAsset>("sample", "hello")).Result.text);
+				var after = new CancellationToken();
+				Assert.Equal("Hello from the sample bundle.\n", Done(Root.BeginLoad<TextAsset>("sample", "hello", after)).Result.text);
+				after.Cancel(); // once the load is done, a cancel has nothing left to release
 
 				// CancelAll drops what the queue holds; the queue takes the next load.
 				var queued = Root.BeginLoad<TextAsset>("sample", "info");

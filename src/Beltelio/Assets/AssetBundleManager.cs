@@ -198,14 +198,14 @@ namespace Beltelio.Assets {
                 yield return ScriptRunner.StartCoroutine(
                     abLock.Aquire().ContinueWith(
                         () => cancellationToken.Register(() => {
-                            abLock.Release();
+                            if (abLock != null) { abLock.Release(); }
                             abLock = null;
                         })
                     )
                 );
             } else {
                 cancellationToken.Register(() => {
-                    abLock.Release();
+                    if (abLock != null) { abLock.Release(); }
                     abLock = null;
                 });
             }
@@ -215,14 +215,14 @@ namespace Beltelio.Assets {
                 yield return ScriptRunner.StartCoroutine(
                     asLock.Aquire().ContinueWith(
                         () => cancellationToken.Register(() => {
-                            asLock.Release();
+                            if (asLock != null) { asLock.Release(); }
                             asLock = null;
                         })
                     )
                 );
             } else {
                 cancellationToken.Register(() => {
-                    asLock.Release();
+                    if (asLock != null) { asLock.Release(); }
                     asLock = null;
                 });
             }
