@@ -126,6 +126,7 @@ namespace Beltelio.Assets
 			{
 				item.Status = JobStatus.MissingAssetBundle;
 				callback(item, null, null);
+				ObjectPool<LoadWorkItem>.Return(item);
 				return;
 			}
 

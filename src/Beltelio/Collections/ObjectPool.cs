@@ -143,7 +143,13 @@ namespace Beltelio.Collections
 				return;
 			}
 
-			ObjectPool.InitializePool<TReusable>();
+			lock (_Lock)
+			{
+				if (_Pool == null)
+				{
+					ObjectPool.InitializePool<TReusable>();
+				}
+			}
 		}
 
 		[Conditional("UNITY_EDITOR"), Conditional("IS_DEBUG")]
