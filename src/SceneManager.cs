@@ -184,7 +184,7 @@ public class SceneManager : Singleton<SceneManager> {
 			return;
 		}
 
-		_onFinishLoadingOnce += ()=>{
+		OnFinishLoadingOnce onFinish = ()=>{
 			if(!_isCanceledLoading) {
 				if(isAddHistory) {
 					_mainSceneHistory.AddLast(sceneType);
@@ -196,12 +196,13 @@ public class SceneManager : Singleton<SceneManager> {
 				currentMainScene = sceneType;
 			}
 		};
+		_onFinishLoadingOnce += onFinish;
 
-		ChangeSceneInternal(sceneType, sceneParam);
+		ChangeSceneInternal(sceneType, sceneParam, onFinish);
 	}
 
 
-	void ChangeSceneInternal(Type sceneType, object sceneParam = null) {
+	void ChangeSceneInternal(Type sceneType, object sceneParam = null, OnFinishLoadingOnce onFinish = null) {
 
 		if(_onValidateChangeScene != null) {
 		foreach(OnValidateChangeScene dg in _onValidateChangeScene.GetInvocationList())
@@ -209,7 +210,7 @@ public class SceneManager : Singleton<SceneManager> {
 			if(!dg(sceneType))
 			{
 				Debug.Log("The scene change is prohibited: " + sceneType.Name);
-				_onFinishLoadingOnce = null;
+				_onFinishLoadingOnce -= onFinish;
 				return;
 			}
 		}
@@ -218,6 +219,7 @@ public class SceneManager : Singleton<SceneManager> {
 
 		if(isChanging)
 		{
+			_onFinishLoadingOnce -= onFinish;
 			return;
 		}
 		isChanging = true;
@@ -273,7 +275,7 @@ public class SceneManager : Singleton<SceneManager> {
 			return false;
 		}
 		
-		_onFinishLoadingOnce += ()=>{
+		OnFinishLoadingOnce onFinish = ()=>{
 			if(!_isCanceledLoading) {
 				_mainSceneHistory.RemoveLast();
 			}
@@ -282,8 +284,9 @@ public class SceneManager : Singleton<SceneManager> {
 				onComplete();
 			}
 		};
+		_onFinishLoadingOnce += onFinish;
 		
-		ChangeSceneInternal(previousMainScene, sceneParam);
+		ChangeSceneInternal(previousMainScene, sceneParam, onFinish);
 		return true;
 	}
 
@@ -575,6 +578,7 @@ public class SceneManager : Singleton<SceneManager> {
 			if(_sceneRoots.ContainsKey(linkedSceneType)) continue;
 
 			yield return StartCoroutine(LoadScene(linkedSceneType));
+			if(!_sceneRoots.ContainsKey(linkedSceneType)) continue;
 
 			foreach(Type linkedSceneOfRelativeScene in _sceneRoots[linkedSceneType].GetRelativeScenes()) {
 				_backendLoadingSceneStack.Push(linkedSceneOfRelativeScene);
@@ -596,7 +600,7 @@ public class SceneManager : Singleton<SceneManager> {
 		}
 
 		// 後始末
-		if(_sceneRoots[mainSceneType].triggerGC) {
+		if(_sceneRoots.ContainsKey(mainSceneType) && _sceneRoots[mainSceneType].triggerGC) {
 			yield return new WaitForEndOfFrame();
 			CleanResources();
 		}

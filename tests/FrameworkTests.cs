@@ -200,4 +200,35 @@ public class FrameworkTests
 			}, server.Url);
 		}
 	}
+
+	[Fact]
+	public void ASceneChangeAskedOrRefusedWhileAnotherLoadsLeavesThatOneToEndAndACancelEndsQuietly()
+	{
+		string output = Play.Output(() => Play.Fresh(_ =>
+		{
+			Play.Boot();
+			Play.Wait(0.5f);
+			var scenes = Singleton<SceneManager>.Instance;
+			// Asked while another loads: ignored, and not taken into the history.
+			scenes.ChangeScene<TemplateScene>();
+			scenes.ChangeScene<HelpWindow1>();
+			Play.Until(() => !scenes.isChanging);
+			Assert.Equal(typeof(TemplateScene), scenes.currentMainScene);
+
+			// Refused while another loads: the other still ends.
+			scenes.AddOnValidateChangeScene(type => type != typeof(SettingWindow));
+			scenes.ChangeScene<HelpWindow2>();
+			scenes.ChangeScene<SettingWindow>();
+			Play.Until(() => !scenes.isChanging);
+			Assert.Equal(typeof(HelpWindow2), scenes.currentMainScene);
+
+			// Cancelled before its scene has loaded.
+			scenes.ChangeScene<HelpWindow1>();
+			scenes.CancelLoading();
+			Play.Wait(0.2f);
+			Assert.Equal(typeof(HelpWindow2), scenes.currentMainScene);
+		}));
+		Assert.DoesNotContain("Exception", output);
+	}
+
 }
