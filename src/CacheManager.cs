@@ -153,10 +153,11 @@ public class CacheManager : Beltelio.Singleton<CacheManager>
 
     public void Clear()
     {
-        // Instances already created are not destroyed. registeredPaths is kept, so Load(string[])
-        // skips any path it has seen before.
+        // Instances already created are not destroyed. registeredPaths is emptied too, so
+        // Load(string[]) registers a path's prefabs again.
         _namePrefabs.Clear();
         _workingObjects.Clear();
         _usableObjects.Clear();
+        registeredPaths.Clear();
     }
 }

@@ -231,4 +231,25 @@ public class FrameworkTests
 		Assert.DoesNotContain("Exception", output);
 	}
 
+	[Fact]
+	public void ThePoolOutlivesALevelLoadAndRegistersAFolderAgainAfterAClear()
+	{
+		Play.Fresh(_ =>
+		{
+			Play.Boot();
+			var cache = Singleton<CacheManager>.Instance;
+			string[] paths = { "CharaEffects" };
+			string name = Resources.LoadAll(paths[0], typeof(GameObject))[0].name;
+			cache.Load(paths);
+			// Cleared, a folder registers its prefabs again.
+			cache.Clear();
+			cache.Load(paths);
+			Assert.Equal(name, cache.GetInstanceObject(name).name);
+
+			// Reached first through Instance (its own Awake hides the singleton's): it outlives a level load.
+			Application.LoadLevel("TemplateScene");
+			Play.Wait(0.1f);
+			Assert.Same(cache, Singleton<CacheManager>.Instance);
+		});
+	}
 }

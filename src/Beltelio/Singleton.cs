@@ -18,6 +18,7 @@ namespace Beltelio {
 					}
 					
 					if(isInitialized == false) {
+						DontDestroyOnLoad(_instance.gameObject);
 						isInitialized = true;
 						_instance.Init();
 					}
