@@ -65,8 +65,8 @@ namespace Obtero
 
 			while (!done)
 			{
-				// Each pass makes a fresh call with the same invokeState, and the completion
-				// callback decides whether the outer loop ends.
+				// Each pass makes a fresh call with invokeState (a retry may have replaced it), and
+				// the completion callback decides whether the outer loop ends.
 				Operation<TResult> run = contextInvoke(invokeState).OnCompleted((op) =>
 				{
 					done = true;
