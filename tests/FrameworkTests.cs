@@ -210,4 +210,56 @@ public class FrameworkTests
 			}, server.Url);
 		}
 	}
+
+	[Fact]
+	public void ASceneChangeAskedOrRefusedWhileAnotherLoadsLeavesThatOneToEndAndACancelEndsQuietly()
+	{
+		string output = Play.Output(() => Play.Fresh(_ =>
+		{
+			Play.Boot();
+			Play.Wait(0.5f);
+			var scenes = Singleton<SceneManager>.Instance;
+			// Asked while another loads: ignored, and not taken into the history.
+			scenes.ChangeScene<TemplateScene>();
+			scenes.ChangeScene<HelpWindow1>();
+			Play.Until(() => !scenes.isChanging);
+			Assert.Equal(typeof(TemplateScene), scenes.currentMainScene);
+
+			// Refused while another loads: the other still ends.
+			scenes.AddOnValidateChangeScene(type => type != typeof(SettingWindow));
+			scenes.ChangeScene<HelpWindow2>();
+			scenes.ChangeScene<SettingWindow>();
+			Play.Until(() => !scenes.isChanging);
+			Assert.Equal(typeof(HelpWindow2), scenes.currentMainScene);
+
+			// Cancelled before its scene has loaded.
+			scenes.ChangeScene<HelpWindow1>();
+			scenes.CancelLoading();
+			Play.Wait(0.2f);
+			Assert.Equal(typeof(HelpWindow2), scenes.currentMainScene);
+		}));
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void ThePoolOutlivesALevelLoadAndRegistersAFolderAgainAfterAClear()
+	{
+		Play.Fresh(_ =>
+		{
+			Play.Boot();
+			var cache = Singleton<CacheManager>.Instance;
+			string[] paths = { "CharaEffects" };
+			string name = Resources.LoadAll(paths[0], typeof(GameObject))[0].name;
+			cache.Load(paths);
+			// Cleared, a folder registers its prefabs again.
+			cache.Clear();
+			cache.Load(paths);
+			Assert.Equal(name, cache.GetInstanceObject(name).name);
+
+			// Reached first through Instance (its own Awake hides the singleton's): it outlives a level load.
+			Application.LoadLevel("TemplateScene");
+			Play.Wait(0.1f);
+			Assert.Same(cache, Singleton<CacheManager>.Instance);
+		});
+	}
 }
