@@ -843,7 +843,7 @@ public class LobiView : MonoBehaviour
                 sessionParams.RivalChara = Beltelio.Singleton<CharaMasterData>.Instance.Find(userCharaList[idx].Id, true);
                 sessionParams.RivalChara.TexId = 0; //旧アセットを使わないようにする
             }
-            while (sessionParams.RivalChara.Id == sessionParams.SelfChara.Id);
+            while (sessionParams.RivalChara.Id == sessionParams.SelfChara.Id && userCharaList.Count > 1);
 
             Beltelio.Singleton<SceneManager>.Instance.ChangeScene<TutorialScene>(sessionParams);
         }
