@@ -11,6 +11,7 @@ public class LoadingManager : Beltelio.Singleton<LoadingManager>
 	[SerializeField] private UIPanel _transitionShieldPanel;
 
 	private int _loadingCounter;
+	private int _windowLoadingCounter;
 	private int _transitionLoadingCounter;
 	private bool _displayingTransition;
 
@@ -55,13 +56,13 @@ public class LoadingManager : Beltelio.Singleton<LoadingManager>
 		if ( -- _loadingCounter == 0 )
 		{
 			Beltelio.Singleton<ShieldManager>.Instance.HideClearShield(null);
-			_loaingAnimation.SetActive(false);
+			_loaingAnimation.SetActive(_windowLoadingCounter > 0 && _loaingAnimation.activeSelf);
 		}
 	}
 
 	public void DisplayWindowLoading()
 	{
-		if ( ++ _loadingCounter == 1 )
+		if ( ++ _windowLoadingCounter == 1 )
 		{
 			Beltelio.Singleton<ShieldManager>.Instance.DisplayLoadingShield(null);
 
@@ -74,10 +75,10 @@ public class LoadingManager : Beltelio.Singleton<LoadingManager>
 
 	public void HideWindowLoading()
 	{
-		if ( -- _loadingCounter == 0 )
+		if ( -- _windowLoadingCounter == 0 )
 		{
 			Beltelio.Singleton<ShieldManager>.Instance.HideLoadingShield(null);
-			_loaingAnimation.SetActive(false);
+			_loaingAnimation.SetActive(_loadingCounter > 0 && _loaingAnimation.activeSelf);
 		}
 	}
 
