@@ -41,11 +41,11 @@ public class UserData {
 
 	public void MergeWith(UserData other)
 	{
-		this.FreeCoins = other.FreeCoins != 0 ? other.FreeCoins : this.FreeCoins;
-		this.PaidCoins = other.PaidCoins != 0 ? other.PaidCoins : this.PaidCoins;
+		this.FreeCoins = other.FreeCoins;
+		this.PaidCoins = other.PaidCoins;
 
-		this.FreeHearts = other.FreeHearts != 0 ? other.FreeHearts : this.FreeHearts;
-		this.PaidHearts = other.PaidHearts != 0 ? other.PaidHearts : this.PaidHearts;
+		this.FreeHearts = other.FreeHearts;
+		this.PaidHearts = other.PaidHearts;
 
 		this.FreeCharaList = other.FreeCharaList != null ? other.FreeCharaList : this.FreeCharaList;
 		this.PaidCharaList = other.PaidCharaList != null ? other.PaidCharaList : this.PaidCharaList;

@@ -357,7 +357,8 @@ public class LobbyTests
 	}
 
 	// Two data folders (devices) signed in as the same player share the cloud slots: device A loads,
-	// device B saves over the slot, then A saves (quitting) and its save is merged with B's.
+	// device B saves over the slot (coins got, every free heart spent), then A saves (quitting) and
+	// its save is merged with B's.
 	[Fact]
 	public void ASaveOverASlotThatAnotherDeviceChangedIsMergedThroughOnStateConflict()
 	{
@@ -371,6 +372,7 @@ public class LobbyTests
 				{
 					EnterLobby(args[0], args[1]);
 					Assert.Equal(500, User.FreeCoins);
+					Assert.Equal(0, User.FreeHearts);
 					Assert.Equal(Chara(2).Id, Session.UsingCharaId);
 				}, server.Url, NewDataDir());
 			}
@@ -400,6 +402,8 @@ public class LobbyTests
 		EnterLobby(args[0], args[1]);
 		Assert.Equal("HERO", User.NickName);
 		User.FreeCoins = 500;
+		User.FreeHearts = 0; // the five free hearts spent: the next comes back 5 minutes from now
+		Session.LastTimeInterval = UTCTime.Now.Ticks;
 		bool saved = false;
 		Singleton<ApplicationDataLoader>.Instance.Save(ok => saved = ok);
 		Play.Until(() => saved);
