@@ -14,6 +14,7 @@ public class MaterialData
     {
         string n = material.name;
         string[] ns = n.Split('_');
+        CharaName = n;
         if (ns != null && ns.Length >= 2)
         {
             CharaName = ns[0];
