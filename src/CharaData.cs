@@ -32,6 +32,8 @@ public class CharaData
         AttackType = data.AttackType;
         UnlockType = data.UnlockType;
 
+        BackGroundId = data.BackGroundId;
+
         Mode = data.Mode;
 
         TexName = data.TexName;
