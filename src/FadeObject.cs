@@ -157,6 +157,7 @@ public class FadeObject : BaseScript
         // object was in.
         tweenAlpha      = 0f;
         tweenPosition   = GetShowPosition();
+        HOTween.HOTween.Kill(this);
         HOTween.HOTween.To(this, _showDuration, new HOTween.TweenParms()
             .Prop("tweenAlpha",     1)
             .Prop("tweenPosition",  _originPosition)
@@ -182,6 +183,7 @@ public class FadeObject : BaseScript
         _onHideComplete = onComplete;
         // Hide starts from the current alpha and position rather than resetting them.
         Vector3 toPos = GetHidePosition();
+        HOTween.HOTween.Kill(this);
         HOTween.HOTween.To(this, _hideDuration, new HOTween.TweenParms()
             .Prop("tweenAlpha",     0)
             .Prop("tweenPosition",  toPos)
