@@ -55,7 +55,7 @@ public class ModeView : MonoBehaviour
         transform.localPosition = localPos;
 
         Image.depth = depth;
-        Image.depth = depth + 1;
+        Mask.depth = depth + 1;
 
         Image.spriteName = spriteName;
         Image.MakePixelPerfect();
