@@ -48,8 +48,8 @@ public class BackgroundView : MonoBehaviour, IFadeIn
             _data = BackgroundDataManager.Instance.Find(d);
             // Stops an earlier change that is still running, so only the latest background fades
             // in.
-            StopAllCoroutines();
-            StartCoroutine(IEChange());
+            StopCoroutine("IEChange");
+            StartCoroutine("IEChange");
         }
     }
 

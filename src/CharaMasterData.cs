@@ -36,6 +36,10 @@ public class CharaMasterData : Singleton<CharaMasterData>
         if (modeCostData.Count < charaConfigData.Count) {
         
             Debug.LogError("Invalid ModeCost Data Or CharaData Json");
+            if (callback != null)
+            {
+                callback(false);
+            }
             return;
         }
 

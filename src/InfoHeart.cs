@@ -47,6 +47,10 @@ public class InfoHeart : MonoBehaviour
                 {
                     this.ExtraNum.gameObject.SetActive(true);
                 }
+                else
+                {
+                    this.ExtraNum.gameObject.SetActive(false);
+                }
             }
 
             // Remain Heart
