@@ -152,6 +152,11 @@ public class RealtimeSession : RealTimeMultiplayerListener
 			}
 			else if (seqDiff >= 0)
 			{
+				if (seqDiff > 0)
+				{
+					_remoteSeqNumber = remoteSeq;
+					_ackBitSlot = 0;
+				}
 				AnnounceMessageLost();
 			}
 

@@ -254,4 +254,41 @@ public class OnlineTests
 			Run(Load(Inviter, server.Url, "alice"), Load(Invited, server.Url, "bob"));
 		}
 	}
+
+	// A session's unreliable packets each carry the last (up to six) payloads; here each payload is
+	// its packet's number, on the input channel.
+	class Peer : ConnectionHandler, IMessageListener
+	{
+		public List<int> Got = new List<int>();
+		public int Lost;
+		public void OnInitConnect() {}
+		public void SetupProcess(float progress) {}
+		public void OnConnected() {}
+		public void OnConnectAbord() {}
+		public void OnLeftRoom() {}
+		public NetworkMessageChannel Channel { get { return NetworkMessageChannel.INPUT; } }
+		public void OnMessageReceived(byte[] data) { Got.Add(data[0]); }
+		public void OnMessageLost() { Lost++; }
+	}
+
+	static byte[] Packet(int seq)
+	{
+		int history = Math.Min(seq, 6);
+		var packet = new List<byte> { 0, (byte)seq, (byte)history };
+		for(int i = seq - history + 1; i <= seq; i++) packet.AddRange(new byte[] { (byte)NetworkMessageChannel.INPUT, 1, (byte)i });
+		return packet.ToArray();
+	}
+
+	// Packets 4 to 11 are lost, more than a packet's history holds: the loss is told once, and the
+	// session goes on from packet 12 with what its history still holds.
+	[Fact]
+	public void AfterALossLongerThanTheHistoryTheSessionTakesTheNextPackets()
+	{
+		var peer = new Peer();
+		var session = new RealtimeSession(peer, null);
+		session.RegisterListener(peer);
+		foreach(int seq in new[] { 1, 2, 3, 12, 13, 14 }) session.OnRealTimeMessageReceived(false, "2", Packet(seq));
+		Assert.Equal(new[] { 1, 2, 3, 7, 8, 9, 10, 11, 12, 13, 14 }, peer.Got);
+		Assert.Equal(1, peer.Lost);
+	}
 }
