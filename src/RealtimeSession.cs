@@ -249,7 +249,7 @@ public class RealtimeSession : RealTimeMultiplayerListener
 
 	private int _cacheIndex
 	{
-		get { return _localSeqNumber%DATA_CACHE_SIZE; }
+		get { return __localSeqNumber%DATA_CACHE_SIZE; }
 	}
 	
 	public void SendMessage(IMessageListener source, bool isReliable, byte[] data)
