@@ -328,8 +328,9 @@ public class ByteStream {
 			ValidateWriteMode(0);
 		} else {
 			ValidateReadMode();
+			return _buffer;
 		}
-		Array.Resize(ref _buffer, _lastPos+1);
+		Array.Resize(ref _buffer, _lastPos);
 		return _buffer;
 	}
 
