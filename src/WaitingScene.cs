@@ -458,7 +458,7 @@ public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 			AppLogic.RtmpSession.RegisterListener(this);
 		}
 		
-		var vsType = (_newGameType == NewGameTypes.QuickMatch)?VsTypes.PVP:VsTypes.VSCPU;
+		var vsType = (_newGameType != NewGameTypes.Single)?VsTypes.PVP:VsTypes.VSCPU;
 		GoogleAnalytics.SendEvent("Battle", "BattleMode", vsType.ToString(), 0);	
 		GoogleAnalytics.SendEvent("Battle", "UseCharacter", string.Format("{0}_{1}",_selfCharaData.Mode,_selfCharaData.TexId), 0);
 	}
@@ -631,7 +631,7 @@ public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 
 			//ミリディレイ 0.25秒 &&　ロス率25%	
 			if((int) (pingAverage * 1000) > MAX_PING_TOLERANCE || 
-				(float) pingLoss / (float) pingCount > 0.25f)
+				(float) pingLoss / (float) (pingCount + pingLoss) > 0.25f)
 			{
 				_isBadNetwork = true;
 			}
