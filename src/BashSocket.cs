@@ -148,7 +148,7 @@ public class BashSocket : MonoBehaviour {
 					break;
 				}
 			}
-			catch(Exception) { }
+			catch(Exception e) { Debug.LogException(e); }
 		}
 	}
 
