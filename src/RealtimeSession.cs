@@ -261,7 +261,7 @@ public class RealtimeSession : RealTimeMultiplayerListener
 
 		if (!isReliable)
 		{
-			_localSeqNumber++;
+			__localSeqNumber++;
 			
 			_dataCache[_cacheIndex] = new byte[data.Length];
 			Buffer.BlockCopy(data, 0, _dataCache[_cacheIndex], 0, data.Length);
