@@ -159,7 +159,7 @@ public class BashCamera : MonoBehaviour
     
 	void Update()
 	{
-		if (Global.time < _shakeEndTime)
+		if (_isShaking || Global.time < _shakeEndTime)
         {
 		    transform.parent.position = _shakeStrength *
 		                                new Vector3(Random.Range(_wigglePowerMin, _wigglePowerMax),
@@ -174,14 +174,14 @@ public class BashCamera : MonoBehaviour
 	{
 		_shakeStrength = amount;
 
-		if (_shakeEndTime < amount + Global.time) {
-			_shakeEndTime = amount + Global.time;
+		if (_shakeEndTime < duration + Global.time) {
+			_shakeEndTime = duration + Global.time;
 		}
 	}
 
     public void GuardShake(float duration, float amount)
     {
         _shakeStrength = amount;
-        _shakeEndTime = amount + Global.time;
+        _shakeEndTime = duration + Global.time;
     }
 }

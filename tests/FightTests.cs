@@ -219,4 +219,25 @@ public class FightTests
 			Play.Until(() => Scenes.currentMainScene == typeof(LobiScene));
 		});
 	}
+
+	// A camera shake lasts its duration, not as long as its strength: a rush's start shakes for
+	// 0.1 s (strength 0.2), a guard's shake as long as it is given.
+	[Fact]
+	public void ACameraShakeLastsItsDuration()
+	{
+		Run(args =>
+		{
+			Play.Boot(args[0]);
+			Training();
+			Transform rig = BashCamera.instance.transform.parent;
+			Flick(40, 0);
+			Play.Until(() => Me.RushAttackController.IsRushing, 1f);
+			Assert.NotEqual(Vector3.zero, rig.position);
+			Play.Wait(0.15f);
+			Assert.Equal(Vector3.zero, rig.position);
+			BashCamera.instance.GuardShake(0.1f, 0.3f);
+			Play.Wait(0.15f);
+			Assert.Equal(Vector3.zero, rig.position);
+		});
+	}
 }
