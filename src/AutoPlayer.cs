@@ -40,7 +40,7 @@ public class AutoPlayer : MonoBehaviour {
 
 	/// <summary>
 	/// Set only while IDLE02 runs. FixedUpdate then answers shots and predicted hits but starts no
-	/// edge return or random routine.
+	/// edge return or random routine. OnDisable also clears it, since stopped coroutines cannot.
 	/// </summary>
 	bool isDefense;
 
@@ -158,6 +158,12 @@ public class AutoPlayer : MonoBehaviour {
 	void OnDisable() {
 		StopAllCoroutines();
 		isOperating = false;
+		isDefense = false;
+		// The stopped routines can no longer release what they pressed.
+		if (Manager != null) {
+			ReleaseAttack();
+			Move(0, 0);
+		}
 	}
 
 	/// <summary>
@@ -255,12 +261,11 @@ public class AutoPlayer : MonoBehaviour {
 			return;
 		}
 		if (isDefense) {
-			// A shot closer than 2 starts SwayCatch unless IsInasi. A predicted hit picks guard or
-			// sway with even odds.
+			// A shot closer than 2 starts SwayCatch unless IsInasi. Otherwise a predicted hit picks
+			// guard or sway with even odds.
 			if (_enemy.BulletHitDist < 2 && !_self.IsInasi) {
 				StartCoroutine("SwayCatch");
-			}
-			if (isEnemyAttacking && enemyWillHit) {
+			} else if (isEnemyAttacking && enemyWillHit) {
 				if (rand < 0.5f) {
 					StartCoroutine("GuardAttack");
 				} else {

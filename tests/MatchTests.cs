@@ -57,7 +57,8 @@ public class MatchTests
 	static bool Over { get { return GameScene.currentState == GameState.WIN || GameScene.currentState == GameState.LOSE; } }
 
 	// The CPU (at the level of the AI data's row for a new player) moves and attacks on its own
-	// until the round ends in a win or a loss, which the result screen then counts.
+	// until the round ends in a win or a loss, which the result screen then counts. Stopped in its
+	// defensive routine (IDLE02) and started again, it still does.
 	[Fact]
 	public void TheCpuFightsOnItsOwnUntilTheRoundEndsInAWinOrALoss()
 	{
@@ -71,6 +72,10 @@ public class MatchTests
 				Vector3 start = Global.enemy.transform.position;
 				Play.Until(() => Global.enemy.GetComponent<AutoPlayer>() != null);
 				Assert.Equal(2, Global.enemy.GetComponent<AutoPlayer>().Level);
+				Play.Wait(0.1f);
+				Global.enemy.GetComponent<AutoPlayer>().StartCoroutine("IDLE02");
+				GameScene.StopEnemyAI();
+				GameScene.UseEnemyAI();
 				Play.Until(() => Over, 70);
 				Assert.NotEqual(start, Global.enemy.transform.position);
 				Assert.True(Global.player.HPController.HP < 100);
