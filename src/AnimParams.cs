@@ -103,7 +103,7 @@ public static class AnimState
 		AttackRecovery = Animator.StringToHash("Attack.AttackRecovery");
 
 		AttackStrong = Animator.StringToHash("AttackStrong.AttackStrong");
-		AttackStrongReady = Animator.StringToHash("Attack.AttackStrongReady");
+		AttackStrongReady = Animator.StringToHash("AttackStrong.AttackStrongReady");
 		AttackStrongImpact = Animator.StringToHash("AttackStrong.AttackStrongImpact");
 		AttackStrongRecovery = Animator.StringToHash("AttackStrong.AttackStrongRecovery");
 

@@ -337,9 +337,9 @@ public class AttackController : BaseAction {
 					Player.Target.DamageController.ApplyDamage(
 						_isStrongBullet,
 						_dmg,
-						ShotChargeMaxThrowHeight,
+						_isStrongBullet ? ShotChargeMaxThrowHeight : ShotMaxThrowHeight,
 						_maxDist2,
-						ShotChargeMaxThrowSpeed,
+						_isStrongBullet ? ShotChargeMaxThrowSpeed : ShotMaxThrowSpeed,
 						0f
 					);
 				}

@@ -234,7 +234,7 @@ public class MoveController : BaseAction
     private void JumpReturn()
     {
         _jumpCount = 1;
-        Player.PlayerPhysics.PhysicsVelocity.SetX(0);
+        Player.PlayerPhysics.PhysicsVelocity = Player.PlayerPhysics.PhysicsVelocity.SetX(0);
         Player.PlayerPhysics.PhysicsVelocity = Player.PlayerPhysics.PhysicsVelocity.SetY(Mathf.Sqrt(jumpHeight * 2 * PlayerPhysics.gravity * (_jumpCount > 1 ? multiJumpFactor : 1)));
         Player.PlayerPhysics.QuickJump();
         EffectManager.JumpAirEffect(transform.position);

@@ -37,7 +37,7 @@ public class SpeedScaleAnimation : BaseGameAnimation
 			param.speed = timeScale;
 		}
 		
-		while(animation.isPlaying)
+		while(_animation.isPlaying)
 		{
 			// Waits one frame per pass, so the method must run as a coroutine.
 			yield return 0;
