@@ -214,7 +214,7 @@ public class GameScene : SceneRoot, ConnectionHandler {
     CameraManager.DisableUICamera();
 
     yield return null;
-    currentState = GameState.PREBATTLE;
+    if (currentState == GameState.INIT) currentState = GameState.PREBATTLE;
   }
 
   private void ReallyStartGame() {

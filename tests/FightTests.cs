@@ -21,7 +21,7 @@ public class FightTests
 		session.SelfChara = master.DataList[0];
 		session.RivalChara = master.DataList[1];
 		if(tutorial) Scenes.ChangeScene<TutorialScene>(session); else Scenes.ChangeScene<GameScene>(session);
-		Play.Until(() => GameScene.currentState == GameState.PREBATTLE);
+		Play.Until(() => GameScene.currentState == GameState.BATTLE);
 	}
 
 	static void Run(Action<string[]> body)
@@ -70,6 +70,7 @@ public class FightTests
 			Play.Wait(0.5f);
 			Assert.True(Me.MoveController.IsMoving && !Me.IsRunning && In(Me, AnimState.Walk));
 			Assert.True(Me.transform.position.x > x + 0.5f);
+			Assert.Equal(GameState.BATTLE, GameScene.currentState);
 			Play.Command("drag JoyMove 40 0");
 			Play.Wait(0.2f);
 			Assert.True(Me.IsRunning && In(Me, AnimState.Run));
