@@ -434,8 +434,8 @@ public class GameScene : SceneRoot, ConnectionHandler {
 
   public static void ResetGame() // ラウンド開始時にリセットされるデータ類
   {
-    Global.player.transform.position = new Vector3(-2, 0, 0);
-    Global.enemy.transform.position = new Vector3(2, 0, 0);
+    Global.player.transform.position = new Vector3(!isMaster && !IsTrainingMode ? 2 : -2, 0, 0);
+    Global.enemy.transform.position = new Vector3(!isMaster && !IsTrainingMode ? -2 : 2, 0, 0);
 
     Global.player.PlayerPhysics.PhysicsVelocity = Vector3.zero;
     Global.enemy.PlayerPhysics.PhysicsVelocity = Vector3.zero;
