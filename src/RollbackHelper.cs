@@ -83,7 +83,6 @@ public class RollbackHelper : MonoBehaviour
 		UpdateTime();
 		currentState = StateType.LATE_UPDATE;
 		sDeltaTime = Time.deltaTime;
-		sDynamicTime += sDeltaTime;
 		sTime = sDynamicTime;
 	}
 

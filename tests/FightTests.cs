@@ -64,12 +64,13 @@ public class FightTests
 		{
 			Play.Boot(args[0]);
 			Training();
-			float x = Me.transform.position.x;
+			float x = Me.transform.position.x, time = RollbackHelper.sDynamicTime;
 			Play.Command("press JoyMove");
 			Play.Command("drag JoyMove 30 0");
 			Play.Wait(0.5f);
 			Assert.True(Me.MoveController.IsMoving && !Me.IsRunning && In(Me, AnimState.Walk));
 			Assert.True(Me.transform.position.x > x + 0.5f);
+			Assert.InRange(RollbackHelper.sDynamicTime - time, 0.45f, 0.55f);
 			Assert.Equal(GameState.BATTLE, GameScene.currentState);
 			Play.Command("drag JoyMove 40 0");
 			Play.Wait(0.2f);
