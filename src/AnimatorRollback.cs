@@ -467,6 +467,7 @@ public class AnimatorRollback : BaseAction
         }
         else
         {
+            _isSyntheticTransition = false;
             animator.Play(stateHash, 0, normalizedTime);
 
             _currentStateHash = stateHash;
