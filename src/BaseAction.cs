@@ -102,6 +102,8 @@ public abstract class BaseAction : MonoBehaviour, IRollback {
 	public virtual void LoadState(ByteStream readOnlyData)
 	{
 		CheckInstancesValidity();
+		_invokeCache.RemoveAll(t => t.RegisterFrame > Global.frameCount);
+		_cancelledInvoke.RemoveAll(t => t.RegisterFrame > Global.frameCount);
 	}
 	
 	public abstract void DebugState(List<object> list);
@@ -165,7 +167,7 @@ public abstract class BaseAction : MonoBehaviour, IRollback {
 
 		for(int i = 0 ; i < _invokeCache.Count ; )
 		{
-			if(_invokeCache[i].ExecuteFrame == Global.frameCount)
+			if(_invokeCache[i].ExecuteFrame <= Global.frameCount)
 			{
 				var invoke = _invokeCache[i];
 				_invokeCache.RemoveAt(i);
