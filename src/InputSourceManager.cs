@@ -164,10 +164,12 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
         if (b && !n)
         {
             buttonUp[buttonKey] = true;
+            buttonDown[buttonKey] = false;
         }
         else if (!b && n)
         {
             buttonDown[buttonKey] = true;
+            buttonUp[buttonKey] = false;
         }
         else
         {
@@ -236,10 +238,12 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
         if (b && !n)
         {
             UnityButtonUp[buttonKey + buttonSuffix] = true;
+            UnityButtonDown[buttonKey + buttonSuffix] = false;
         }
         else if (!b && n)
         {
             UnityButtonDown[buttonKey + buttonSuffix] = true;
+            UnityButtonUp[buttonKey + buttonSuffix] = false;
         }
         else
         {
@@ -290,6 +294,7 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
         }
 
         _sendToNetwork = NetworkManager.IsAvailable;
+        NetworkManager.Instance.RegisterListener(this);
     }
 
     //If it is in network mode, but network is unavailable. Stop to send data and reset to origin state.
@@ -811,8 +816,8 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
 
         if (GameScene.isMaster)
         {
-            list.Add(Convert.ToString((Int64)buttonDown, 2).PadRight(64, '0'));
-            list.Add(Convert.ToString((Int64)buttonUpDownPress, 2).PadRight(64, '0'));
+            list.Add(Convert.ToString((Int64)buttonDown, 2).PadLeft(64, '0'));
+            list.Add(Convert.ToString((Int64)buttonUpDownPress, 2).PadLeft(64, '0'));
             list.Add(osdXAxis);
             list.Add(osdYAxis);
             list.Add(networkXAxis);
@@ -820,8 +825,8 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
         }
         else
         {
-            list.Add(Convert.ToString((Int64)buttonUpDownPress, 2).PadRight(64, '0'));
-            list.Add(Convert.ToString((Int64)buttonDown, 2).PadRight(64, '0'));
+            list.Add(Convert.ToString((Int64)buttonUpDownPress, 2).PadLeft(64, '0'));
+            list.Add(Convert.ToString((Int64)buttonDown, 2).PadLeft(64, '0'));
             list.Add(networkXAxis);
             list.Add(networkYAxis);
             list.Add(osdXAxis);
