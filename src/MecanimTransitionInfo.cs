@@ -250,7 +250,8 @@ public class MecanimTransitionInfo : ScriptableObject
         {
             if (at.animatorName == p_animatorName)
             {
-                at.transitionData.Clear();
+                if (at.transitionData != p_transitionData)
+                    at.transitionData.Clear();
                 at.transitionData = p_transitionData;
                 return;
             }
