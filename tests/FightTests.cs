@@ -21,7 +21,7 @@ public class FightTests
 		session.SelfChara = master.DataList[0];
 		session.RivalChara = master.DataList[1];
 		if(tutorial) Scenes.ChangeScene<TutorialScene>(session); else Scenes.ChangeScene<GameScene>(session);
-		Play.Until(() => GameScene.currentState == GameState.PREBATTLE);
+		Play.Until(() => GameScene.currentState == GameState.BATTLE);
 	}
 
 	static void Run(Action<string[]> body)
@@ -64,12 +64,14 @@ public class FightTests
 		{
 			Play.Boot(args[0]);
 			Training();
-			float x = Me.transform.position.x;
+			float x = Me.transform.position.x, time = RollbackHelper.sDynamicTime;
 			Play.Command("press JoyMove");
 			Play.Command("drag JoyMove 30 0");
 			Play.Wait(0.5f);
 			Assert.True(Me.MoveController.IsMoving && !Me.IsRunning && In(Me, AnimState.Walk));
 			Assert.True(Me.transform.position.x > x + 0.5f);
+			Assert.InRange(RollbackHelper.sDynamicTime - time, 0.45f, 0.55f);
+			Assert.Equal(GameState.BATTLE, GameScene.currentState);
 			Play.Command("drag JoyMove 40 0");
 			Play.Wait(0.2f);
 			Assert.True(Me.IsRunning && In(Me, AnimState.Run));
