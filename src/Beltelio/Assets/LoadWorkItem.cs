@@ -115,9 +115,9 @@ namespace Beltelio.Assets
 			var reference = ServiceLocator.GetService<AssetReferences>();
 			var assetBundleName = Path.GetFileNameWithoutExtension(new Uri(Url).LocalPath);
 
-			AssetBundle assetBundle;
-			var shared = !force && reference.ContainsAssetBundle(assetBundleName);
-			if (force || !reference.TryGetAssetBundle(assetBundleName, out assetBundle))
+			AssetBundle assetBundle = null;
+			var shared = !force && reference.TryGetAssetBundle(assetBundleName, out assetBundle);
+			if (!shared)
 			{
 				WWW download;
 
