@@ -127,8 +127,6 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
         InitDefaultButtons(AIButtonCache);
 
         ProcessInput();
-
-        NetworkManager.Instance.RegisterListener(this);
     }
 
     private void InitDefaultAxes(Dictionary<string, float> axes)
