@@ -125,7 +125,6 @@ public class RealtimeSession : RealTimeMultiplayerListener
 	private ushort _localSeqNumber
 	{
 		get { return (ushort)(__localSeqNumber%MAX_SEQUENCE_NUMBER); }
-		set { __localSeqNumber = value; }
 	}
 	
 	public void OnRealTimeMessageReceived (bool isReliable, string senderId, byte[] data)
