@@ -196,11 +196,11 @@ public class RollbackManager : MonoBehaviour
 		//packet delay
 		else
 		{
-			int syncedCount = 0;
+			int unsyncedCount = 0;
 			int bufferIndex = 0;
-			while (bufferIndex < _frameStateBuffer.Count && !_frameStateBuffer[bufferIndex++].IsSynced) ++syncedCount;
+			while (bufferIndex < _frameStateBuffer.Count && !_frameStateBuffer[bufferIndex++].IsSynced) ++unsyncedCount;
 
-			if (syncedCount > MAX_UNSYNCED_FRAME_COUNT)
+			if (unsyncedCount > MAX_UNSYNCED_FRAME_COUNT)
 			{
 				_concurrentSkipUpdate++;
 				StartCoroutine(UpdateSkipper(1.5f * Time.fixedDeltaTime));
