@@ -130,10 +130,10 @@ public class AnimatorRollback : BaseAction
             }
             else
             {
-                var nextInfo = animator.GetCurrentAnimatorStateInfo(0);
+                var currentInfo = animator.GetCurrentAnimatorStateInfo(0);
 
-                _currentStateHash = nextInfo.nameHash;
-                _normalizedTime = nextInfo.normalizedTime;
+                _currentStateHash = currentInfo.nameHash;
+                _normalizedTime = currentInfo.normalizedTime;
             }
         }
     }
@@ -485,15 +485,15 @@ public class AnimatorRollback : BaseAction
         var nextTransitionInfo = animator.GetAnimatorTransitionInfo(0);
 
         int nextStateHash = 0;
-        int nextStateHash_ = 0;
+        int transitionHash = 0;
         float nextNormalizedTime = 0f;
-        float nextNormalizedTime_ = 0f;
+        float transitionNormalizedTime = 0f;
 
         bool isInTransition = animator.IsInTransition(0);
         if (isInTransition)
         {
-            nextStateHash_ = nextTransitionInfo.nameHash;
-            nextNormalizedTime_ = nextTransitionInfo.normalizedTime;
+            transitionHash = nextTransitionInfo.nameHash;
+            transitionNormalizedTime = nextTransitionInfo.normalizedTime;
 
             var nextInfo = animator.GetNextAnimatorStateInfo(0);
 
@@ -584,19 +584,19 @@ public class AnimatorRollback : BaseAction
     public string CurrentReverseStateHash { get { return _transitionDB.ReverseStateHash(CurrentStateHash); } }
     public void DebugStatus(string tag = "")
     {
-        var d_ = animator.GetCurrentAnimatorStateInfo(0);
+        var currentInfo = animator.GetCurrentAnimatorStateInfo(0);
 
-        AnimatorStateInfo newNextTransitionInfo = animator.IsInTransition(0) ? animator.GetNextAnimatorStateInfo(0) : default(AnimatorStateInfo);
+        AnimatorStateInfo nextInfo = animator.IsInTransition(0) ? animator.GetNextAnimatorStateInfo(0) : default(AnimatorStateInfo);
 
         string log = string.Empty;
         if (animator.IsInTransition(0))
         {
-            log = _transitionDB.ReverseStateHash(d_.nameHash) + " " + d_.normalizedTime + " → " +
-                  _transitionDB.ReverseStateHash(newNextTransitionInfo.nameHash) + " " + newNextTransitionInfo.normalizedTime;
+            log = _transitionDB.ReverseStateHash(currentInfo.nameHash) + " " + currentInfo.normalizedTime + " → " +
+                  _transitionDB.ReverseStateHash(nextInfo.nameHash) + " " + nextInfo.normalizedTime;
         }
         else
         {
-            log = _transitionDB.ReverseStateHash(d_.nameHash) + " " + d_.normalizedTime;
+            log = _transitionDB.ReverseStateHash(currentInfo.nameHash) + " " + currentInfo.normalizedTime;
         }
 
         string transitionName = _transitionDB.transitionHashData.ContainsKey(_transitionStateHash)
@@ -609,6 +609,6 @@ public class AnimatorRollback : BaseAction
                 animator.GetBool(AnimBool.AttackShoryukenFall),
                 animator.GetBool(AnimBool.AttackShoryukenLand),
                 log,
-                transitionName + "\t" + _syntheticTransitionDuration + "\t" + d_.normalizedTime));
+                transitionName + "\t" + _syntheticTransitionDuration + "\t" + currentInfo.normalizedTime));
     }
 }
