@@ -286,8 +286,8 @@ public class AutoPlayer : MonoBehaviour {
 
 		if (!isOperating) {
 			// rnd.Next(Count) yields 0 to Count-1, so every listed name can be chosen.
-			int num = rnd.Next (OperationList.Count);
-			string operation = OperationList[num];
+			int operationIndex = rnd.Next (OperationList.Count);
+			string operation = OperationList[operationIndex];
 			StartCoroutine(operation);
 
 		}
@@ -410,12 +410,12 @@ public class AutoPlayer : MonoBehaviour {
 				yield return new WaitForSeconds(0.5f);
 				Move(0, 0);
 			} else {
-				float temp = rand;
-				if (temp < 0.25f) {
+				float roll = rand;
+				if (roll < 0.25f) {
 					FallAttack();
-				} else if (temp < 0.4f) {
+				} else if (roll < 0.4f) {
 					RushAttack();
-				} else if (temp < 0.6f) {
+				} else if (roll < 0.6f) {
 					yield return new WaitForSeconds(0.3f);
 					JumpAttack();
 				}
@@ -463,13 +463,13 @@ public class AutoPlayer : MonoBehaviour {
 		yield return new WaitForSeconds(0.1f);
 		ReleaseAttack();
 		yield return new WaitForSeconds(0.1f);
-		float temp = rand;
-		if (temp < 0.4f) {
+		float roll = rand;
+		if (roll < 0.4f) {
 			float jumpDist = Mathf.Abs(_self.JumpAttackController.JumpAttackSpeedX/_self.JumpAttackController.JumpAttackSpeedY * _self.JumpAttackController.JumpAttackHeight);
 			// SwayCatchEnemy ends at once for shot fighters, so they attack from where they stand.
 			yield return StartCoroutine(SwayCatchEnemy(_self.JumpAttackController.JumpAttackReachX + jumpDist/2));
 			JumpAttack();
-		} else if (temp < 0.8f) {
+		} else if (roll < 0.8f) {
 			yield return StartCoroutine(SwayCatchEnemy(_self.RushAttackController.RushDist + _self.RushAttackController.RushAttackReachX));
 			RushAttack();
 		} else {
@@ -512,10 +512,10 @@ public class AutoPlayer : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.1f);
 		
-		float temp = rand;
-		if (temp < 0.4f) {
+		float roll = rand;
+		if (roll < 0.4f) {
 			JumpAttack();
-		} else if (temp < 0.7f) {
+		} else if (roll < 0.7f) {
 			RushAttack();
 		} else {
 			Attack();
