@@ -66,7 +66,7 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
     {
         get
         {
-            return SingleInstance<InputSourceManager>.Instance as InputSourceManager;
+            return SingleInstance<InputSourceManager>.Instance;
         }
     }
 
@@ -715,7 +715,6 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
         float networkXAxis = NetworkAxes["Horizontal"];
         float networkYAxis = NetworkAxes["Vertical"];
 
-        Int32 frame = Global.frameCount;
         writeOnlyData.Write(ref buttonDown);
         writeOnlyData.Write(ref buttonUpDownPress);
         writeOnlyData.Write(ref osdXAxis);
