@@ -156,15 +156,15 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
 
     void EmulateButtons(string buttonKey, Dictionary<string, Boolean> buttonCache, Dictionary<string, Boolean> buttonUp, Dictionary<string, Boolean> buttonDown, Dictionary<string, Boolean> button)
     {
-        Boolean n = buttonCache[buttonKey];
-        Boolean b = button[buttonKey];
-        button[buttonKey] = n;
-        if (b && !n)
+        Boolean pressed = buttonCache[buttonKey];
+        Boolean wasPressed = button[buttonKey];
+        button[buttonKey] = pressed;
+        if (wasPressed && !pressed)
         {
             buttonUp[buttonKey] = true;
             buttonDown[buttonKey] = false;
         }
-        else if (!b && n)
+        else if (!wasPressed && pressed)
         {
             buttonDown[buttonKey] = true;
             buttonUp[buttonKey] = false;
@@ -230,15 +230,15 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
 
     void CacheUnityInputButton(string buttonKey, string buttonSuffix)
     {
-        Boolean n = Input.GetButton(buttonKey + buttonSuffix);
-        Boolean b = UnityButton[buttonKey + buttonSuffix];
-        UnityButton[buttonKey + buttonSuffix] = n;
-        if (b && !n)
+        Boolean pressed = Input.GetButton(buttonKey + buttonSuffix);
+        Boolean wasPressed = UnityButton[buttonKey + buttonSuffix];
+        UnityButton[buttonKey + buttonSuffix] = pressed;
+        if (wasPressed && !pressed)
         {
             UnityButtonUp[buttonKey + buttonSuffix] = true;
             UnityButtonDown[buttonKey + buttonSuffix] = false;
         }
-        else if (!b && n)
+        else if (!wasPressed && pressed)
         {
             UnityButtonDown[buttonKey + buttonSuffix] = true;
             UnityButtonUp[buttonKey + buttonSuffix] = false;
@@ -689,25 +689,25 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
 
     public void SaveState(ByteStream writeOnlyData)
     {
-        UInt64 buttonDown = 0;
-        UInt64 buttonUpDownPress = 0;
+        UInt64 osdButtons = 0;
+        UInt64 networkButtons = 0;
         Byte axisByte = (Byte)(RollbackManager.NetworkMessageAction != null ? 1 : 0);
 
         foreach (string key in buttonKeys)
         {
-            buttonDown |= OSDButtonDown[key] ? (UInt32)1 : 0;
-            buttonDown <<= 1;
-            buttonDown |= OSDButton[key] ? (UInt32)1 : 0;
-            buttonDown <<= 1;
-            buttonDown |= OSDButtonUp[key] ? (UInt32)1 : 0;
-            buttonDown <<= 1;
+            osdButtons |= OSDButtonDown[key] ? (UInt32)1 : 0;
+            osdButtons <<= 1;
+            osdButtons |= OSDButton[key] ? (UInt32)1 : 0;
+            osdButtons <<= 1;
+            osdButtons |= OSDButtonUp[key] ? (UInt32)1 : 0;
+            osdButtons <<= 1;
 
-            buttonUpDownPress |= NetworkButtonDown[key] ? (UInt32)1 : 0;
-            buttonUpDownPress <<= 1;
-            buttonUpDownPress |= NetworkButton[key] ? (UInt32)1 : 0;
-            buttonUpDownPress <<= 1;
-            buttonUpDownPress |= NetworkButtonUp[key] ? (UInt32)1 : 0;
-            buttonUpDownPress <<= 1;
+            networkButtons |= NetworkButtonDown[key] ? (UInt32)1 : 0;
+            networkButtons <<= 1;
+            networkButtons |= NetworkButton[key] ? (UInt32)1 : 0;
+            networkButtons <<= 1;
+            networkButtons |= NetworkButtonUp[key] ? (UInt32)1 : 0;
+            networkButtons <<= 1;
         }
 
         float osdXAxis = OSDAxes["Horizontal"];
@@ -715,8 +715,8 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
         float networkXAxis = NetworkAxes["Horizontal"];
         float networkYAxis = NetworkAxes["Vertical"];
 
-        writeOnlyData.Write(ref buttonDown);
-        writeOnlyData.Write(ref buttonUpDownPress);
+        writeOnlyData.Write(ref osdButtons);
+        writeOnlyData.Write(ref networkButtons);
         writeOnlyData.Write(ref osdXAxis);
         writeOnlyData.Write(ref osdYAxis);
         writeOnlyData.Write(ref networkXAxis);
@@ -736,16 +736,16 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
 
     public void LoadState(ByteStream readOnlyData)
     {
-        UInt64 buttonDown = 0;
-        UInt64 buttonUpDownPress = 0;
+        UInt64 osdButtons = 0;
+        UInt64 networkButtons = 0;
         float osdXAxis = 0;
         float osdYAxis = 0;
         float networkXAxis = 0;
         float networkYAxis = 0;
         Byte axisByte = 0;
 
-        readOnlyData.Read(ref buttonDown);
-        readOnlyData.Read(ref buttonUpDownPress);
+        readOnlyData.Read(ref osdButtons);
+        readOnlyData.Read(ref networkButtons);
         readOnlyData.Read(ref osdXAxis);
         readOnlyData.Read(ref osdYAxis);
         readOnlyData.Read(ref networkXAxis);
@@ -755,20 +755,20 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
         for (int i = buttonKeys.Length - 1; i >= 0; i--)
         {
             string key = buttonKeys[i];
-            buttonDown >>= 1;
-            buttonUpDownPress >>= 1;
-            OSDButtonUp[key] = (buttonDown & 0x01) == 1;
-            NetworkButtonUp[key] = (buttonUpDownPress & 0x01) == 1;
+            osdButtons >>= 1;
+            networkButtons >>= 1;
+            OSDButtonUp[key] = (osdButtons & 0x01) == 1;
+            NetworkButtonUp[key] = (networkButtons & 0x01) == 1;
 
-            buttonDown >>= 1;
-            buttonUpDownPress >>= 1;
-            OSDButton[key] = (buttonDown & 0x01) == 1;
-            NetworkButton[key] = (buttonUpDownPress & 0x01) == 1;
+            osdButtons >>= 1;
+            networkButtons >>= 1;
+            OSDButton[key] = (osdButtons & 0x01) == 1;
+            NetworkButton[key] = (networkButtons & 0x01) == 1;
 
-            buttonDown >>= 1;
-            buttonUpDownPress >>= 1;
-            OSDButtonDown[key] = (buttonDown & 0x01) == 1;
-            NetworkButtonDown[key] = (buttonUpDownPress & 0x01) == 1;
+            osdButtons >>= 1;
+            networkButtons >>= 1;
+            OSDButtonDown[key] = (osdButtons & 0x01) == 1;
+            NetworkButtonDown[key] = (networkButtons & 0x01) == 1;
         }
 
         OSDAxes["Horizontal"] = osdXAxis;
@@ -787,23 +787,23 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
     //for debug only
     public void DebugState(List<object> list)
     {
-        UInt64 buttonDown = 0;
-        UInt64 buttonUpDownPress = 0;
+        UInt64 osdButtons = 0;
+        UInt64 networkButtons = 0;
         foreach (string key in buttonKeys)
         {
-            buttonDown |= _syncSourceButtonDown[key + _syncSourceSuffix] ? (UInt32)1 : 0;
-            buttonDown <<= 1;
-            buttonDown |= _syncSourceButton[key + _syncSourceSuffix] ? (UInt32)1 : 0;
-            buttonDown <<= 1;
-            buttonDown |= _syncSourceButtonUp[key + _syncSourceSuffix] ? (UInt32)1 : 0;
-            buttonDown <<= 1;
+            osdButtons |= _syncSourceButtonDown[key + _syncSourceSuffix] ? (UInt32)1 : 0;
+            osdButtons <<= 1;
+            osdButtons |= _syncSourceButton[key + _syncSourceSuffix] ? (UInt32)1 : 0;
+            osdButtons <<= 1;
+            osdButtons |= _syncSourceButtonUp[key + _syncSourceSuffix] ? (UInt32)1 : 0;
+            osdButtons <<= 1;
 
-            buttonUpDownPress |= NetworkButtonDown[key] ? (UInt32)1 : 0;
-            buttonUpDownPress <<= 1;
-            buttonUpDownPress |= NetworkButton[key] ? (UInt32)1 : 0;
-            buttonUpDownPress <<= 1;
-            buttonUpDownPress |= NetworkButtonUp[key] ? (UInt32)1 : 0;
-            buttonUpDownPress <<= 1;
+            networkButtons |= NetworkButtonDown[key] ? (UInt32)1 : 0;
+            networkButtons <<= 1;
+            networkButtons |= NetworkButton[key] ? (UInt32)1 : 0;
+            networkButtons <<= 1;
+            networkButtons |= NetworkButtonUp[key] ? (UInt32)1 : 0;
+            networkButtons <<= 1;
         }
 
         float osdXAxis = _syncSourceAxes["Horizontal"];
@@ -813,8 +813,8 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
 
         if (GameScene.isMaster)
         {
-            list.Add(Convert.ToString((Int64)buttonDown, 2).PadLeft(64, '0'));
-            list.Add(Convert.ToString((Int64)buttonUpDownPress, 2).PadLeft(64, '0'));
+            list.Add(Convert.ToString((Int64)osdButtons, 2).PadLeft(64, '0'));
+            list.Add(Convert.ToString((Int64)networkButtons, 2).PadLeft(64, '0'));
             list.Add(osdXAxis);
             list.Add(osdYAxis);
             list.Add(networkXAxis);
@@ -822,8 +822,8 @@ public class InputSourceManager : MonoBehaviour, IMessageListener, IRollback
         }
         else
         {
-            list.Add(Convert.ToString((Int64)buttonUpDownPress, 2).PadLeft(64, '0'));
-            list.Add(Convert.ToString((Int64)buttonDown, 2).PadLeft(64, '0'));
+            list.Add(Convert.ToString((Int64)networkButtons, 2).PadLeft(64, '0'));
+            list.Add(Convert.ToString((Int64)osdButtons, 2).PadLeft(64, '0'));
             list.Add(networkXAxis);
             list.Add(networkYAxis);
             list.Add(osdXAxis);
