@@ -169,9 +169,9 @@ public class EffectManager : BaseAction
 		// units: GuardPoint 0 moves it 1 unit, GuardPoint 2 moves it 0.4. The effect is then
 		// spawned at the moved position.
 		if(dir.x > 0) {
-			tr.position -= Vector3.right * (1f - (float)player.GuardPoint * 0.3f);
+			tr.position -= Vector3.right * (1f - player.GuardPoint * 0.3f);
 		} else {
-			tr.position += Vector3.right * (1f - (float)player.GuardPoint * 0.3f);
+			tr.position += Vector3.right * (1f - player.GuardPoint * 0.3f);
 		}
 		// Calls any GuardImpact method on the object's components; having no receiver is allowed.
 		tr.gameObject.SendMessage("GuardImpact", SendMessageOptions.DontRequireReceiver);
