@@ -256,13 +256,13 @@ public abstract class BaseAction : MonoBehaviour, IRollback {
 	{
 		foreach(var key in _releasedObjects.Keys)
 		{
-			var I_destroyList = _releasedObjects[key];
+			var liveList = _releasedObjects[key];
 
-			var instancePos = I_destroyList.FindIndex(t => t.Instance == obj);
+			var instancePos = liveList.FindIndex(t => t.Instance == obj);
 			if(instancePos < 0)
 				continue;
 
-			var instancePool = I_destroyList[instancePos];
+			var instancePool = liveList[instancePos];
 			if(instancePool.Instance == obj)
 			{
 				instancePool.DestroyFrameStamp = Global.frameCount;
@@ -271,7 +271,7 @@ public abstract class BaseAction : MonoBehaviour, IRollback {
 				if(instancePool.gameObject != null)
 					instancePool.gameObject.SetActive(false);
 
-				I_destroyList.RemoveAt(instancePos);
+				liveList.RemoveAt(instancePos);
 				break;
 			}
 		}
