@@ -187,8 +187,7 @@ public abstract class BaseAction : MonoBehaviour, IRollback {
 
 	public UnityEngine.Object Instantiate(UnityEngine.Object obj , Vector3 position , Quaternion rotatation)
 	{
-		UnityEngine.Object instance = PooledInstantiate(obj , position , rotatation);
-		return instance;
+		return PooledInstantiate(obj , position , rotatation);
 	}
 
 	public void Destroy(UnityEngine.Object obj)
