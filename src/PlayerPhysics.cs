@@ -57,14 +57,14 @@ public class PlayerPhysics : BaseAction
             transform.position = newPos;
         }
         RaycastHit hit;
-        bool previousIsGround = false;
+        bool grounded = false;
         if (Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hit, 100, 256))
         {
             _groundProximity = transform.position.y - hit.point.y;
             if (_groundProximity < 1e-05f)
             {
                 _isGround = true;
-                previousIsGround = true;
+                grounded = true;
             }
             else
             {
@@ -80,7 +80,7 @@ public class PlayerPhysics : BaseAction
         {
             _isGround = false;
         }
-        if (previousIsGround)
+        if (grounded)
         {
             if (PhysicsVelocity.y < 0)
             {
