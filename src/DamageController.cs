@@ -9,8 +9,8 @@ public class DamageController : BaseAction {
 	public bool IsThrowing { get { return _isThrowing; } }
 	public bool isDamageFall { get { return startFall && step == 4 && _isThrowing; } }
 
-	UnityEngine.Transform _transform;
-	UnityEngine.Transform _target;
+	Transform _transform;
+	Transform _target;
 
 	bool _isDie;
 	public bool IsDie { get { return _isDie; } }

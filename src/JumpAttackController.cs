@@ -10,7 +10,7 @@ public class JumpAttackController : BaseAction
     #region Editor
 
     public float JumpAttackSpeedX; // 昇竜突きの上がってるときの移動の水平成分の大きさ
-    public UnityEngine.GameObject JumpAttackEffect;
+    public GameObject JumpAttackEffect;
 
     #endregion
 
@@ -223,7 +223,7 @@ public class JumpAttackController : BaseAction
             return;
         }
 
-        var velocity = new UnityEngine.Vector3(JumpAttackSpeedX * _direction, JumpAttackSpeedY * (Player.IsCharged ? 2 : 1), 0);
+        var velocity = new Vector3(JumpAttackSpeedX * _direction, JumpAttackSpeedY * (Player.IsCharged ? 2 : 1), 0);
         _currentJumpAttackTime += Global.deltaTime;
         float topTime = JumpAttackHeight / JumpAttackSpeedY;
         var topOffset = Holoville.HOTween.Core.Easing.Cubic.EaseOut(_currentJumpAttackTime, 0.0f, topTime, topTime, 0.0f, 0.0f);
