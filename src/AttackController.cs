@@ -331,14 +331,11 @@ public class AttackController : BaseAction {
 
 				if(!Player.Target.IsGuard)
 				{
-					float _maxDist2 = _isStrongBullet ? ShotChargeMaxThrowDistance : ShotMaxThrowDistance;
-					float _dmg = _isStrongBullet ? ChargeShot : Shot;
-
 					Player.Target.DamageController.ApplyDamage(
 						_isStrongBullet,
-						_dmg,
+						_isStrongBullet ? ChargeShot : Shot,
 						_isStrongBullet ? ShotChargeMaxThrowHeight : ShotMaxThrowHeight,
-						_maxDist2,
+						_isStrongBullet ? ShotChargeMaxThrowDistance : ShotMaxThrowDistance,
 						_isStrongBullet ? ShotChargeMaxThrowSpeed : ShotMaxThrowSpeed,
 						0f
 					);
