@@ -108,9 +108,9 @@ public class RushAttackController : BaseAction {
 				}
 				else
 				{
-					var imp = Player.Target.GuardPivot;
+					var guardPivot = Player.Target.GuardPivot;
 					EffectManager.ImpactGuardEffect(Player.Target.transform,
-						imp.forward, Player.Target);
+						guardPivot.forward, Player.Target);
 				}
 
 			}
@@ -305,9 +305,9 @@ public class RushAttackController : BaseAction {
 			if(Player.Target.IsGuard)
 			{
 				_hitStop = RushAttackStrength * 0.05f;
-				var imp = Player.Target.GuardPivot;
+				var guardPivot = Player.Target.GuardPivot;
 				EffectManager.ImpactGuardEffect(Player.Target.transform,
-					imp.forward, Player.Target);
+					guardPivot.forward, Player.Target);
 			}
 			else
 			{
@@ -336,15 +336,15 @@ public class RushAttackController : BaseAction {
 			_rushingEffect.SetActive(true);
 		}
 
-		var da = _originPos + _rushDir * RushDist;
-		var ma = _originPos + _rushDir * RushDist / 2 + Vector3.up * RushAttackHeight;
+		var endPos = _originPos + _rushDir * RushDist;
+		var controlPos = _originPos + _rushDir * RushDist / 2 + Vector3.up * RushAttackHeight;
 
 		_currentRushTime += Global.deltaTime * (Player.IsCharged ? 2f : 1);
 		float t = _currentRushTime / (RushDist / RushSpeed);
 		t = Mathf.Clamp01(t);
 		// quadratic
 		Vector3 thisPos = (1 - t) * (1 - t) * _originPos
-			+ 2 * t * (1 - t) * ma + t * t * da;
+			+ 2 * t * (1 - t) * controlPos + t * t * endPos;
 		if(thisPos.y < -0.01f 
 				&& (thisPos.x > -6f)
 				&& (thisPos.x < 6f))
