@@ -31,10 +31,10 @@ public class SpeedScaleAnimation : BaseGameAnimation
 
 	public IEnumerator CoPlayAnimation(OnBaseGameAnimationComplete callback, string clipName)
 	{
-		AnimationState param = _animation.PlayQueued(clipName, QueueMode.PlayNow);
-		if (param != null)
+		AnimationState state = _animation.PlayQueued(clipName, QueueMode.PlayNow);
+		if (state != null)
 		{
-			param.speed = timeScale;
+			state.speed = timeScale;
 		}
 		
 		while(_animation.isPlaying)
