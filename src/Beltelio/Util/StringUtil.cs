@@ -176,7 +176,7 @@ namespace Beltelio.Util
 			var byteSize = BitConverter.GetBytes (data.Length ^ ceedKey);
 			
 			// データを圧縮する
-			var compressed = LZ4s.LZ4Codec.Encode32(data, 0, data.Length);
+			var compressed = LZ4ps.LZ4Codec.Encode32(data, 0, data.Length);
 			
 			// 圧縮データを作る
 			var compressedData = new byte[byteSize.Length + compressed.Length];
@@ -200,7 +200,7 @@ namespace Beltelio.Util
 			var byteSize = BitConverter.ToInt32 (compressedData, 0) ^ ceedKey;
 			
 			// 解凍した結果得られるバイト列
-			var data = LZ4s.LZ4Codec.Decode32(compressedData, 4, compressedData.Length - 4, byteSize);
+			var data = LZ4ps.LZ4Codec.Decode32(compressedData, 4, compressedData.Length - 4, byteSize);
 			
 			// バイト列から文字列に変換する
 			return Encoding.UTF8.GetString(data);
