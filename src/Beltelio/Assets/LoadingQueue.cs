@@ -102,7 +102,7 @@ namespace Beltelio.Assets
 				job._workItem = null;
 
 				// remove
-				var _ = job._queue._loadingJobIndices.Remove(job._jobIndex);
+				job._queue._loadingJobIndices.Remove(job._jobIndex);
 			}
 
 			public static IEnumerator Run(Job job)
