@@ -10,8 +10,6 @@ public class AnimatedNumberHUD : MonoBehaviour {
 	// エフェクトのプレハブ
 	public GameObject PingPingPrefab;
 
-	private static Action sr;
-
 	void OnGUI() {
 		if (GUILayout.Button("SetNumber")) {
 			int value = UnityEngine.Random.Range(120, 832932);

@@ -2,7 +2,6 @@ using UnityEngine;
 
 public class ApplicationEventListener : MonoBehaviour
 {
-	private static System.Action<bool> ur;
 	void OnEnable ()
 	{
 		EtceteraAndroidManager.alertButtonClickedEvent += alertButtonClickedEvent;
