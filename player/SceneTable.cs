@@ -25,8 +25,8 @@ public static partial class SceneTable
 		RegisterFight();
 		RegisterShop();
 
-		// Script execution order of the fixed step (see the fight's notes): the late pass of the
-		// previous step, rollback, input caches, input, then the ordered actions.
+		// Script execution order of the fixed step: the late pass of the previous step, rollback,
+		// input caches, input, then the ordered actions.
 		Type[] order = { typeof(FixedOrderFixedLateUpdate), typeof(RollbackManager), typeof(JoyAttack),
 			typeof(AutoPlayer), typeof(InputSourceManager), typeof(RollbackHelper), typeof(FixedOrderFixedUpdate) };
 		for(int i = 0; i < order.Length; i++) Engine.ExecutionOrder[order[i]] = i - order.Length;
