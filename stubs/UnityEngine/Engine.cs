@@ -300,8 +300,7 @@ namespace UnityEngine
 					name = name.Substring(1);
 					foreach (var g in LiveObjects().Where(g => g._transform._parent == null && !g._dontDestroy).ToArray()) DestroyNow(g);
 				}
-				GameObject unused;
-				var made = Build(() => { LoadScene(name); return null; }, out unused);
+				var made = Build(() => { LoadScene(name); return null; }, out _);
 				_loadedLevel = name;
 				Console.WriteLine("[Player] Loaded scene " + name);
 				AwakeAll(made);
