@@ -114,7 +114,7 @@ public class ResultView : MonoBehaviour
 
         int bpForWin = winMasterData.BPForWinCount(sessionData.WStreakWins);
         int points = bpForWin + resultParam.BP + resultParam.HPBonus + resultParam.WinBonus;
-        int getCoins = points / 100;
+        int getCoins = points / VS_WORDBP_COIN;
         bool isFirstWinWorld = sessionData.WorldWins == 1;
 
         if (points > sessionData.WHighScore)
@@ -168,7 +168,7 @@ public class ResultView : MonoBehaviour
 
         int bpForWin = winMasterData.BPForWinCount(sessionData.FStreakWins);
         int points = bpForWin + resultParam.BP + resultParam.HPBonus + resultParam.WinBonus;
-        int getCoins = points / 100;
+        int getCoins = points / VS_FRIENDBP_COIN;
         bool isFirstWinFriend = sessionData.FriendWins == 1;
 
         if (points > sessionData.FHighScore)
