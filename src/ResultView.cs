@@ -195,7 +195,7 @@ public class ResultView : MonoBehaviour
         });
     }
 
-    IEnumerator IEAnimate(bool win, int point, int timeBonus, int winBonus, int totalWins, int toPoints, int toCoins)
+    IEnumerator IEAnimate(bool win, int point, int timeBonus, int winBonus, int seriesWinBonus, int toPoints, int toCoins)
     {
         yield return new WaitForSeconds(AnimateTime * BlendTime);
 
@@ -228,7 +228,7 @@ public class ResultView : MonoBehaviour
         BashPoint.SetNumber(point, 0.2f, NumberEffectTime, () => { Sound.SE("11"); });
         TimeBonus.SetNumber(timeBonus, 0.35f, NumberEffectTime, () => { Sound.SE("11"); });
         WinBonus.SetNumber(winBonus, 0.45f, NumberEffectTime, () => { Sound.SE("11"); });
-        SeriesWinBonus.SetNumber(totalWins, 0.55f, NumberEffectTime, () => { Sound.SE("11"); });
+        SeriesWinBonus.SetNumber(seriesWinBonus, 0.55f, NumberEffectTime, () => { Sound.SE("11"); });
 
         bool finished = false;
         
