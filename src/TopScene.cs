@@ -387,7 +387,7 @@ public class TopScene : SceneRoot
 			window.OnClosedFunc = () => {
 				callback();
 			};
-		}, "error_data_resolve_failed_explain_text", false);
+		}, SupportDataText.DATA_ERROR, false);
 	}
 	
 	void LoadGameDataFailedHandler(System.Action callback)
