@@ -116,7 +116,7 @@ public class LobiScene : SceneRoot
         {
             string result = _taskDone ? "Loaded Character" : "Loading Character..";
 
-            return string.Format(result);
+            return result;
         }
     }
 
@@ -192,7 +192,6 @@ public class LobiScene : SceneRoot
 
     private void DisplayEndGameError(ErrorCode code)
     {
-        var param = code;
         Singleton<SceneManager>.Instance.AddScene<ErrorPoupWindow>(() =>
         {
             var win = Singleton<SceneManager>.Instance.GetActiveScene<ErrorPoupWindow>();
@@ -200,7 +199,7 @@ public class LobiScene : SceneRoot
             {
             };
 
-        }, param, false);
+        }, code, false);
     }
 
 

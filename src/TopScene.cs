@@ -421,7 +421,7 @@ public class TopScene : SceneRoot
 					   _debugTaskCounter == 5 ? "Setup player data.." :
 					   "Transition To Lobi..";
 
-			return string.Format(msg);
+			return msg;
 		}
 	}
 	
