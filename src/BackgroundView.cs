@@ -36,16 +36,16 @@ public class BackgroundView : MonoBehaviour, IFadeIn
 
     public void Set(CharaData data)
     {
-        int d = data.BackGroundId;
+        int backgroundId = data.BackGroundId;
 
         if (_data == null)
         {
-            _data = BackgroundDataManager.Instance.Find(d);
+            _data = BackgroundDataManager.Instance.Find(backgroundId);
             Background.mainTexture = _data.Texture;
         }
-        if (d != _data.Id)
+        if (backgroundId != _data.Id)
         {
-            _data = BackgroundDataManager.Instance.Find(d);
+            _data = BackgroundDataManager.Instance.Find(backgroundId);
             // Stops an earlier change that is still running, so only the latest background fades
             // in.
             StopCoroutine("IEChange");

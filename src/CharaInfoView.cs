@@ -51,9 +51,9 @@ public class CharaInfoView : MonoBehaviour, IFadeIn
 
     public void Hide()
     {
-        var up = GetComponent<UIPanel>();
+        var panel = GetComponent<UIPanel>();
 
-        TweenAlpha.Begin(up.gameObject, 0, 0);
+        TweenAlpha.Begin(panel.gameObject, 0, 0);
 
         gameObject.SetActive(false);
     }

@@ -37,8 +37,8 @@ public class TexSelector : MonoBehaviour
 				Indicator.spriteName = string.Format("overlay_thumbnail_{0}", data.CharaType);
 				Indicator.MakePixelPerfect();
 
-				Vector2 vector2 = Indicator.localSize * 0.75f;
-				Indicator.SetDimensions((int)vector2.x, (int)vector2.y);
+				Vector2 indicatorSize = Indicator.localSize * 0.75f;
+				Indicator.SetDimensions((int)indicatorSize.x, (int)indicatorSize.y);
 
 				Indicator.transform.localPosition = TexViews[i].LocalPosition;
 			}

@@ -28,14 +28,14 @@ public class TexView : MonoBehaviour
 
 		LockIcon.spriteName = string.Format("icon_lock_{0}", Data.CharaType);
 		LockIcon.MakePixelPerfect();
-		Vector2 s1 = LockIcon.localSize * 0.75f;
-		LockIcon.SetDimensions((int)s1.x, (int)s1.y);
+		Vector2 lockSize = LockIcon.localSize * 0.75f;
+		LockIcon.SetDimensions((int)lockSize.x, (int)lockSize.y);
 
 
 		MaskIcon.spriteName = string.Format("overlay_lock_{0}", Data.CharaType);
 		MaskIcon.MakePixelPerfect();
-		Vector2 s2 = Thumbnai.localSize;
-		MaskIcon.SetDimensions((int)s2.x, (int)s2.y);
+		Vector2 thumbnailSize = Thumbnai.localSize;
+		MaskIcon.SetDimensions((int)thumbnailSize.x, (int)thumbnailSize.y);
 	}
 
 
