@@ -60,11 +60,9 @@ public class CharaView : MonoBehaviour, IFadeIn
             float colorFactor = isLock ? data.LockColorFactor : data.NormalColorFactor;
 
             SkinnedMeshRenderer[] renderers = _loadedChara.GetComponentsInChildren<SkinnedMeshRenderer>();
-            Material[] newMaterials = new Material[renderers.Length];
-            
+
             for (int i = 0; i < renderers.Length; ++i)
             {
-                newMaterials[i] = data.Material;
                 renderers[i].material = data.Material;
                 renderers[i].material.SetFloat("_TexColorFactor", colorFactor);
             }
@@ -95,7 +93,7 @@ public class CharaView : MonoBehaviour, IFadeIn
         StartCoroutine("IESelect");
     }
 
-    bool one = true;
+    bool _playJumpNext = true;
     IEnumerator IESelect()
     {
         Hide();
@@ -103,7 +101,7 @@ public class CharaView : MonoBehaviour, IFadeIn
         _infoView.Data = _data;
         yield return FadeIn();
     
-        if (one)
+        if (_playJumpNext)
         {
             _anim.PlayJump();
         }
@@ -112,7 +110,7 @@ public class CharaView : MonoBehaviour, IFadeIn
             _anim.PlayAttack();
         }
 
-        one = !one;
+        _playJumpNext = !_playJumpNext;
     }
 
     public void LoadCharacter()
