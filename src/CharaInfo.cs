@@ -40,11 +40,11 @@ public class CharaInfo {
     }
 
     public override string ToString() {
-        var texId = new StringBuilder();
+        var texIds = new StringBuilder();
         foreach (var tex in this.TexIds) {
-            texId = texId.Append(tex).Append(" ");
+            texIds = texIds.Append(tex).Append(" ");
         }
 
-        return string.Format("Id={0}, TexId={1}, TexIds=[{2}]", Id, this.TexId, texId.ToString());
+        return string.Format("Id={0}, TexId={1}, TexIds=[{2}]", Id, this.TexId, texIds.ToString());
     }
 }

@@ -46,9 +46,9 @@ public class NavBarShop : MonoBehaviour
                     first = true;
                 }
                 userData.SpendCoin(itemData.Price);
-				var charaData = new CharaInfo(chara);
-                charaData.AddTex(0);
-                userData.AddPaidChara(charaData);
+				var charaInfo = new CharaInfo(chara);
+                charaInfo.AddTex(0);
+                userData.AddPaidChara(charaInfo);
                 sessionData.UsingCharaId = chara.Id;
                 Singleton<ApplicationDataLoader>.Instance.Save((bool success) => { });
 

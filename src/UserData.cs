@@ -230,24 +230,24 @@ public class UserData {
 
 	public bool IsHaveChara(int id)
 	{
-		int idx1 = FreeCharaList.FindIndex(chara => chara.Id == id);
-		int idx2 = PaidCharaList.FindIndex(chara => chara.Id == id);
+		int freeIndex = FreeCharaList.FindIndex(chara => chara.Id == id);
+		int paidIndex = PaidCharaList.FindIndex(chara => chara.Id == id);
 
-		return idx1 != -1 || idx2 != -1;
+		return freeIndex != -1 || paidIndex != -1;
 	}
 
     public CharaInfo FindCharaById(int id)
     {
-        int idx1 = FreeCharaList.FindIndex(chara => chara.Id == id);
-        if ( idx1 != -1 ) 
+        int freeIndex = FreeCharaList.FindIndex(chara => chara.Id == id);
+        if ( freeIndex != -1 ) 
         {
-            return FreeCharaList[idx1];
+            return FreeCharaList[freeIndex];
         }
 
-        int idx2 = PaidCharaList.FindIndex(chara => chara.Id == id);
-        if ( idx2 != -1 )
+        int paidIndex = PaidCharaList.FindIndex(chara => chara.Id == id);
+        if ( paidIndex != -1 )
         {
-            return PaidCharaList[idx2];
+            return PaidCharaList[paidIndex];
         }
 
         return null;
