@@ -185,12 +185,12 @@ public class NumberImage : UIWidgetGroup
 		for( int nextDigit = 0; nextDigit < numberFormat.Length; nextDigit++ )
 		{
 			string strNum = string.Empty;
-			bool isDepthIncrement = false;
+			bool isNumberGlyph = false;
 			switch(numberFormat[nextDigit])
 			{
 			case ',':
 				strNum = commaSpriteName;
-				isDepthIncrement = true;
+				isNumberGlyph = true;
 				break;
 			case '+':
 				strNum = numberPrefixName + "plus";
@@ -203,7 +203,7 @@ public class NumberImage : UIWidgetGroup
 				break;
 			case '.':
 				strNum = numberPrefixName + "dot";
-				isDepthIncrement = true;
+				isNumberGlyph = true;
 				break;
 			case '/':
 				strNum = numberPrefixName + "slash";
@@ -225,7 +225,7 @@ public class NumberImage : UIWidgetGroup
 				break;
 			default:
 				strNum = numberPrefixName + numberFormat[nextDigit];
-				isDepthIncrement = true;
+				isNumberGlyph = true;
 				break;
 			}
 
@@ -234,8 +234,8 @@ public class NumberImage : UIWidgetGroup
 				UISprite sprite = null;
 				if( numCount <= nextDigit || numbers[nextDigit] == null)
 				{
-					GameObject num = NGUITools.AddChild(numbersContainer.gameObject, numberSpritePrefab);
-					sprite = num.GetComponent<UISprite>();
+					GameObject digitObject = NGUITools.AddChild(numbersContainer.gameObject, numberSpritePrefab);
+					sprite = digitObject.GetComponent<UISprite>();
 					numbers.Add(sprite);
 				}
 				else
@@ -245,7 +245,7 @@ public class NumberImage : UIWidgetGroup
 
 				sprite.spriteName = strNum;
 
-				if(!numberColorOnly || isDepthIncrement)
+				if(!numberColorOnly || isNumberGlyph)
 				{
 					sprite.color = color;
 				}
@@ -362,11 +362,11 @@ public class NumberImage : UIWidgetGroup
 
 		if(isDepthIncrement && widgets != null)
 		{
-			int beforDepth = widgets.Length;
+			int widgetCount = widgets.Length;
 			
-			for(int i = 0; i < beforDepth; ++i)
+			for(int i = 0; i < widgetCount; ++i)
 			{
-				widgets[i].depth += (beforDepth - i - 1);
+				widgets[i].depth += (widgetCount - i - 1);
 			}
 		}
 	}
