@@ -86,7 +86,7 @@ public class NickNameSettingWindow : WindowSceneRoot
 	{
 		if (ValidSymbols.Contains(ch)) return ch;
 		if (ch >= 'A' && ch <= 'Z') return ch;
-		if (ch >= 'a' && ch <= 'z') return (Char)((Int32)ch + (Int32)('A' - 'a'));
+		if (ch >= 'a' && ch <= 'z') return (char)(ch + ('A' - 'a'));
 		if (ch >= '0' && ch <= '9') return ch;
 		return (char)0;
 	}

@@ -102,7 +102,7 @@ public class StaminaManager : Singleton<StaminaManager>
 			return;
 
 		_delta = UTCTime.Now - _lastTime;
-		_deltaInSeconds = (float)Convert.ToSingle(_delta.TotalSeconds);
+		_deltaInSeconds = Convert.ToSingle(_delta.TotalSeconds);
 		if(_deltaInSeconds >= 0) {
 			_userData.FreeHearts = Mathf.FloorToInt(_deltaInSeconds / RecoveryTimeInSeconds);
 			_userData.FreeHearts = Mathf.Min(_userData.FreeHearts, FreeHeartNumbers);
