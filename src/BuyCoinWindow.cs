@@ -12,17 +12,17 @@ public class BuyCoinWindow : WindowSceneRoot {
 	{
 		base.StartScene ();
 		Singleton<ShieldManager>.Instance.windowShield.EnableMask = true;
-		PurchaseItem[] array = GetComponentsInChildren<PurchaseItem>();
-		if(array.Length > Singleton<PurchaseMasterData>.Instance.DataList.Count)
+		PurchaseItem[] itemList = GetComponentsInChildren<PurchaseItem>();
+		if(itemList.Length > Singleton<PurchaseMasterData>.Instance.DataList.Count)
 		{
 			DebugLog("Invalid PurchaseMaterData DataList");
 			return;
 		}
-		for(int i = 0; i < array.Length; ++i)
+		for(int i = 0; i < itemList.Length; ++i)
 		{
 			ProductItem item = Singleton<PurchaseMasterData>.Instance.DataList[i];
 			
-			array[i].SetInfo(item, BuyItemFunc);
+			itemList[i].SetInfo(item, BuyItemFunc);
 		}
 	}
 	

@@ -14,17 +14,17 @@ public class ExchangeHeartWindow : WindowSceneRoot {
 		base.StartScene ();
         Singleton<ShieldManager>.Instance.windowShield.EnableMask = true;
         _masterData = Singleton<StaminaMasterData>.Instance;
-		StaminaItem[] array = GetComponentsInChildren<StaminaItem>();
-		if(array.Length > _masterData.DataList.Count)
+		StaminaItem[] itemList = GetComponentsInChildren<StaminaItem>();
+		if(itemList.Length > _masterData.DataList.Count)
 		{
 			DebugLog("Invalid PurchaseMaterData DataList");
 			return;
 		}
-		for(int i = 0; i < array.Length; ++i)
+		for(int i = 0; i < itemList.Length; ++i)
 		{
 			ProductItem item = _masterData.DataList[i];
 			
-			array[i].SetInfo(item, BuyItemFunc);
+			itemList[i].SetInfo(item, BuyItemFunc);
 		}
 	}
 	

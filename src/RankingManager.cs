@@ -16,8 +16,8 @@ public class RankingManager : Beltelio.Singleton<RankingManager>
         ApplicationLogic.Instance.PostToLeaderBoard(TOTAL_WORLD_WIN_ID, wins, null);
     }
 
-    public void UpdateHighWorldCont(int num)
+    public void UpdateHighWorldCont(int streakWins)
     {
-        ApplicationLogic.Instance.PostToLeaderBoard(HIGH_WORLD_COST_ID, num, null);
+        ApplicationLogic.Instance.PostToLeaderBoard(HIGH_WORLD_COST_ID, streakWins, null);
     }
 }

@@ -68,8 +68,8 @@ public class TutorialDataManager
 	{ 
 		get 
 		{
-			var t = UnityEngine.Random.Range(0, Tutorials.Count);
-			return Tutorials[t];
+			var randomIndex = UnityEngine.Random.Range(0, Tutorials.Count);
+			return Tutorials[randomIndex];
 		}
 	}
 	
