@@ -688,12 +688,12 @@ public class LobiView : MonoBehaviour
                     PlayGame(newGameParams);
                     break;
                 case PlayModes.Traning: //練習
-                    NewGameParams newGameParams2 = new NewGameParams();
-                    newGameParams2.NewGameType = NewGameTypes.Single;
-                    newGameParams2.CharaData = _charaData;
-                    newGameParams2.NickName = _userData.NickName;
+                    NewGameParams newGameParamsTraining = new NewGameParams();
+                    newGameParamsTraining.NewGameType = NewGameTypes.Single;
+                    newGameParamsTraining.CharaData = _charaData;
+                    newGameParamsTraining.NickName = _userData.NickName;
 
-                    PlayGame(newGameParams2);
+                    PlayGame(newGameParamsTraining);
                     break;
                 case PlayModes.VS_Friend: //フレンド決まったらやる
                     _state = LobiViewStates.InvSelect;
