@@ -16,15 +16,13 @@ public class AchvMasterData : Beltelio.Singleton<AchvMasterData>
 
     public void Load(Action<bool> callback = null)
     {
-        int row = 0;
-
         // The asset must be a JSON array whose rows hold ID, AchvId and Description as strings. A
         // non-numeric ID makes Convert.ToInt32 throw, and the callback is then never called.
         var unlockAchv = LitJson.JsonMapper.ToObject(UnlockDataText.text);
 
         UnlockDataList = new List<UnlockAchvData>();
 
-        for (row = 0; row < unlockAchv.Count; row++)
+        for (int row = 0; row < unlockAchv.Count; row++)
         {
             var item = unlockAchv[row];
 

@@ -72,7 +72,7 @@ public class CharaMasterData : Singleton<CharaMasterData>
             CharaData item = new CharaData();
             item.Id = Convert.ToInt32(id);
             item.Index = Convert.ToInt32(index);
-            item.Mode = ((string)charaItemData["MODEL（en）"]).Trim();
+            item.Mode = mode;
             item.Name = ((string)charaItemData["Name"]).Trim();
             item.CharaType = TextToCharaType(((string)charaItemData["Born"]).Trim());
             item.AttackType = TextToAttackType(((string)charaItemData["Attack Type"]).Trim());
