@@ -54,7 +54,7 @@ public class MaterialDataManager : Beltelio.Singleton<MaterialDataManager>
         foreach (CharaData chara in master.DataList)
         {
             string name = chara.CharaType.ToString();
-            string mode = chara.Mode.ToString();
+            string mode = chara.Mode;
             List<int> ids = chara.TexIds;
 
             for (int i = 0; i < ids.Count; i++)
