@@ -114,7 +114,7 @@ public class ResultView : MonoBehaviour
 
         int bpForWin = winMasterData.BPForWinCount(sessionData.WStreakWins);
         int points = bpForWin + resultParam.BP + resultParam.HPBonus + resultParam.WinBonus;
-        int getCoins = points / 100;
+        int getCoins = points / VS_WORDBP_COIN;
         bool isFirstWinWorld = sessionData.WorldWins == 1;
 
         if (points > sessionData.WHighScore)
@@ -168,7 +168,7 @@ public class ResultView : MonoBehaviour
 
         int bpForWin = winMasterData.BPForWinCount(sessionData.FStreakWins);
         int points = bpForWin + resultParam.BP + resultParam.HPBonus + resultParam.WinBonus;
-        int getCoins = points / 100;
+        int getCoins = points / VS_FRIENDBP_COIN;
         bool isFirstWinFriend = sessionData.FriendWins == 1;
 
         if (points > sessionData.FHighScore)
@@ -195,7 +195,7 @@ public class ResultView : MonoBehaviour
         });
     }
 
-    IEnumerator IEAnimate(bool win, int point, int timeBonus, int winBonus, int totalWins, int toPoints, int toCoins)
+    IEnumerator IEAnimate(bool win, int point, int timeBonus, int winBonus, int seriesWinBonus, int toPoints, int toCoins)
     {
         yield return new WaitForSeconds(AnimateTime * BlendTime);
 
@@ -228,7 +228,7 @@ public class ResultView : MonoBehaviour
         BashPoint.SetNumber(point, 0.2f, NumberEffectTime, () => { Sound.SE("11"); });
         TimeBonus.SetNumber(timeBonus, 0.35f, NumberEffectTime, () => { Sound.SE("11"); });
         WinBonus.SetNumber(winBonus, 0.45f, NumberEffectTime, () => { Sound.SE("11"); });
-        SeriesWinBonus.SetNumber(totalWins, 0.55f, NumberEffectTime, () => { Sound.SE("11"); });
+        SeriesWinBonus.SetNumber(seriesWinBonus, 0.55f, NumberEffectTime, () => { Sound.SE("11"); });
 
         bool finished = false;
         

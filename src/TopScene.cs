@@ -387,7 +387,7 @@ public class TopScene : SceneRoot
 			window.OnClosedFunc = () => {
 				callback();
 			};
-		}, "error_data_resolve_failed_explain_text", false);
+		}, SupportDataText.DATA_ERROR, false);
 	}
 	
 	void LoadGameDataFailedHandler(System.Action callback)
@@ -421,7 +421,7 @@ public class TopScene : SceneRoot
 					   _debugTaskCounter == 5 ? "Setup player data.." :
 					   "Transition To Lobi..";
 
-			return string.Format(msg);
+			return msg;
 		}
 	}
 	
