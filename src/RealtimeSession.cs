@@ -14,11 +14,11 @@ public class RealtimeSession : RealTimeMultiplayerListener
 	private ConnectionHandler	_connectionHandler;
 	private NetworkMessageHander	_messageHandler;
 	private List<IMessageListener>	_messageListener;
-	private Participant			_selft;
+	private Participant			_self;
 	private Participant			_rival;
 	private bool				_isConnected;
 	private bool _isMatchingFinished;
-	private int __localSeqNumber;
+	private int _unreliableSendCount;
 	private ushort _remoteSeqNumber;
 	private ushort _ackBitSlot;
 	
@@ -30,7 +30,7 @@ public class RealtimeSession : RealTimeMultiplayerListener
 	{
 		_connectionHandler	= handler;
 		_messageHandler			= listener;
-		_selft				= null;
+		_self				= null;
 		_rival				= null;
 		_isConnected				= false;
 		_messageListener 	= new List<IMessageListener>();
@@ -39,7 +39,7 @@ public class RealtimeSession : RealTimeMultiplayerListener
 	
 	public Participant Self
 	{
-		get { return _selft; }
+		get { return _self; }
 	}
 	
 	public Participant Rival
@@ -63,8 +63,8 @@ public class RealtimeSession : RealTimeMultiplayerListener
 		{
 			List<Participant> participants = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants();
 
-			_selft = PlayGamesPlatform.Instance.RealTime.GetSelf();
-			if (_selft == null || participants.Count < 2)
+			_self = PlayGamesPlatform.Instance.RealTime.GetSelf();
+			if (_self == null || participants.Count < 2)
 			{
 				AppLogger.Info(string.Format("[{0}] Aborted: participant count less than 2", (_connectionHandler != null) ? "OK" : "NG"), "RealtimeSession");
 				if (_connectionHandler != null)
@@ -74,7 +74,7 @@ public class RealtimeSession : RealTimeMultiplayerListener
 
 			foreach (Participant participant in participants)
 			{
-				if (!participant.ParticipantId.Equals(_selft.ParticipantId))
+				if (!participant.ParticipantId.Equals(_self.ParticipantId))
 				{
 					_rival = participant;
 					break;
@@ -97,7 +97,7 @@ public class RealtimeSession : RealTimeMultiplayerListener
 		} else {
 			_isConnected = false;
 			_rival = null;
-			_selft = null;
+			_self = null;
 			_messageListener.Clear();
 			AppLogger.Error(string.Format("[{0}] Connection error: {1}", (_connectionHandler != null) ? "OK" : "NG", endType.ToString()), "RealtimeSession");
 			switch(endType)
@@ -124,7 +124,7 @@ public class RealtimeSession : RealTimeMultiplayerListener
 
 	private ushort _localSeqNumber
 	{
-		get { return (ushort)(__localSeqNumber%MAX_SEQUENCE_NUMBER); }
+		get { return (ushort)(_unreliableSendCount%MAX_SEQUENCE_NUMBER); }
 	}
 	
 	public void OnRealTimeMessageReceived (bool isReliable, string senderId, byte[] data)
@@ -248,7 +248,7 @@ public class RealtimeSession : RealTimeMultiplayerListener
 
 	private int _cacheIndex
 	{
-		get { return __localSeqNumber%DATA_CACHE_SIZE; }
+		get { return _unreliableSendCount%DATA_CACHE_SIZE; }
 	}
 	
 	public void SendMessage(IMessageListener source, bool isReliable, byte[] data)
@@ -260,13 +260,13 @@ public class RealtimeSession : RealTimeMultiplayerListener
 
 		if (!isReliable)
 		{
-			__localSeqNumber++;
+			_unreliableSendCount++;
 			
 			_dataCache[_cacheIndex] = new byte[data.Length];
 			Buffer.BlockCopy(data, 0, _dataCache[_cacheIndex], 0, data.Length);
 			_dataChannelCache[_cacheIndex] = source.Channel;
 		
-			byte historyCount = (byte)(__localSeqNumber>=DATA_HISTORY_LENGTH?DATA_HISTORY_LENGTH:__localSeqNumber);
+			byte historyCount = (byte)(_unreliableSendCount>=DATA_HISTORY_LENGTH?DATA_HISTORY_LENGTH:_unreliableSendCount);
 		
 			int totalLength = 2+sizeof(byte);
 		
