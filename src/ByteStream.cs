@@ -353,7 +353,7 @@ public class ByteStream {
 			throw new Exception(GENERIC_EXCEPTION_MESSAGE);
 		}
 		if(_buffer.Length <= _lastPos+neededBuffer) {
-			Array.Resize(ref _buffer, _lastPos+(int)(neededBuffer*2));
+			Array.Resize(ref _buffer, _lastPos+neededBuffer*2);
 		}
 	}
 

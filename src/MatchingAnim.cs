@@ -144,10 +144,10 @@ public class MatchingAnim : MonoBehaviour
         RivalAvatar.mainTexture = rivalAvataData.Texture;
         SelfName.text = info.SelfNickName.ToUpper();
         RivalName.text = info.RivalNickName.ToUpper();
-        SelfWin.SetNumber((int)info.SelfWin);
-        RivalWin.SetNumber((int)info.RivalWin);
-        SelfHighScore.SetNumber((int)info.SelfHighScore);
-        RivalHighScore.SetNumber((int)info.RivalHighScore);
+        SelfWin.SetNumber(info.SelfWin);
+        RivalWin.SetNumber(info.RivalWin);
+        SelfHighScore.SetNumber(info.SelfHighScore);
+        RivalHighScore.SetNumber(info.RivalHighScore);
 
         // キャラクター用のデータ読込
         this.selfGameObject = CacheManager.Instance.GetInstanceObject(info.SelfChara.Mode);

@@ -167,8 +167,8 @@ public class RealtimeSession : RealTimeMultiplayerListener
 				if ((_ackBitSlot & receiveMask) == 0)
 				{
 					_ackBitSlot |= receiveMask;
-					receivedData = new byte[(int)len];
-					Buffer.BlockCopy(data, index, receivedData, 0, (int)len);
+					receivedData = new byte[len];
+					Buffer.BlockCopy(data, index, receivedData, 0, len);
 					BroadcastMessage(channel, receivedData);
 					if (i < historyLength-1)
 						Debug.LogWarning("Packet Loss Recovered: " + (_remoteSeqNumber-historyLength+1+i));
