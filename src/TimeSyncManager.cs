@@ -77,10 +77,10 @@ public class TimeSyncManager : MonoBehaviour, IMessageListener
 
 		ByteStream stream = new ByteStream(data);
 
-		byte _code = 0;
-		stream.Read(ref _code);
+		byte code = 0;
+		stream.Read(ref code);
 		
-		switch((MessageCode)_code)
+		switch((MessageCode)code)
 		{
 			case MessageCode.INIT_TIME		:	InitTimeReceived(stream);	break;
 			case MessageCode.RESPONSE		:	ResponseReceived(stream);	break;
@@ -137,9 +137,9 @@ public class TimeSyncManager : MonoBehaviour, IMessageListener
 	void SendInitTime()
 	{
 		_timeStream.Reset();
-		byte _code = (byte)MessageCode.INIT_TIME;
+		byte code = (byte)MessageCode.INIT_TIME;
 		float cur = NetworkManager.time;
-		_timeStream.Write(ref _code);
+		_timeStream.Write(ref code);
 		_timeStream.Write(ref cur);
 
 		NetworkManager.Instance.SendMessage(this, true, _timeStream.Flush());
@@ -163,9 +163,9 @@ public class TimeSyncManager : MonoBehaviour, IMessageListener
 		_timeStream.Reset();
 		float localStartTime = NetworkManager.time;
 		float respondTime	= NetworkManager.time;
-		byte _code = (byte)MessageCode.RESPONSE;
+		byte code = (byte)MessageCode.RESPONSE;
 		
-		_timeStream.Write(ref _code);
+		_timeStream.Write(ref code);
 		_timeStream.Write(ref opponentStartTime);
 		_timeStream.Write(ref localStartTime);
 		_timeStream.Write(ref respondTime);
@@ -220,9 +220,9 @@ public class TimeSyncManager : MonoBehaviour, IMessageListener
 	{
 		_timeStream.Reset();
 		float applyTime = NetworkManager.time + 1.5f;	//マルチプレイ範囲　1.5秒後に開始
-		byte _code = (byte)MessageCode.RESULT;
+		byte code = (byte)MessageCode.RESULT;
 
-		_timeStream.Write(ref _code);
+		_timeStream.Write(ref code);
 		_timeStream.Write(ref _timeDelay);
 		_timeStream.Write(ref applyTime);
 
