@@ -48,7 +48,7 @@ public class BashSocket : MonoBehaviour {
 	/// Each entry is {callback name, payload}; the payload is Base64 text for messages and empty
 	/// otherwise.
 	/// </summary>
-	System.Collections.Concurrent.ConcurrentQueue<string[]> callbackMap;
+	System.Collections.Concurrent.ConcurrentQueue<string[]> callbackQueue;
 
 	public static string userID {
 		get {
@@ -73,7 +73,7 @@ public class BashSocket : MonoBehaviour {
 	void Awake() {
 		instance = this;
 		isConnected = false;
-		callbackMap = new System.Collections.Concurrent.ConcurrentQueue<string[]> ();
+		callbackQueue = new System.Collections.Concurrent.ConcurrentQueue<string[]> ();
 
 		PlayGamesPlatform.Activate ();
 		PlayGamesPlatform.Instance.Authenticate (null, true);
@@ -90,25 +90,25 @@ public class BashSocket : MonoBehaviour {
 		client.On ("disconnect", fn => {
 			isConnected = false;
 			// OnLeftRoom is enqueued first, so it reaches the handler before OnPeersDisconnected.
-			callbackMap.Enqueue (new []{ "OnLeftRoom" , string.Empty});
-			callbackMap.Enqueue (new []{ "OnPeersDisconnected" , string.Empty});
+			callbackQueue.Enqueue (new []{ "OnLeftRoom" , string.Empty});
+			callbackQueue.Enqueue (new []{ "OnPeersDisconnected" , string.Empty});
 		});
 
 		client.On ("room", data => {
 			peer_id = data.Json.args[0] as string;
 			Debug.Log ("enter room success. your id is " + userID);
 			isConnected = true;
-			callbackMap.Enqueue (new []{ "OnPeersConnected" , string.Empty});
+			callbackQueue.Enqueue (new []{ "OnPeersConnected" , string.Empty});
 			// Setup progress is reported only once, at 100.
-			callbackMap.Enqueue (new []{ "OnRoomSetupProgress" , string.Empty});
-			callbackMap.Enqueue (new []{ "OnRoomConnected" , string.Empty});
+			callbackQueue.Enqueue (new []{ "OnRoomSetupProgress" , string.Empty});
+			callbackQueue.Enqueue (new []{ "OnRoomConnected" , string.Empty});
 			// onConnected runs at once inside the socket callback, not through the queue.
 			if (onConnected != null)
 				onConnected ();
 		});
 
 		client.On ("message", data => {
-			callbackMap.Enqueue (new []{ "OnRealTimeMessageReceived" , data.Json.args[0] as string});
+			callbackQueue.Enqueue (new []{ "OnRealTimeMessageReceived" , data.Json.args[0] as string});
 		});
 			
 		client.Error += (sender, e) => {
@@ -120,7 +120,7 @@ public class BashSocket : MonoBehaviour {
 
 	void FixedUpdate () {
 		string[] data;
-		while (callbackMap.TryDequeue (out data)) {
+		while (callbackQueue.TryDequeue (out data)) {
 
 			string method = data [0];
 			string content = data [1];
