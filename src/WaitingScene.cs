@@ -79,8 +79,8 @@ public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 	bool TimeOutEnable = true;	
 	string _connectStatus = "....";
 	float _roomSetupStartTime;
-	float _ctl = -1;
-	float _dtl = -1;
+	float _connectTimeLeft = -1;
+	float _dataSyncTimeLeft = -1;
 	public float FakeProgressSpeed = 6;
 	public float MaxFakeProgress = 80;
 	float _connectProgress;
@@ -471,7 +471,7 @@ public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 	IEnumerator TimeoutTimer()
 	{
 		float timeLeft;
-		timeLeft = _ctl = Singleton<ApplicationVersion>.Instance.MatchingTimeOut;
+		timeLeft = _connectTimeLeft = Singleton<ApplicationVersion>.Instance.MatchingTimeOut;
 		AppLogger.Info(string.Format("[{0}] Connection timeout timer started: {1}s", _newGameType, timeLeft), "WaitingScene");			
 		//05-コネクション確認
 		while (_connectionStatus == ConnectionStatus.CONNECTING)
@@ -489,7 +489,7 @@ public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 				yield break;
 			}			
 			timeLeft -= Time.deltaTime;
-			_ctl = timeLeft;
+			_connectTimeLeft = timeLeft;
 	
 			//経時プログレス
 			SetupProgressbar.Value = RoomSetupProgress * 0.01f;
@@ -498,7 +498,7 @@ public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 		
 		//データパースの時間制限
 		var dataSyncTimeLeft = 10f;
-		_dtl = dataSyncTimeLeft;
+		_dataSyncTimeLeft = dataSyncTimeLeft;
 		AppLogger.Info(string.Format("[{0}] Data syncing timeout timer started: {1}s", _newGameType, dataSyncTimeLeft), "WaitingScene");			
 		while (_connectionStatus != ConnectionStatus.COMPLETED && _connectionStatus != ConnectionStatus.TIMEOUT)
 		{
@@ -510,7 +510,7 @@ public class WaitingScene :  SceneRoot,ConnectionHandler , IMessageListener
 				yield break;
 			}
 			dataSyncTimeLeft -= Time.deltaTime;
-			_dtl = dataSyncTimeLeft;
+			_dataSyncTimeLeft = dataSyncTimeLeft;
 			yield return 1;	
 			
 		}
